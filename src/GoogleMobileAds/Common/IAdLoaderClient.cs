@@ -1,0 +1,17 @@
+/*
+ * Ad loader contract: LoadAd takes a request, and the outcome arrives through one of two events.
+ */
+using System;
+using GoogleMobileAds.Api;
+
+namespace GoogleMobileAds.Common
+{
+	public interface IAdLoaderClient
+	{
+		event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+		event EventHandler<CustomNativeEventArgs> OnCustomNativeTemplateAdLoaded;
+
+		void LoadAd(AdRequest request);
+	}
+}

@@ -1,0 +1,10 @@
+/*
+ * Mediation client contract with a single call that passes a consent flag.
+ */
+namespace GoogleMobileAds.Common.Mediation.IronSource
+{
+	public interface IIronSourceClient
+	{
+		void SetConsent(bool consent);
+	}
+}

@@ -1,0 +1,14 @@
+/*
+ * Popup gravity values; each number is set explicitly, so member order does not matter.
+ */
+namespace GooglePlayGames.BasicApi
+{
+	public enum Gravity
+	{
+		TOP = 0x30,
+		BOTTOM = 0x50,
+		LEFT = 0x3,
+		RIGHT = 0x5,
+		CENTER_HORIZONTAL = 0x1
+	}
+}

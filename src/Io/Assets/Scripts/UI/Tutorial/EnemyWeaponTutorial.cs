@@ -1,0 +1,31 @@
+/*
+ * Kills a player that is not immortal when its collider, or a parent of it, touches this weapon,
+ * playing the end-game sound first.
+ */
+using Io.Player;
+using Io.Sounds;
+using UnityEngine;
+
+namespace Io.Assets.Scripts.UI.Tutorial
+{
+	public class EnemyWeaponTutorial : MonoBehaviour
+	{
+		/// <summary>
+		/// Cleared by EnemyTutorial when its enemy dies.
+		/// </summary>
+		public bool doDestroy = true;
+
+		protected void OnTriggerEnter2D(Collider2D other)
+		{
+			if (doDestroy)
+			{
+				BasePlayer componentInParent = other.GetComponentInParent<BasePlayer>();
+				if (componentInParent != null && !componentInParent.IsImmortal)
+				{
+					SoundManager.Play(SoundType.OnEndGameOpen);
+					componentInParent.DoKill(true);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using Io.Assets.Scripts.Recourses.Cloth;
+
+namespace Io.CharRedactor
+{
+    /// <summary>
+    /// Empty component, kept only for the class name.
+    /// </summary>
+    public class CollectNoseDegrease : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Io.UI
+{
+    public class AnimationUI : MonoBehaviour
+    {
+        static Dictionary<string, AnimationUI> allAnimationUis = new Dictionary<string, AnimationUI>();
+
+        [SerializeField] string key;
+        [SerializeField] bool play = true;
+        [SerializeField] Sounds.SoundType soundType = Sounds.SoundType.OnRevenge;
+
+        System.Action onEnd;
+
+        void Start()
+        {
+            // A second object with a key already registered by another object removes itself, so
+            // the first one registered keeps the key.
+            if (allAnimationUis.ContainsKey(key) && allAnimationUis[key] != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
+
+            allAnimationUis.Add(key, this);
+            // Starts hidden until Play; Start runs only once, so the object stays registered while
+            // inactive.
+            gameObject.SetActive(false);
+        }
+
+        public static void Play(string key, System.Action onEnd = null)
+        {
+            // An unknown or killed key still calls onEnd at once, so callers waiting on it are not
+            // left hanging.
+            if (allAnimationUis.ContainsKey(key))
+                allAnimationUis[key].InternalPlay(onEnd);
+            else if (onEnd != null)
+                onEnd();
+        }
+
+        public static void Kill(string key)
+        {
+            if (allAnimationUis.ContainsKey(key))
+                Destroy(allAnimationUis[key].gameObject);
+        }
+
+        public void InternalPlay(System.Action onEnd)
+        {
+            if (play)
+                Sounds.SoundManager.Play(soundType);
+
+            this.onEnd = onEnd;
+            gameObject.SetActive(true);
+        }
+
+        public void Stop()
+        {
+            // onEnd is kept after it runs, so a later Stop without a new Play calls it again.
+            if (onEnd != null)
+                onEnd();
+
+            gameObject.SetActive(false);
+        }
+
+        void OnDestroy()
+        {
+            // Only the registered object removes the entry, so a destroyed duplicate leaves the
+            // original's entry in place.
+            if (allAnimationUis.ContainsKey(key) && allAnimationUis[key] == this)
+                allAnimationUis.Remove(key);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+/*
+ * Each frame, shows an arrow image that points toward the top player, but only when the top player
+ * is not the local player and is outside the camera's 0 to 1 viewport range; otherwise the image
+ * is hidden. The arrow's target position comes from the world offset between the two players and
+ * is eased toward each frame.
+ */
+using Io.Player;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Pointer : MonoBehaviour
+{
+	private RectTransform rectTransform;
+
+	private Canvas canvas;
+
+	private Camera mainCamera;
+
+	private Image image;
+
+	private void Start()
+	{
+		this.rectTransform = base.GetComponent<RectTransform>();
+		this.canvas = base.GetComponentInParent<Canvas>();
+		this.mainCamera = Camera.main;
+		this.image = base.GetComponent<Image>();
+	}
+
+	private void Update()
+	{
+		if (BasePlayer.topPlayer && BasePlayer.topPlayer != BasePlayer.localPlayer)
+		{
+			this.image.enabled = true;
+			Vector3 vector = this.mainCamera.WorldToViewportPoint(BasePlayer.topPlayer.Position);
+			if (vector.x < 0f || vector.x > 1f || vector.y < 0f || vector.y > 1f)
+			{
+				this.image.enabled = true;
+				// Example: an offset of (3,4) clamps to (0.6,0.8). On a 1000x600 screen with a
+				// 50x50 arrow, the target is (900*0.6/2, 500*0.8/2) = (270,200) before dividing by
+				// the canvas scale. The Lerp runs from that target toward the current position by
+				// deltaTime*15, so at 60 fps it lands about 75% of the way to the target.
+				Vector2 vector2 = Vector2.ClampMagnitude(BasePlayer.topPlayer.Position - BasePlayer.localPlayer.Position, 1f);
+				this.rectTransform.anchoredPosition = Vector2.Lerp(new Vector2((Screen.width - this.rectTransform.sizeDelta.x * 2f) * vector2.x / 2f, (Screen.height - this.rectTransform.sizeDelta.y * 2f) * vector2.y / 2f) / this.canvas.scaleFactor, this.rectTransform.anchoredPosition, Time.deltaTime * 15f);
+				this.rectTransform.up = vector2.normalized;
+			}
+			else
+			{
+				this.image.enabled = false;
+			}
+		}
+		else
+		{
+			this.image.enabled = false;
+		}
+	}
+}

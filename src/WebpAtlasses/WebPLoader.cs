@@ -1,0 +1,66 @@
+/*
+ * On Awake, loads the WebpDatabase asset from Resources and refills atlas textures from its WebP
+ * data. It does this for the listed atlases or, if the list is empty, for every entry when loadAll
+ * is set.
+ */
+using UnityEngine;
+using UnityEngine.U2D;
+
+namespace WebpAtlasses
+{
+	public class WebPLoader : MonoBehaviour
+	{
+		[SerializeField]
+		private SpriteAtlas[] atllasesToLoad;
+
+		[SerializeField]
+		private bool loadAll = true;
+
+		/// <summary>
+		/// Static, so all loaders share the last database loaded; the per-entry loaded flag stops a
+		/// second loader from repeating a swap.
+		/// </summary>
+		private static WebpDatabase database;
+
+		private void Awake()
+		{
+			database = Resources.Load<WebpDatabase>("WebpDatabase");
+			if (database == null)
+			{
+				return;
+			}
+			if (atllasesToLoad != null && atllasesToLoad.Length != 0)
+			{
+				SpriteAtlas[] array = atllasesToLoad;
+				foreach (SpriteAtlas spriteAtlas in array)
+				{
+					for (int j = 0; j < database.atlases.Count; j++)
+					{
+						WebpDatabase.WebpSettings webpSettings = database.atlases[j];
+						if (webpSettings.unityAtlas == spriteAtlas)
+						{
+							if (!webpSettings.loaded && webpSettings.datas != null && webpSettings.datas.Length >= 1)
+							{
+								WebpAtlasWorker.SwapData(webpSettings.unityAtlas.GetAllTextures(), database.atlases[j]);
+								webpSettings.loaded = true;
+							}
+							// Stops at the first matching entry, even when that entry was skipped.
+							break;
+						}
+					}
+				}
+			}
+			else if (loadAll)
+			{
+				foreach (WebpDatabase.WebpSettings atlase in database.atlases)
+				{
+					if (!atlase.loaded && atlase.datas != null && atlase.datas.Length >= 1)
+					{
+						WebpAtlasWorker.SwapData(atlase.unityAtlas.GetAllTextures(), atlase);
+						atlase.loaded = true;
+					}
+				}
+			}
+		}
+	}
+}
