@@ -14,19 +14,25 @@ namespace Game.Tests.Menus
 {
     public class ArenaMapTests : MenuTest
     {
-        private readonly Sprite currentBack = Art("CurrentBack"), oldBack = Art("OldBack");
-        private readonly AudioClip unlockSound = AudioClip.Create("Unlock", 44100, 1, 44100, false);
-        private readonly Sprite[] glyphs = "0123456789+".Select(c => Art(c.ToString())).ToArray();
+        private static readonly Sprite currentBack = Art("CurrentBack"), oldBack = Art("OldBack");
+        private static readonly AudioClip unlockSound = AudioClip.Create("Unlock", 44100, 1, 44100, false);
+        private static readonly Sprite[] glyphs = "0123456789+".Select(c => Art(c.ToString())).ToArray();
         private ArenaSelect map;
         private ArenaCell[] cells;
+
+        private void BuildMap(int cellCount)
+        {
+            map = BuildMap(cellCount, out cells);
+        }
 
         /// <summary>
         /// The arena map of an arena scene, kept active and moved off screen when hidden: a scroll view whose content
         /// holds the cells, 200 wide.
         /// </summary>
-        private void BuildMap(int cellCount)
+        internal static ArenaSelect BuildMap(int cellCount, out ArenaCell[] cells)
         {
-            map = Screen<ArenaSelect>(UILayout.Layout.ArenaSelect, m =>
+            ArenaCell[] built = null;
+            ArenaSelect map = Screen<ArenaSelect>(UILayout.Layout.ArenaSelect, m =>
             {
                 ScrollRect scroll = Ui<ScrollRect>("Scroll", m.transform);
                 scroll.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 300);
@@ -36,14 +42,16 @@ namespace Game.Tests.Menus
                 layout.padding = new RectOffset(20, 20, 0, 0);
                 layout.spacing = 10;
                 Transform holder = Ui<RectTransform>("Holder", m.transform);
-                cells = Enumerable.Range(0, cellCount).Select(i => Cell(i, content, holder)).ToArray();
+                built = Enumerable.Range(0, cellCount).Select(i => Cell(i, content, holder)).ToArray();
                 Set(m, "scrollRect", scroll);
                 Set(m, "trophyCount", Ui<Text>("Trophies", m.transform));
                 Set(m, "content", content);
             }, false, true);
+            cells = built;
+            return map;
         }
 
-        private ArenaCell Cell(int index, Transform content, Transform holder)
+        private static ArenaCell Cell(int index, Transform content, Transform holder)
         {
             ArenaCell cell = Ui<ArenaCell>("Cell" + index, content);
             cell.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 300);

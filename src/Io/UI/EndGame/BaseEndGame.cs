@@ -258,15 +258,10 @@ namespace Io.UI.EndGame {
             this.LoadNoTimerPrice();
 
             // In Classic, after enough real deaths without a shop visit, the player is sent to the
-            // character shop instead of this panel. Coins and trophies are added again here, on
-            // top of what CollectStarsAndTrophy already added.
+            // character shop instead of this panel, with the round paid by CollectStarsAndTrophy.
             if (isRealEndGame && ArenaHelper.currentMode == Mode.Classic) {
                 this.save.noVisitShop++;
                 if (this.save.noVisitShop >= GameSettings.Loaded.redirectToStoreAfter) {
-                    save.Stars += additionalStars;
-                    AnaliticsManager.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Coins", additionalStars, GetResources(), "GameplayReward");
-
-                    save.Trophy += additionalTrophy;
                     Saver.GetCurrenetSave();
                     IsNowShowing = false;
                     GameManager.Instance.AddArgument(GameManager.LevelArguments.CharacterShop);
