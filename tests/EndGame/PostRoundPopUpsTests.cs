@@ -128,8 +128,9 @@ namespace Game.Tests.EndGame
             SpecialOfferPanel offer = Shown<SpecialOfferPanel>();
             Assert.Equal("Warrior pack", TextOf(offer, "offerName"));
             Assert.Equal("$0.99", TextOf(offer, "newPrice"));
-            Assert.Equal(new[] { "com.zenranex.pixelswordfishio.warriorpack" }, save.lastShownPacks);
-            Assert.Contains("com.zenranex.pixelswordfishio.warriorpack", save.openPacks);
+            string warrior = PackCollector.AllPacks[1].inAppId;
+            Assert.Equal(new[] { warrior }, save.lastShownPacks);
+            Assert.Contains(warrior, save.openPacks);
             Assert.InRange(new DateTime(save.nextShowPack), DateTime.UtcNow.AddDays(PackCollector.DeleyToShowEachPack).AddMinutes(-1), DateTime.UtcNow.AddDays(PackCollector.DeleyToShowEachPack));
             Assert.Null(Shown<MiniGameBanner>());
             AssertNoException();

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GameAnalyticsSDK;
 using Io;
 using Io.Ads;
@@ -38,7 +39,7 @@ namespace Game.Tests.Shop
             store.BuyProductId("6000Stars");
 
             Assert.Equal(stars + 6000, Saver.GetCurrenetSave().Stars);
-            Assert.Contains("Business:USD:99:Coins:com.zenranex.pixelswordfishio.100stars:Classic", GameAnalytics.Events);
+            Assert.Contains("Business:USD:99:Coins:" + InAppPurchasingManager.ConsumableKeysToIds["6000Stars"] + ":Classic", GameAnalytics.Events);
             Assert.Equal(0.99f, Saver.GetCurrenetSave().spendMoney);
             Assert.Equal(stars + 6000, Reloaded().Stars);
         }
@@ -133,7 +134,12 @@ namespace Game.Tests.Shop
             UnityPurchasing.answerPaid = true;
 
             new GameObject("Database").AddComponent<DatabaseReports>();
-            Assert.True(Host.RunUntil(() => Saver.GetCurrenetSave().lastLoadCostTime != 0, 100000));
+            // The prices arrive off the main thread: frames with a millisecond between them.
+            Assert.True(Host.RunUntil(() =>
+            {
+                Thread.Sleep(1);
+                return Saver.GetCurrenetSave().lastLoadCostTime != 0;
+            }, 5000));
             store.BuyProductId("3000Stars");
             int stars = Saver.GetCurrenetSave().Stars;
             Assert.Equal(3500, InAppPurchasingManager.Costs.prices[0].cost);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Io;
 using Io.Ads;
 using Io.Ads.Packages;
@@ -14,8 +15,8 @@ namespace Game.Tests.Shop
 {
     public class OfferPacksTests : ShopTest
     {
-        private const string RemotePack = "{\"allPacks\":[{\"name\":\"Remote pack\",\"inAppId\":\"com.zenranex.pixelswordfishio.remotepack\","
-            + "\"noAds\":true,\"openByDef\":true,\"condType\":0,\"elements\":[{\"reward\":0,\"value\":\"9000\",\"priceFrom\":\"com.zenranex.pixelswordfishio.100stars\"}]}],"
+        private static readonly string RemotePack = "{\"allPacks\":[{\"name\":\"Remote pack\",\"inAppId\":\"com.example.game.store.items.remotepack\","
+            + "\"noAds\":true,\"openByDef\":true,\"condType\":0,\"elements\":[{\"reward\":0,\"value\":\"9000\",\"priceFrom\":\"" + InAppPurchasingManager.ConsumableKeysToIds["6000Stars"] + "\"}]}],"
             + "\"initialDelay\":2,\"delayToShow\":3,\"delayToShowEachPack\":1,\"maxDelay\":5}";
 
         [Fact]
@@ -39,11 +40,15 @@ namespace Game.Tests.Shop
             new GameObject("Database").AddComponent<DatabaseReports>();
             // The refresh ends by handing the save, with the fetch time, to the writer thread.
             Type writer = typeof(Saver).Assembly.GetType("Io.Helpers.SaveSystem.ThreadSaver");
-            Assert.True(Host.RunUntil(() => GetStatic<Save>(writer, "currentSave")?.lastLoadPackageTime > 0, 100000));
+            Assert.True(Host.RunUntil(() =>
+            {
+                Thread.Sleep(1);
+                return GetStatic<Save>(writer, "currentSave")?.lastLoadPackageTime > 0;
+            }, 5000));
             Assert.NotEqual(0, Written(s => s.lastLoadPackageTime != 0).lastLoadPackageTime);
 
             Assert.Equal("Remote pack", PackCollector.AllPacks.Single().name);
-            Assert.Equal(0.99f, store.GetPriceDec("com.zenranex.pixelswordfishio.remotepack", out string price));
+            Assert.Equal(0.99f, store.GetPriceDec("com.example.game.store.items.remotepack", out string price));
             SetStatic(typeof(PackCollector), "loaded", null);
             Assert.Equal(5, PackCollector.MaxDelay);
             Assert.Equal("Remote pack", PackCollector.AllPacks.Single().name);
@@ -53,13 +58,13 @@ namespace Game.Tests.Shop
         public void PackGrantsItsRewardsWithDefaultsForUnreadableValues()
         {
             SetStatic(typeof(PackCollector), "loaded", JsonUtility.FromJson<PackCollector>(
-                "{\"allPacks\":[{\"name\":\"Odd pack\",\"inAppId\":\"com.zenranex.pixelswordfishio.oddpack\",\"noAds\":true,\"elements\":["
+                "{\"allPacks\":[{\"name\":\"Odd pack\",\"inAppId\":\"com.example.game.store.items.oddpack\",\"noAds\":true,\"elements\":["
                 + "{\"reward\":0,\"value\":\"lots\"},{\"reward\":1,\"value\":\"\"},{\"reward\":2,\"value\":\"?\"},{\"reward\":4,\"value\":\"nobody\"}]}]}"));
             InAppPurchasingManager store = Store();
             int stars = Saver.GetCurrenetSave().Stars;
             UnityPurchasing.answerPaid = true;
 
-            store.BuyProductWithAppStoreId("com.zenranex.pixelswordfishio.oddpack");
+            store.BuyProductWithAppStoreId("com.example.game.store.items.oddpack");
 
             var save = Reloaded();
             Assert.Equal(stars + 100000, save.Stars);
@@ -68,7 +73,7 @@ namespace Game.Tests.Shop
             Assert.Equal("adba232f-9ea1-4009-b5a0-5cfec2caff75", save.currentCharacter);
             Assert.Contains(save.currentCharacter, save.openedCharacters);
             Assert.True(save.noAds && save.noTimer);
-            Assert.Equal(new[] { "com.zenranex.pixelswordfishio.oddpack" }, save.buyedPacks);
+            Assert.Equal(new[] { "com.example.game.store.items.oddpack" }, save.buyedPacks);
         }
     }
 }

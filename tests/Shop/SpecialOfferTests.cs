@@ -1,4 +1,5 @@
 using System.Linq;
+using Io.Ads;
 using Io.Ads.Packages;
 using Io.Helpers.SaveSystem;
 using Io.UI.CoinShop;
@@ -105,7 +106,7 @@ namespace Game.Tests.Shop
         [Fact]
         public void OpenedPacksArePagedAndBoughtInTheStore()
         {
-            Saver.GetCurrenetSave().openPacks.AddRange(new[] { "com.zenranex.pixelswordfishio.giantpack", "com.zenranex.pixelswordfishio.warriorpack" });
+            Saver.GetCurrenetSave().openPacks.AddRange(new[] { PackCollector.AllPacks[3].inAppId, PackCollector.AllPacks[1].inAppId });
             SpecialOfferPanel panel = ShopPanel();
             Assert.True(Get<GameObject[]>(panel, "oneOfferDelete")[0].activeSelf);
 
@@ -159,11 +160,11 @@ namespace Game.Tests.Shop
             var pack = new Pack
             {
                 name = "Special",
-                inAppId = "com.zenranex.pixelswordfishio.special",
+                inAppId = "com.example.game.store.items.special",
                 elements = new[]
                 {
-                    new PackElement { reward = ElementReward.Premium, priceFrom = "com.zenranex.pixelswordfishio.premium" },
-                    new PackElement { reward = ElementReward.Character, value = "85", priceFrom = "com.zenranex.pixelswordfishio.100stars" }
+                    new PackElement { reward = ElementReward.Premium, priceFrom = InAppPurchasingManager.NoConsumableKeysToIds["Premium"] },
+                    new PackElement { reward = ElementReward.Character, value = "85", priceFrom = InAppPurchasingManager.ConsumableKeysToIds["6000Stars"] }
                 }
             };
 
