@@ -111,9 +111,15 @@ namespace Game.Tests.EndGame
 
             Death();
 
-            Assert.NotNull(Shown<RentPopUp>());
             Assert.Equal(0, save.GetCurrentLostTime(4));
             Assert.InRange(new DateTime(save.lastShowRentHelper), DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+
+            // Declined: no rent, and the bonus-game banner takes the slot.
+            Shown<RentPopUp>().Close();
+            Host.Frame();
+            Assert.Null(Shown<RentPopUp>());
+            Assert.False(save.isRentCharacterExist);
+            Assert.NotNull(Shown<MiniGameBanner>());
         }
 
         [Fact]

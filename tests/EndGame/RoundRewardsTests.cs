@@ -102,6 +102,21 @@ namespace Game.Tests.EndGame
         }
 
         [Fact]
+        public void ProRoundsKeepTheirOwnBestAndNeverMoveTheArena()
+        {
+            OpenArena<SimpleArena1>("SimpleArena1", ArenasSettings.Current.simpleArenas1[0]);
+            save.Trophy = 90;
+
+            ShowEnd(Life(7, 30, 40, "Bob", ("Ann", 4), ("Cid", 3)), () => { });
+
+            Assert.Equal(110, save.Trophy);
+            Assert.Equal(0, save.currentArena);
+            Assert.Null(ChosenSettings());
+            Assert.Equal(7, save.proBestScore);
+            Assert.Equal(0, save.classicBestScore);
+        }
+
+        [Fact]
         public void TrophiesFallingPastTheReturnMarginMoveBackAnArenaButNotWithinIt()
         {
             OpenArena<SimpleArena>("SimpleArena", ArenasSettings.Current.simpleArenas[1]);

@@ -42,10 +42,7 @@ namespace Game.Tests.Matches
             Load("SimpleArena", () => ArenaScene<SimpleArena>());
             RunUntilMatchStarts();
             RunUntilMortal();
-            LocationSettings sharp = JsonUtility.FromJson<LocationSettings>(JsonUtility.ToJson(ArenasSettings.Current.simpleArenas[0]));
-            sharp.findEnemyTime = 0.1f;
-            sharp.firstChanceToReact = sharp.secondChanceToReact = sharp.miniChanceToReact = 1;
-            sharp.firstReactionMin = sharp.firstReactionMax = sharp.secondReactionMin = sharp.secondReactionMax = sharp.miniReactionMin = sharp.miniReactionMax = 0;
+            LocationSettings sharp = SharpBrain(ArenasSettings.Current.simpleArenas[0]);
             foreach (BotController other in Bots)
             {
                 other.transform.position += new Vector3(500, 500);

@@ -128,6 +128,11 @@ namespace Game.Tests.Matches
             Assert.Equal(10, Saver.GetCurrenetSave().duelChipps);
             lobby.AddChipps();
             Assert.Equal("210", chips.text);
+
+            // A drag on the wheel spins it as well, for nothing.
+            wheel.StartSpinOnDrag(null);
+            Assert.True(Host.RunUntil(() => !wheel.IsFree, 100));
+            Assert.Equal(210, Saver.GetCurrenetSave().duelChipps);
             AssertNoErrors();
         }
     }

@@ -1,10 +1,14 @@
 using System.Linq;
+using Io.Helpers.SaveSystem;
+using Io.Helpers.SaveSystem.Data;
 using Io.Location;
 using Io.Location.Arenas;
 using Io.Network;
 using Io.Player;
 using Io.Player.Bot;
+using Io.UI.EndGame;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Matches
@@ -41,6 +45,18 @@ namespace Game.Tests.Matches
             Assert.True(Host.RunUntil(() => !Local.IsAnimated, 200));
             Assert.NotNull(((BotController)king).locationSettings);
             Assert.NotSame(ArenasSettings.KingSuperBot, ((BotController)king).locationSettings);
+
+            // The crowned player falls to a commoner, who takes the crown; the end screen counts the reign.
+            RunUntilMortal();
+            Hit(Local, commoners[1]);
+            Assert.True(Local.isDead);
+            Assert.Same(commoners[1], BasePlayer.topPlayer);
+            Assert.True(Host.RunUntil(() => BaseEndGame.IsNowShowing, 50));
+            Host.RunFor(1.5f);
+            Save save = Saver.GetCurrenetSave();
+            Assert.True(save.endGameSave.wasTop);
+            Assert.Equal(20, save.kingTrophy.Trophy);
+            Assert.Equal("20", GameObject.Find("Trophy").GetComponent<Text>().text);
             AssertNoErrors();
         }
     }

@@ -229,6 +229,16 @@ namespace Game.Tests.Matches
             Assert.True(Host.RunUntil(() => Players.All(p => !p.IsImmortal || p.isDead), 500));
         }
 
+        /// <summary>A copy of a brain that looks every 0.1 s and reacts at once to anyone in any band.</summary>
+        protected static LocationSettings SharpBrain(LocationSettings brain)
+        {
+            LocationSettings sharp = JsonUtility.FromJson<LocationSettings>(JsonUtility.ToJson(brain));
+            sharp.findEnemyTime = 0.1f;
+            sharp.firstChanceToReact = sharp.secondChanceToReact = sharp.miniChanceToReact = 1;
+            sharp.firstReactionMin = sharp.firstReactionMax = sharp.secondReactionMin = sharp.secondReactionMax = sharp.miniReactionMin = sharp.miniReactionMax = 0;
+            return sharp;
+        }
+
         protected static void AssertNoErrors()
         {
             string errors = string.Join("\n", Host.Log.Where(line => line.StartsWith("Exception") || line.StartsWith("Error")));

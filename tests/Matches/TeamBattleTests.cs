@@ -59,6 +59,30 @@ namespace Game.Tests.Matches
         }
 
         [Fact]
+        public void ABotLeavesItsTeammateAloneAndTurnsOnTheOtherTeam()
+        {
+            StartTeams<TeamArena>("TeamArena", ArenasSettings.Current.teamArenas[0]);
+            LocationSettings sharp = SharpBrain(ArenasSettings.Current.teamArenas[0]);
+            foreach (BotController other in Bots)
+            {
+                other.transform.position += new Vector3(500, 500);
+            }
+
+            BotController friend = Team(true).First();
+            friend.SetBrain(sharp);
+            friend.transform.position += (Vector3)(Local.Position + new Vector2(sharp.miniDistance / 2, 0) - friend.Position);
+            Host.RunFor(1.2f);
+            Assert.False(friend.IsAnyEnemy());
+
+            BotController enemy = Team(false).First(b => !b.isDead);
+            enemy.transform.position += (Vector3)(friend.Position + new Vector2(0, sharp.miniDistance / 2) - enemy.Position);
+            Host.RunFor(0.3f);
+            Assert.True(friend.IsAnyEnemy());
+            Vector2 toEnemy = (enemy.Position - friend.Position).normalized;
+            Assert.Equal(toEnemy.y, Get<Vector2>(friend, "movement").y, 3);
+        }
+
+        [Fact]
         public void TeamWithoutTicketsAndMembersLosesTheMatch()
         {
             StartTeams<TeamArena>("TeamArena", ArenasSettings.Current.teamArenas[0]);

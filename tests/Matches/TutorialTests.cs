@@ -85,6 +85,20 @@ namespace Game.Tests.Matches
         }
 
         [Fact]
+        public void HoldingTheStickWithALittleMovementAlsoPassesTheMoveStep()
+        {
+            Load("Tutorial", TutorialScene);
+            RunUntilMatchStarts();
+
+            tutorial.OnHoldStart();
+            Swing(60f);
+            Host.RunFor(1.5f);
+            Assert.False(tutorial.sprintButton.activeSelf);
+            Host.RunFor(1f);
+            Assert.True(tutorial.sprintButton.activeSelf);
+        }
+
+        [Fact]
         public void EnemyWeaponKillsThePlayerWhoRetriesAtOnce()
         {
             Load("Tutorial", TutorialScene);

@@ -61,6 +61,14 @@ namespace Game.Tests.Player
             Assert.False(Get<Collider2D>(single, "collider2D").enabled);
             Host.RunFor(5.1f);
             Assert.False(single.IsActive);
+
+            // While the match stands (no connection), the bubbles stand too.
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Host.Frames(2);
+            Assert.False(triple.GetComponent<Rigidbody2D>().simulated);
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Host.Frames(2);
+            Assert.True(triple.GetComponent<Rigidbody2D>().simulated);
         }
 
         [Fact]

@@ -1,6 +1,8 @@
+using Io.Ads;
 using Io.Helpers.SaveSystem;
 using Io.UI;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Game.Tests.Shop
@@ -68,6 +70,21 @@ namespace Game.Tests.Shop
 
             Assert.DoesNotContain(IdOf("11"), Saver.GetCurrenetSave().openedCharacters);
             Assert.True(Part(CellOf("11"), "install").activeSelf);
+        }
+
+        [Fact]
+        public void PremiumBoughtWithTheShopOpenTakesTheLocksOffItsCells()
+        {
+            InAppPurchasingManager store = Store();
+            OpenShop();
+            Assert.True(Part(CellOf("3"), "buy").activeSelf);
+
+            UnityPurchasing.answerPaid = true;
+            store.BuyProductId("Premium");
+
+            Assert.False(Part(CellOf("3"), "buy").activeSelf);
+            Assert.False(Part(CellOf("4"), "share").activeSelf);
+            Assert.Contains(IdOf("3"), Saver.GetCurrenetSave().openedCharacters);
         }
 
         [Fact]

@@ -35,11 +35,13 @@ namespace Game.Tests.Social
             LeaderBoard.ReportScoreSmash(0);
             LeaderBoard.ReportScoreSmash(7);
             LeaderBoard.ReportTrophyMain(30);
+            LeaderBoard.ReportScorePro(5);
 
             Assert.Equal(new[]
             {
                 new KeyValuePair<string, long>("LEADERBOARD_SMASH_ID", 7),
-                new KeyValuePair<string, long>("LEADERBOARD_TROPHY_ID", 30)
+                new KeyValuePair<string, long>("LEADERBOARD_TROPHY_ID", 30),
+                new KeyValuePair<string, long>("LEADERBOARD_PRO_ID", 5)
             }, PlayGamesPlatform.ReportedScores);
         }
     }
