@@ -47,6 +47,43 @@ namespace Game.Tests.Player
         }
 
         [Fact]
+        public void TheCharactersParticlesTakeThePlayersHueOnEverySpawn()
+        {
+            var eye = CharacterDatabase.Database.idToChar[Eye];
+            CharacterDatabase.CharacterParticle[] own = eye.characterParticles;
+            var prefab = new GameObject("Sparks");
+            ParticleSystem.MainModule main = prefab.AddComponent<ParticleSystem>().main;
+            main.startColor = Color.red;
+            eye.characterParticles = new[] { new CharacterDatabase.CharacterParticle { particles = prefab } };
+            try
+            {
+                Saver.GetCurrenetSave().currentCharacter = Eye;
+                StartMatch(1);
+                WaitProtection();
+                Assert.Equal(Hue(Local), SparkHue(), 3);
+
+                Touch(Local.HeadTransform.gameObject, WeaponOf(Bots[0]));
+                PressPlay();
+                Assert.Equal(Hue(Local), SparkHue(), 3);
+            }
+            finally
+            {
+                eye.characterParticles = own;
+            }
+        }
+
+        private static float Hue(BasePlayer player)
+        {
+            return player.HeadTransform.GetComponent<SpriteRenderer>().sharedMaterial.GetFloat("_HueShift");
+        }
+
+        private static float SparkHue()
+        {
+            Color.RGBToHSV(Local.HeadTransform.GetComponentInChildren<ParticleSystem>().main.startColor.color, out float hue, out _, out _);
+            return hue;
+        }
+
+        [Fact]
         public void SwitchingCharacterRebuildsTailAndWeapons()
         {
             Saver.GetCurrenetSave().currentCharacter = Eye;
