@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Threading;
 using GameAnalyticsSDK;
 using Io;
 using Io.Ads;
@@ -134,12 +133,7 @@ namespace Game.Tests.Shop
             UnityPurchasing.answerPaid = true;
 
             new GameObject("Database").AddComponent<DatabaseReports>();
-            // The prices arrive off the main thread: frames with a millisecond between them.
-            Assert.True(Host.RunUntil(() =>
-            {
-                Thread.Sleep(1);
-                return Saver.GetCurrenetSave().lastLoadCostTime != 0;
-            }, 5000));
+            Assert.True(RunUntilAnswered(() => Saver.GetCurrenetSave().lastLoadCostTime != 0));
             store.BuyProductId("3000Stars");
             int stars = Saver.GetCurrenetSave().Stars;
             Assert.Equal(3500, InAppPurchasingManager.Costs.prices[0].cost);

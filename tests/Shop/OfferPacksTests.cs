@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Io;
 using Io.Ads;
 using Io.Ads.Packages;
@@ -40,11 +39,7 @@ namespace Game.Tests.Shop
             new GameObject("Database").AddComponent<DatabaseReports>();
             // The refresh ends by handing the save, with the fetch time, to the writer thread.
             Type writer = typeof(Saver).Assembly.GetType("Io.Helpers.SaveSystem.ThreadSaver");
-            Assert.True(Host.RunUntil(() =>
-            {
-                Thread.Sleep(1);
-                return GetStatic<Save>(writer, "currentSave")?.lastLoadPackageTime > 0;
-            }, 5000));
+            Assert.True(RunUntilAnswered(() => GetStatic<Save>(writer, "currentSave")?.lastLoadPackageTime > 0));
             Assert.NotEqual(0, Written(s => s.lastLoadPackageTime != 0).lastLoadPackageTime);
 
             Assert.Equal("Remote pack", PackCollector.AllPacks.Single().name);

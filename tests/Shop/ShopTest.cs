@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Io.Ads;
 using Io.Helpers.SaveSystem;
 using Io.Helpers.SaveSystem.Data;
@@ -37,6 +38,16 @@ namespace Game.Tests.Shop
             }
 
             return InAppPurchasingManager.current;
+        }
+
+        /// <summary>Frames with a millisecond between them, for backend answers that arrive off the main thread.</summary>
+        protected static bool RunUntilAnswered(Func<bool> answered)
+        {
+            return Host.RunUntil(() =>
+            {
+                Thread.Sleep(1);
+                return answered();
+            }, 5000);
         }
 
         /// <summary>The save as the next start reads it from the file.</summary>
