@@ -1,7 +1,7 @@
 // Stands in for the daytime time servers that Io.Ads.RealDateTime asks (TCP port 13): answers each
 // connection on 127.0.0.1 with this machine's UTC clock in the NIST daytime format
-// "JJJJJ YY-MM-DD HH:MM:SS TT L H msADV UTC(NIST) *" (health 0) and closes it. Started by the start
-// program and the tests, which point RealDateTime at it with DAYTIME_SERVER=127.0.0.1:<port>.
+// "JJJJJ YY-MM-DD HH:MM:SS TT L H msADV UTC(NIST) *" (health 0) and closes it. Started by the tests,
+// which point RealDateTime at it with DAYTIME_SERVER=127.0.0.1:<port>.
 using System;
 using System.Globalization;
 using System.Net;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Io.Assets.Scripts.Helpers;
 using Io.Location;
 using Io.Location.Arenas;
 using Io.Player;
@@ -124,8 +125,9 @@ namespace Game.Tests.Matches
         }
 
         [Fact]
-        public void ThreeAndFourTeamArenasShareTheTicketsOut()
+        public void ThreeAndFourTeamArenasShareTheTicketsOutWithTheStrongerEnemyRoll()
         {
+            GameSettings.Loaded.strongerEnemy = 1;
             StartTeams<TeamArena3>("TeamArena3", ArenasSettings.Current.teamArenas3[0]);
             Assert.Equal(new[] { 33, 33, 33 }, arena.GetTeamsPoints().Values);
             Assert.Equal(3, Players.Select(p => p.PlayerInfo.team).Distinct().Count());

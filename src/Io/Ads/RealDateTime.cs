@@ -119,7 +119,7 @@ namespace Io.Ads
                 {
                     System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient();
                     string soket = string.Empty;
-                    // Port 13 is the daytime protocol. The reply is read until the server closes
+                    // The daytime protocol: the reply is read until the server closes
                     // the connection.
                     client.Connect(server, port);
                     var t1 = DateTime.UtcNow;

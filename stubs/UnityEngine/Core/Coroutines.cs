@@ -106,8 +106,6 @@ namespace UnityEngine
             get { return progressValue; }
         }
 
-        public bool allowSceneActivation { get; set; } = true;
-
         public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;

@@ -100,11 +100,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string other)
-        {
-            return tag == other;
-        }
-
         internal void ReplaceTransform(Transform replacement)
         {
             Transform old = transformComponent;

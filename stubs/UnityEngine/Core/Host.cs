@@ -550,9 +550,9 @@ namespace UnityEngine
             var (operation, buildIndex, framesLeft) = pendingLoads[0];
             framesLeft--;
             operation.progressValue = Mathf.Min(0.9f, 0.9f * (SceneLoadFrames - framesLeft) / SceneLoadFrames);
-            if (framesLeft > 0 || !operation.allowSceneActivation)
+            if (framesLeft > 0)
             {
-                pendingLoads[0] = (operation, buildIndex, Math.Max(framesLeft, 0));
+                pendingLoads[0] = (operation, buildIndex, framesLeft);
                 return;
             }
 

@@ -94,21 +94,6 @@ namespace UnityEngine
             invocations.Clear();
         }
 
-        public void CancelInvoke(string methodName)
-        {
-            invocations.RemoveAll(i => i.MethodName == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return invocations.Count > 0;
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return invocations.Any(i => i.MethodName == methodName);
-        }
-
         internal void RunDueInvocations()
         {
             foreach (Invocation invocation in invocations.ToList())

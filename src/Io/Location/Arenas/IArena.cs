@@ -31,7 +31,7 @@ namespace Io.Location.Arenas
         void ReportStatus(BasePlayerInfo info, bool isAlive);
         void ReportStars(int stars);
         /// <summary>
-        /// onRespawn receives two flags, and doInitialDelay is passed on each call.
+        /// onRespawn receives two flags; doInitialDelay defaults to true.
         /// </summary>
         void CalculateRespawn(BasePlayerInfo info, BaseEndGameStatistic endGameStatistic, Action<bool, bool> onRespawn, bool doInitialDelay = true);
         bool IsFirstKillSecond(BasePlayerInfo first, BasePlayerInfo second);
