@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public abstract class GameTest
+    public abstract partial class GameTest
     {
         protected GameTest()
         {

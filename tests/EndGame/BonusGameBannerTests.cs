@@ -100,10 +100,7 @@ namespace Game.Tests.EndGame
             MiniGameBanner banner = Build<MiniGameBanner>("MiniGameBanner", b =>
             {
                 Set(b, "isInitFromStart", true);
-                Set(b, "timer", Ui<UnityEngine.UI.Text>("Timer", b.transform));
-                Set(b, "start", Ui<UnityEngine.UI.Button>("Start", b.transform));
-                Set(b, "blow", Node("Blow", b.transform));
-                Set(b, "hide", Node("Hide", b.transform));
+                BannerParts(b);
             }, Ui<Canvas>("Canvas").transform);
 
             Host.Frame();

@@ -2,14 +2,12 @@
 // UI prefabs that the panel and its popups load, built as the scenes and prefabs would hold them.
 using System;
 using System.Linq;
-using System.Reflection;
 using Io.Helpers.SaveSystem;
 using Io.Helpers.SaveSystem.Data;
 using Io.Location;
 using Io.Location.Arenas;
 using Io.UI;
 using Io.UI.EndGame;
-using Io.UI.Rent;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -27,13 +25,9 @@ namespace Game.Tests.EndGame
         {
             // Sound off, as the player may set it: the sound prefab holds only clips.
             Saver.SetPrefsBool("audio", false);
-            Prefab("UIPrefabs/EndGamePanel", root => PanelParts(root.AddComponent<EndGamePanel>()));
-            Prefab("Prefabs/InApp", root =>
-            {
-                root.AddComponent<Io.Ads.InAppPurchasingManager>();
-                Node("PurchaseOverlay", root.transform).SetActive(false);
-            });
-            Prefab("UIPrefabs/RatePanel", root =>
+            UiPrefab("UIPrefabs/EndGamePanel", root => EndPanelFields(root.AddComponent<EndGamePanel>()));
+            Store();
+            UiPrefab("UIPrefabs/RatePanel", root =>
             {
                 var rate = root.AddComponent<RatePanel>();
                 Set(rate, "title", Ui<Text>("Title", root.transform));
@@ -42,22 +36,8 @@ namespace Game.Tests.EndGame
                 Set(rate, "rightButton", Ui<Button>("Rate", root.transform));
                 Set(rate, "targetGameObject", Node("Window", root.transform));
             });
-            Prefab("UIPrefabs/MiniGame/MiniGameBanner", root =>
-            {
-                var banner = root.AddComponent<MiniGameBanner>();
-                Set(banner, "timer", Ui<Text>("Timer", root.transform));
-                Set(banner, "start", Ui<Button>("Start", root.transform));
-                Set(banner, "blow", Node("Blow", root.transform));
-                Set(banner, "hide", Node("Hide", root.transform));
-            });
-            Prefab("UIPrefabs/MiniGame/MiniGamePopUp", root => Set(root.AddComponent<MiniGamePopUp>(), "animation", root.AddComponent<Animation>()));
-            Prefab("UIPrefabs/Rent/RentPopUp", root => Set(root.AddComponent<RentPopUp>(), "characterCell", CharacterCell(root.transform)));
-            Prefab("UIPrefabs/Rent/RentBanner", root =>
-            {
-                var banner = root.AddComponent<RentBanner>();
-                Set(banner, "characterCell", CharacterCell(root.transform));
-                Set(banner, "timer", Ui<Text>("Timer", root.transform));
-            });
+            MiniGamePrefabs();
+            RentPrefabs();
         }
 
         /// <summary>The panel the game shows (BaseEndGame's instance).</summary>
@@ -72,68 +52,6 @@ namespace Game.Tests.EndGame
             go.AddComponent<RectTransform>();
             go.transform.SetParent(parent, false);
             return go;
-        }
-
-        /// <summary>A prefab built inactive, then registered where Resources.Load finds it.</summary>
-        protected static GameObject Prefab(string path, Action<GameObject> fill)
-        {
-            GameObject root = Node(path.Substring(path.LastIndexOf('/') + 1));
-            root.SetActive(false);
-            fill(root);
-            return Host.RegisterPrefab(path, root);
-        }
-
-        /// <summary>The parts every end panel carries: totals, the respawn timer with its cost, the buttons.</summary>
-        protected static void PanelParts(BaseEndGame panel)
-        {
-            Transform root = panel.transform;
-            Set(panel, "addStarsAnimationTime", 1f);
-            Set(panel, "starsCount", Ui<Text>("Stars", root));
-            Set(panel, "trophyCount", Ui<Text>("Trophy", root));
-            Transform restart = Node("RestartTime", root).transform;
-            Node("Time", restart);
-            Node("Money", restart);
-            Set(panel, "timerText", Ui<Text>("Timer", restart));
-            Set(panel, "restartCost", Ui<Text>("Cost", restart));
-            Set(panel, "restartStar", Node("Star", restart));
-            Set(panel, "timerImage", Ui<Image>("TimerFill", root));
-            Set(panel, "playButton", Ui<Button>("Play", root));
-            GameObject buy = Node("BuyNoTimer", root);
-            Ui<Text>("Price", buy.transform);
-            Set(panel, "buyButton", buy);
-            Type rewardButton = typeof(BaseEndGame).GetNestedType("AdditionalButton", BindingFlags.NonPublic);
-            foreach (string name in new[] { "video", "invite", "share" })
-            {
-                object button = Activator.CreateInstance(rewardButton);
-                GameObject go = Node(name, root);
-                Set(button, "button", go);
-                Set(button, "text", Ui<Text>("Reward", go.transform));
-                Set(panel, name + "Button", button);
-            }
-
-            if (panel is EndGamePanel)
-            {
-                foreach (string field in new[] { "newScoreText", "bestScoreText", "battleStarsCount", "battleTrophyCount", "betterThat" })
-                {
-                    Set(panel, field, Ui<Text>(field, root));
-                }
-
-                Set(panel, "killerText", Ui<Text>("KillerText", Node("Killer", root).transform));
-            }
-        }
-
-        /// <summary>A character preview cell: a head and nine tail pieces.</summary>
-        protected static NewCharacterCell CharacterCell(Transform parent)
-        {
-            var cell = Ui<NewCharacterCell>("CharacterCell", parent);
-            cell.head = Ui<Image>("Head", cell.transform).gameObject;
-            cell.tailCore = Node("Tail", cell.transform);
-            for (int i = 0; i < 9; i++)
-            {
-                Ui<Image>("Tail" + i, cell.tailCore.transform);
-            }
-
-            return cell;
         }
 
         /// <summary>
@@ -174,7 +92,7 @@ namespace Game.Tests.EndGame
             return Build<T>(typeof(T).Name, panel =>
             {
                 panel.gameObject.AddComponent<RectTransform>();
-                PanelParts(panel);
+                EndPanelFields(panel);
                 fill?.Invoke(panel);
             }, canvas);
         }

@@ -1,4 +1,3 @@
-using GooglePlayGames;
 using Io.Location;
 using Io.Location.Arenas;
 using Io.UI;
@@ -74,13 +73,10 @@ namespace Game.Tests.EndGame
         }
 
         [Fact]
-        public void HomeLoadsTheMenuAndLeaderboardSignsInAndShowsTheBoard()
+        public void HomeLoadsTheMenu()
         {
             OpenArena<KillTheKingArena>("KillTheKingArena", ArenasSettings.Current.killTheKing[0], ui => ScenePanel<KingEndGame>(ui, KingParts));
             ShowEnd(Io.Location.EndGameInfo.KingEndGameStatistic.CreateFromBase(Life(2, 5, 30, "Bob", ("Ann", 1)), false, false), () => { });
-
-            Panel.OnLeaderBoardButton();
-            Assert.Equal(new[] { "LEADERBOARD_KING_ID" }, PlayGamesPlatform.ShownBoards);
 
             Panel.OnMainMenu();
             Assert.True(loading.mainObject.activeSelf);

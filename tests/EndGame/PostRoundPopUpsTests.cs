@@ -42,7 +42,7 @@ namespace Game.Tests.EndGame
         [Fact]
         public void DueDailyRewardTakesTheRoundsOneSlot()
         {
-            Prefab("UIPrefabs/DaylyReward", root => root.AddComponent<DailyRewardPanel>());
+            UiPrefab("UIPrefabs/DaylyReward", root => root.AddComponent<DailyRewardPanel>());
             OpenArena<SimpleArena>("SimpleArena", ArenasSettings.Current.simpleArenas[0]);
             save.delayInGameOverToShowDailyInMenu = 1;
             save.rateTimeOut = -1;
@@ -125,7 +125,7 @@ namespace Game.Tests.EndGame
         [Fact]
         public void DuePackOfferShowsTheFirstUnseenPackOnce()
         {
-            Prefab("UIPrefabs/SpecialOfferShop", OfferShop);
+            UiPrefab("UIPrefabs/SpecialOfferShop", OfferShop);
             OpenArena<SimpleArena>("SimpleArena", ArenasSettings.Current.simpleArenas[0]);
             save.nextShowPack = 0;
 
@@ -139,13 +139,18 @@ namespace Game.Tests.EndGame
             Assert.Contains(warrior, save.openPacks);
             Assert.InRange(new DateTime(save.nextShowPack), DateTime.UtcNow.AddDays(PackCollector.DeleyToShowEachPack).AddMinutes(-1), DateTime.UtcNow.AddDays(PackCollector.DeleyToShowEachPack));
             Assert.Null(Shown<MiniGameBanner>());
+
+            offer.Close();
+            Host.Frame();
+            Assert.Null(Shown<SpecialOfferPanel>());
+            Assert.NotNull(Shown<MiniGameBanner>());
             AssertNoException();
         }
 
         [Fact]
         public void LastUnseenPackRestartsTheCycleWithALongerGap()
         {
-            Prefab("UIPrefabs/SpecialOfferShop", OfferShop);
+            UiPrefab("UIPrefabs/SpecialOfferShop", OfferShop);
             OpenArena<SimpleArena>("SimpleArena", ArenasSettings.Current.simpleArenas[0]);
             save.nextShowPack = 0;
             save.lastShownPacks.AddRange(PackCollector.AllPacks.Where(p => !p.openByDef && p.name != "VIP pack").Select(p => p.inAppId));

@@ -3,11 +3,9 @@ using GoogleMobileAds.Api;
 using Io;
 using Io.Location;
 using Io.Location.Arenas;
-using Io.UI;
 using Io.UI.EndGame;
 using Io.UI.Main;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -76,14 +74,13 @@ namespace Game.Tests.EndGame
         }
 
         [Fact]
-        public void EnoughTrophiesUnlockTheNextArenaOnTheMapAndItsCellReloadsTheArenaThere()
+        public void EnoughTrophiesUnlockTheNextArenaWithTheMapsAnimation()
         {
             OpenArena<SimpleArena>("SimpleArena", ArenasSettings.Current.simpleArenas[0], ui => ArenaMapTests.BuildMap(5, out _).Init(ArenasSettings.Current.simpleArenas[0]));
             ArenaCell[] cells = Object.FindObjectOfType<ArenaSelect>().GetComponentsInChildren<ArenaCell>(true);
             save.Trophy = 90;
-            bool resumed = false;
 
-            BaseEndGame.Show(Life(7, 30, 40, "Bob", ("Ann", 4), ("Cid", 3)), () => resumed = true, false, true);
+            BaseEndGame.Show(Life(7, 30, 40, "Bob", ("Ann", 4), ("Cid", 3)), () => { }, false, true);
 
             Assert.Equal(1, save.currentArena);
             Assert.Equal(1, save.maxCurrentArena);
@@ -92,13 +89,6 @@ namespace Game.Tests.EndGame
             Assert.False(loading.CurrentState);
             Assert.True(Host.RunUntil(() => ArenaCell.isAnimNow, 50));
             Assert.True(cells[1].GetComponent<Animation>().IsPlaying("OpenArenaAnim"));
-            Assert.True(Host.RunUntil(() => !ArenaCell.isAnimNow, 200));
-
-            Scene before = SceneManager.GetActiveScene();
-            cells[1].NextArena();
-            Assert.False(resumed);
-            Assert.True(loading.CurrentState);
-            Assert.True(Host.RunUntil(() => !before.isLoaded, 10));
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace Game.Tests.Matches
 
             Set(cell, "spinner", new GameObject("Spinner"));
             Set(cell, "unknown", new GameObject("Unknown"));
-            NewCharacterCell character = CharacterCell(self);
+            NewCharacterCell character = CharCell(Ui<RectTransform>("Character", self).gameObject);
             character.gameObject.SetActive(false);
             Set(cell, "charCell", character);
             return cell;

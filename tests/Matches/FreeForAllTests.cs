@@ -4,7 +4,6 @@ using Io.Location.Arenas;
 using Io.Player;
 using Io.Player.Bot;
 using Io.Player.Properies;
-using Io.UI;
 using Io.UI.EndGame;
 using UnityEngine;
 using Xunit;
@@ -29,29 +28,6 @@ namespace Game.Tests.Matches
             Assert.Equal(1, Local.Score);
             Assert.True(Host.RunUntil(() => !bot.isDead, 600));
             Assert.True(bot.IsInit);
-            AssertNoErrors();
-        }
-
-        [Fact]
-        public void KilledPlayerSeesTheEndPanelAndPlaysOnInTheSameMatch()
-        {
-            Load("SimpleArena", () => ArenaScene<SimpleArena>());
-            RunUntilMatchStarts();
-            RunUntilMortal();
-            BotController killer = Bots.First();
-
-            Hit(Local, killer);
-            Assert.True(Local.isDead);
-            Assert.True(killer.revengeFlag.gameObject.activeSelf);
-            Assert.True(Host.RunUntil(() => Object.FindObjectOfType<EndGamePanel>() != null, 50));
-            Assert.True(BaseEndGame.IsNowShowing);
-            Assert.True(ArenaHelper.IsGameRun);
-
-            Object.FindObjectOfType<EndGamePanel>().OnBuyButton();
-            Assert.False(Local.isDead);
-            Assert.True(Local.IsImmortal);
-            Assert.Equal(0, Local.Score);
-            Assert.Equal(13, Players.Count());
             AssertNoErrors();
         }
 

@@ -8,18 +8,14 @@ using System.Reflection;
 using Io;
 using Io.Assets.Scripts.Props;
 using Io.Assets.Scripts.UI.Tutorial;
-using Io.Helpers;
 using Io.Helpers.SaveSystem;
 using Io.Location;
 using Io.Location.Arenas;
 using Io.Network;
 using Io.Player;
 using Io.Player.Bot;
-using Io.Player.Bot.Ai;
 using Io.Player.Properies;
-using Io.Props;
 using Io.UI;
-using Io.UI.Rent;
 using Io.UI.Scores;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -44,9 +40,9 @@ namespace Game.Tests.Matches
             Saver.SetPrefsBool("audio", false);
             Saver.GetCurrenetSave().tutorialNeed = false;
             networkProperties.teams = Enumerable.Range(0, 5).Select(i => new NetworkPlayerProperties.Team { sprite = Resources.Load<Sprite>("Teams/" + i) }).ToArray();
-            PlayerPrefab<PlayerController>("Prefabs/Players/PlayerTail", null);
-            PlayerPrefab<BotController>("Prefabs/Bots/PlayerBotTail", botBrain);
-            PlayerPrefab<BotController>("Prefabs/Bots/StupidBotTail", stupidBotBrain);
+            PlayerPrefab<PlayerController>("Prefabs/Players/PlayerTail", playerProperties, networkProperties);
+            PlayerPrefab<BotController>("Prefabs/Bots/PlayerBotTail", botProperties, networkProperties, botBrain);
+            PlayerPrefab<BotController>("Prefabs/Bots/StupidBotTail", botProperties, networkProperties, stupidBotBrain);
             Prefab<Transform>("WeaponNew", weapon =>
             {
                 weapon.gameObject.AddComponent<CircleCollider2D>();
@@ -64,24 +60,8 @@ namespace Game.Tests.Matches
                 ScoreRows(panel);
                 Set(panel, "teamTickets", Enumerable.Range(0, 4).Select(i => Ui<Text>("Tickets" + i, panel.transform)).ToArray());
             }, true);
-            Prefab<EndGamePanel>("UIPrefabs/EndGamePanel", panel =>
-            {
-                EndPanelFields(panel);
-                foreach (string text in new[] { "newScoreText", "bestScoreText", "battleStarsCount", "battleTrophyCount", "betterThat" })
-                {
-                    Set(panel, text, Ui<Text>(text, panel.transform));
-                }
-
-                Set(panel, "killerText", Ui<Text>("Killer", Ui<RectTransform>("KillerLine", panel.transform)));
-            }, true);
-            Prefab<MiniGameBanner>("UIPrefabs/MiniGame/MiniGameBanner", banner =>
-            {
-                Set(banner, "timer", Ui<Text>("Timer", banner.transform));
-                Set(banner, "start", Ui<Button>("Start", banner.transform));
-                Set(banner, "blow", Ui<RectTransform>("Blow", banner.transform).gameObject);
-                Set(banner, "hide", Ui<RectTransform>("Hide", banner.transform).gameObject);
-            }, true);
-            Prefab<MiniGamePopUp>("UIPrefabs/MiniGame/MiniGamePopUp", popUp => Set(popUp, "animation", popUp.gameObject.AddComponent<Animation>()), true);
+            UiPrefab("UIPrefabs/EndGamePanel", root => EndPanelFields(root.AddComponent<EndGamePanel>()));
+            MiniGamePrefabs();
             for (int i = 1; i <= 4; i++)
             {
                 Prefab<EnemyTutorial>("Prefabs/Bots/EnemiesPref/Enemy" + i, enemy =>
@@ -95,8 +75,8 @@ namespace Game.Tests.Matches
                 });
             }
 
-            Prefab<Io.Ads.InAppPurchasingManager>("Prefabs/InApp", store => Child<Transform>("Overlay", store.transform).gameObject.SetActive(false));
-            Prefab<NewCharacterCell>("UIPrefabs/RealCharPref", cell => CharacterCell(cell), true);
+            Store();
+            UiPrefab("UIPrefabs/RealCharPref", root => CharCell(root));
             loadingPanel = Build<LoadingPanel>("LoadingPanel", panel =>
             {
                 panel.mainObject = Child<Transform>("Loading", panel.transform).gameObject;
@@ -273,21 +253,6 @@ namespace Game.Tests.Matches
             return component;
         }
 
-        /// <summary>A character cell of the lobby: a head image and a tail core of nine pieces, the last one the weapon template.</summary>
-        protected NewCharacterCell CharacterCell(Component on)
-        {
-            NewCharacterCell cell = on as NewCharacterCell ?? Ui<NewCharacterCell>("Character", on.transform);
-            cell.head = Ui<Image>("Head", cell.transform).gameObject;
-            cell.tailCore = Ui<RectTransform>("TailCore", cell.transform).gameObject;
-            for (int i = 0; i < 9; i++)
-            {
-                Ui<Image>("Tail" + i, cell.tailCore.transform);
-            }
-
-            cell.animMaterial = material;
-            return cell;
-        }
-
         private static void ScoreRows(ScorePanel panel)
         {
             Set(panel, "stars", Ui<Text>("Stars", panel.transform));
@@ -343,85 +308,6 @@ namespace Game.Tests.Matches
             }
 
             return typeof(Component).IsAssignableFrom(type) ? Ui<RectTransform>(name, parent).gameObject.AddComponent(type) : null;
-        }
-
-        /// <summary>The fields every end panel has (BaseEndGame), each label under its own group as in the panel's layout.</summary>
-        protected static void EndPanelFields(Component panel)
-        {
-            Transform t = panel.transform;
-            Set(panel, "addStarsAnimationTime", 1f);
-            Set(panel, "starsCount", Ui<Text>("Stars", t));
-            Set(panel, "trophyCount", Ui<Text>("Trophy", t));
-            Set(panel, "timerText", Ui<Text>("Time", Ui<RectTransform>("Timer", t)));
-            Set(panel, "timerImage", Ui<Image>("TimerImage", t));
-            Set(panel, "playButton", Ui<Button>("Play", t));
-            Set(panel, "restartCost", Ui<Text>("Money", Ui<RectTransform>("Cost", t)));
-            Set(panel, "restartStar", Ui<Image>("RestartStar", t).gameObject);
-            Set(panel, "buyButton", Ui<Text>("Price", Ui<Button>("Buy", t).transform).transform.parent.gameObject);
-            foreach (string button in new[] { "videoButton", "inviteButton", "shareButton" })
-            {
-                Type type = typeof(Io.UI.EndGame.BaseEndGame).GetNestedType("AdditionalButton", BindingFlags.NonPublic);
-                object value = Activator.CreateInstance(type);
-                Set(value, "button", Ui<Button>(button, t).gameObject);
-                Set(value, "text", Ui<Text>(button, t));
-                Set(panel, button, value);
-            }
-        }
-
-        /// <summary>A body as the player and bot prefabs hold it: head, six tail pieces, name, crown, flags and light.</summary>
-        private void PlayerPrefab<T>(string path, BotProperties brain) where T : BasePlayer
-        {
-            Prefab<T>(path, player =>
-            {
-                Transform root = player.transform;
-                Rigidbody2D head = Child<Rigidbody2D>("Head", root);
-                Sprite(head);
-                head.gameObject.AddComponent<BoxCollider2D>();
-                head.gameObject.AddComponent<CircleCollider2D>();
-                head.gameObject.AddComponent<Trigger2DBridge>();
-                VisualStatus visual = head.gameObject.AddComponent<VisualStatus>();
-                Transform tailRoot = Child<Transform>("Tails", root);
-                Rigidbody2D[] tails = Enumerable.Range(0, 6).Select(i => Child<Rigidbody2D>("Tail" + i, tailRoot)).ToArray();
-                foreach (Rigidbody2D tail in tails)
-                {
-                    Sprite(tail);
-                    tail.gameObject.AddComponent<CircleCollider2D>();
-                    tail.gameObject.AddComponent<Trigger2DBridge>();
-                }
-
-                TextMesh name = Child<TextMesh>("Name", root);
-                name.gameObject.AddComponent<MeshRenderer>();
-                SpriteRenderer crown = Sprite(Child<Transform>("Crown", head.transform));
-                crown.gameObject.SetActive(false);
-                RevengeFlag revenge = Sprite(Child<Transform>("Revenge", root)).gameObject.AddComponent<RevengeFlag>();
-                TeamFlag team = Sprite(Child<Transform>("Team", root)).gameObject.AddComponent<TeamFlag>();
-                foreach (Component flag in new Component[] { revenge, team })
-                {
-                    Set(flag, "playerProperties", playerProperties);
-                    Set(flag, "networkProperties", networkProperties);
-                    Set(flag, "self", player);
-                    Set(flag, "visualStatus", visual);
-                    flag.gameObject.SetActive(false);
-                }
-
-                Set(player, "staticWeaponMaterial", material);
-                Set(player, "staticWeaponMaterialFade", material);
-                Set(player, "fadeMaterial", material);
-                Set(player, "rigidbody2D", head);
-                Set(player, "nameText", name);
-                Set(player, "crown", crown);
-                Set(player, "tails", tails);
-                Set(player, "playerProperties", typeof(T) == typeof(PlayerController) ? playerProperties : botProperties);
-                Set(player, "networkProperties", networkProperties);
-                Set(player, "revengeFlag", revenge);
-                Set(player, "teamFlag", team);
-                Set(player, "lightCollider", Child<CircleCollider2D>("Light", root));
-                if (player is BotController)
-                {
-                    Set(player, "botProperties", brain);
-                    Set(player, "recorders", new RecorderDirection[0]);
-                }
-            });
         }
 
         private SpriteRenderer Sprite(Component on)

@@ -20,7 +20,7 @@ namespace Game.Tests.Menus
         private void OpenMenu()
         {
             BuildLoadingPanel();
-            BuildStore();
+            Store();
             menu = BuildMainMenu();
             BuildModeSelect();
             BuildCharacterShop();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Io.Ads;
 using Io.Sounds;
 using Io.UI;
 using Io.UI.Main;
@@ -126,11 +125,6 @@ namespace Game.Tests.Menus
         protected static CharacterPanel BuildCharacterShop()
         {
             return Screen<CharacterPanel>(UILayout.Layout.CharacterShop, p => Set(p, "starsText", Ui<Text>("Coins", p.transform)));
-        }
-
-        protected static InAppPurchasingManager BuildStore()
-        {
-            return Build<InAppPurchasingManager>("InApp");
         }
 
         /// <summary>A popup prefab under a canvas, as MessagePanel and RatePanel load them.</summary>

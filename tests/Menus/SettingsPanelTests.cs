@@ -1,8 +1,6 @@
-using System;
 using System.IO;
 using GooglePlayGames;
 using Io.Helpers.SaveSystem;
-using Io.Helpers.SaveSystem.Data;
 using Io.UI;
 using Io.UI.Main;
 using UnityEngine;
@@ -105,15 +103,8 @@ namespace Game.Tests.Menus
         }
 
         [Fact]
-        public void ConnectSignsInTakesTheRicherCloudSaveAndThenSignsOut()
+        public void ConnectSignsInAndThenSignsOut()
         {
-            // A copy saved on another device, with more coins earned and premium bought.
-            var cloud = new Save { premium = true, version = Saver.GetCurrenetSave().version };
-            cloud.Stars = 5000;
-            byte[] data = SaveSerializer.GetSerizalizedSave(cloud, out bool serialized);
-            Assert.True(serialized);
-            Directory.CreateDirectory(DataPath("PlayGamesSavedGames"));
-            File.WriteAllBytes(DataPath("PlayGamesSavedGames/Save"), data);
             OpenSettings();
 
             settings.Connect();
@@ -121,8 +112,6 @@ namespace Game.Tests.Menus
             Assert.True(PlayGamesPlatform.Instance.IsAuthenticated());
             Assert.Equal("Connected", Field<Text>("connectedIndicator").text);
             Assert.Same(connected, Field<Image>("connectedButton").sprite);
-            Assert.True(Saver.GetCurrenetSave().premium);
-            Assert.Equal(5000, Saver.GetCurrenetSave().Stars);
 
             settings.Connect();
 

@@ -3,10 +3,8 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.CrossPlatformInput;
 using Io;
-using Io.Ads;
 using Io.Assets.Scripts.Props;
 using Io.CrossPlatformInput;
-using Io.Helpers;
 using Io.Helpers.SaveSystem;
 using Io.Location;
 using Io.Location.Arenas;
@@ -15,7 +13,6 @@ using Io.Player;
 using Io.Player.Bot;
 using Io.Player.Bot.Ai;
 using Io.Player.Properies;
-using Io.Props;
 using Io.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -60,18 +57,12 @@ namespace Game.Tests.Player
 
         protected static BotController[] Bots => BasePlayer.allPlayers.OfType<BotController>().ToArray();
 
-        protected static Material Mat() => new Material(Shader.Find("Sprites/Default"));
 
-        /// <summary>Registers the prefabs a match loads: the player, the bot, the weapon and the star.</summary>
+        /// <summary>Registers the prefabs a match loads: the player, the bot, the weapon, the star, the end panel, the bonus-game banner and the store.</summary>
         protected void RegisterPrefabs()
         {
-            Host.RegisterPrefab("Prefabs/Players/PlayerTail", PlayerPrefab<PlayerController>("PlayerTail", playerProperties));
-            Host.RegisterPrefab("Prefabs/Bots/PlayerBotTail", PlayerPrefab<BotController>("PlayerBotTail", playerProperties, bot =>
-            {
-                var brain = ScriptableObject.CreateInstance<BotProperties>();
-                Set(bot, "botProperties", brain);
-                Set(bot, "recorders", botRecorders);
-            }));
+            PlayerPrefab<PlayerController>("Prefabs/Players/PlayerTail", playerProperties, networkProperties);
+            PlayerPrefab<BotController>("Prefabs/Bots/PlayerBotTail", playerProperties, networkProperties, recorders: botRecorders);
 
             var weapon = new GameObject("WeaponNew");
             weapon.SetActive(false);
@@ -88,139 +79,9 @@ namespace Game.Tests.Player
             star.AddComponent<StarObject>();
             Host.RegisterPrefab("Prefabs/Props/Star", star);
 
-            var endGame = new GameObject("EndGamePanel");
-            endGame.SetActive(false);
-            endGame.AddComponent<RectTransform>();
-            var panel = endGame.AddComponent<EndGamePanel>();
-            Fill(panel, endGame.transform);
-            Ui<Text>("Price", Get<GameObject>(panel, "buyButton").transform);
-            Child("Time", Get<Text>(panel, "timerText").transform.parent).AddComponent<RectTransform>();
-            Child("Money", Get<Text>(panel, "restartCost").transform.parent).AddComponent<RectTransform>();
-            Host.RegisterPrefab("UIPrefabs/EndGamePanel", endGame);
-
-            var banner = new GameObject("MiniGameBanner");
-            banner.SetActive(false);
-            banner.AddComponent<RectTransform>();
-            Fill(banner.AddComponent<Io.UI.Rent.MiniGameBanner>(), banner.transform);
-            Host.RegisterPrefab("UIPrefabs/MiniGame/MiniGameBanner", banner);
-
-            var store = new GameObject("InApp");
-            store.SetActive(false);
-            store.AddComponent<InAppPurchasingManager>();
-            Child("PurchaseOverlay", store.transform).SetActive(false);
-            Host.RegisterPrefab("Prefabs/InApp", store);
-        }
-
-        /// <summary>
-        /// Gives every UI reference of a screen that its prefab sets (texts, images, buttons,
-        /// objects, and the small serialized groups holding them) a blank object of its own.
-        /// </summary>
-        protected static void Fill(object target, Transform parent)
-        {
-            for (Type t = target.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-            {
-                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (field.GetValue(target) != null || (!field.IsPublic && !field.IsDefined(typeof(SerializeField))))
-                    {
-                        continue;
-                    }
-
-                    Type type = field.FieldType;
-                    if (type == typeof(GameObject))
-                    {
-                        field.SetValue(target, Child(field.Name, parent));
-                    }
-                    else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-                    {
-                        var go = Child(field.Name, Child(field.Name + "Group", parent).transform);
-                        go.AddComponent<RectTransform>();
-                        field.SetValue(target, go.AddComponent(type));
-                    }
-                    else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute)) && type.Namespace != null && type.Namespace.StartsWith("Io"))
-                    {
-                        object group = Activator.CreateInstance(type, true);
-                        Fill(group, Child(field.Name, parent).transform);
-                        field.SetValue(target, group);
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// A creature prefab: the root script; a head body with its sprite, box and circle colliders,
-        /// visibility watcher and hidden crown; five tail bodies; the name; the revenge and team flags
-        /// (hidden); every body relaying its trigger contacts to the script.
-        /// </summary>
-        protected GameObject PlayerPrefab<T>(string name, PlayerProperties properties, Action<T> setup = null) where T : BasePlayer
-        {
-            var root = new GameObject(name);
-            root.SetActive(false);
-            T player = root.AddComponent<T>();
-
-            GameObject head = Child("Head", root.transform);
-            var headBody = head.AddComponent<Rigidbody2D>();
-            head.AddComponent<SpriteRenderer>().sharedMaterial = Mat();
-            head.AddComponent<CircleCollider2D>().radius = 0.4f;
-            head.AddComponent<BoxCollider2D>();
-            head.AddComponent<Trigger2DBridge>();
-            var visual = head.AddComponent<VisualStatus>();
-            GameObject crown = Child("Crown", head.transform);
-            crown.AddComponent<SpriteRenderer>().sharedMaterial = Mat();
-            crown.SetActive(false);
-            GameObject light = Child("Light", head.transform);
-            var lightCollider = light.AddComponent<CircleCollider2D>();
-            lightCollider.radius = 3;
-
-            GameObject chain = Child("Tails", root.transform);
-            var tails = new Rigidbody2D[5];
-            for (int i = 0; i < tails.Length; i++)
-            {
-                GameObject tail = Child("Tail" + i, chain.transform);
-                tails[i] = tail.AddComponent<Rigidbody2D>();
-                tail.AddComponent<SpriteRenderer>().sharedMaterial = Mat();
-                tail.AddComponent<CircleCollider2D>().radius = 0.3f;
-                tail.AddComponent<Trigger2DBridge>();
-            }
-
-            GameObject nameObject = Child("Name", root.transform);
-            nameObject.AddComponent<MeshRenderer>();
-            var nameText = nameObject.AddComponent<TextMesh>();
-
-            GameObject revenge = Child("RevengeFlag", root.transform);
-            revenge.SetActive(false);
-            revenge.AddComponent<SpriteRenderer>().sharedMaterial = Mat();
-            var revengeFlag = revenge.AddComponent<RevengeFlag>();
-            FlagFields(revengeFlag, properties, player, visual);
-
-            GameObject team = Child("TeamFlag", root.transform);
-            team.SetActive(false);
-            team.AddComponent<SpriteRenderer>().sharedMaterial = Mat();
-            var teamFlag = team.AddComponent<TeamFlag>();
-            FlagFields(teamFlag, properties, player, visual);
-
-            Set(player, "staticWeaponMaterial", Mat());
-            Set(player, "staticWeaponMaterialFade", Mat());
-            Set(player, "fadeMaterial", Mat());
-            Set(player, "rigidbody2D", headBody);
-            Set(player, "nameText", nameText);
-            Set(player, "crown", crown.GetComponent<SpriteRenderer>());
-            Set(player, "tails", tails);
-            Set(player, "playerProperties", properties);
-            Set(player, "networkProperties", networkProperties);
-            Set(player, "lightCollider", lightCollider);
-            player.revengeFlag = revengeFlag;
-            player.teamFlag = teamFlag;
-            setup?.Invoke(player);
-            return root;
-        }
-
-        private void FlagFields(MonoBehaviour flag, PlayerProperties properties, BasePlayer self, VisualStatus visual)
-        {
-            Set(flag, "playerProperties", properties);
-            Set(flag, "networkProperties", networkProperties);
-            Set(flag, "self", self);
-            Set(flag, "visualStatus", visual);
+            UiPrefab("UIPrefabs/EndGamePanel", root => EndPanelFields(root.AddComponent<EndGamePanel>()));
+            MiniGamePrefabs();
+            Store();
         }
 
         protected static GameObject Child(string name, Transform parent)

@@ -20,12 +20,6 @@ namespace Game.Tests.Services
             get { return Application.persistentDataPath + "ArenasSettings.json"; }
         }
 
-        /// <summary>The store object of the "Prefabs/InApp" prefab, with its purchase overlay.</summary>
-        private static void BuildStore()
-        {
-            Build<InAppPurchasingManager>("InApp", store => new GameObject("Overlay").transform.SetParent(store.transform, false));
-        }
-
         private static int PriceOf(string key)
         {
             return InAppPurchasingManager.Costs.prices.First(p => p.id == key).cost;
@@ -42,7 +36,7 @@ namespace Game.Tests.Services
                 "'ArenasSettings':{'simpleArenas':[{'trophyMin':0,'playerCount':9}]}}}}");
             InstantSettings.Load();
             GameSettings.Load();
-            BuildStore();
+            Store();
             int readyCalls = 0;
             DatabaseReports.OnReady += () => readyCalls++;
             Build<DatabaseReports>("DatabaseReports");
@@ -72,7 +66,7 @@ namespace Game.Tests.Services
             File.WriteAllBytes(DataPath("LastPSettings"), Encriptor.Encrypt(Encoding.UTF8.GetBytes("{\"prices\":[{\"id\":\"3000Stars\",\"cost\":3100}]}"), Encoding.UTF8.GetBytes("PRICES_CACHE_KEY")));
             Application.internetReachability = NetworkReachability.NotReachable;
             GameSettings.Load();
-            BuildStore();
+            Store();
             Build<DatabaseReports>("DatabaseReports");
 
             Host.Frame();

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using Io.Ads;
 using Io.Assets.Scripts.Helpers;
 using Io.Helpers.SaveSystem;
 using Io.Helpers.SaveSystem.Data;
@@ -87,15 +86,10 @@ namespace Game.Tests.Services
         [Fact]
         public void OldSavesAreMigratedByTheirVersion()
         {
-            var store = new GameObject("InApp");
-            store.SetActive(false);
-            store.AddComponent<InAppPurchasingManager>();
-            new GameObject("Overlay").transform.SetParent(store.transform, false);
-            Host.RegisterPrefab("Prefabs/InApp", store);
-
             var oneFiveTwo = new Save { version = "1.5.2", boostLevel = 2 };
             oneFiveTwo.endGameSave.count = 9;
             ServiceData.WriteSaveFile(oneFiveTwo);
+            Store();
             Save save = Saver.GetCurrenetSave();
             Assert.Equal(0, save.endGameSave.count);
             Assert.Contains(2, save.buyedBoost);

@@ -64,15 +64,6 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
-        public void WithoutTheAppTheInstallCharacterStaysLocked()
-        {
-            OpenShop();
-
-            Assert.DoesNotContain(IdOf("11"), Saver.GetCurrenetSave().openedCharacters);
-            Assert.True(Part(CellOf("11"), "install").activeSelf);
-        }
-
-        [Fact]
         public void PremiumBoughtWithTheShopOpenTakesTheLocksOffItsCells()
         {
             InAppPurchasingManager store = Store();

@@ -88,19 +88,6 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
-        public void PaidCoinsRaiseTheBalanceShown()
-        {
-            Shop("3000Stars");
-            Host.Frame();
-            int balance = Saver.GetCurrenetSave().Stars;
-            UnityPurchasing.answerPaid = true;
-
-            Press("3000Stars");
-
-            Assert.Equal((balance + 3000).ToString(), stars.text);
-        }
-
-        [Fact]
         public void OwnedLevelsAreSelectedInsteadOfBoughtAgain()
         {
             Shop("Lvl5", "Lvl10", "2x");

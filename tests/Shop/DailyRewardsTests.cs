@@ -63,7 +63,7 @@ namespace Game.Tests.Shop
             GameObject character = Child("Character", prefab.transform);
             character.SetActive(false);
             Set(cell, "charRevard", character);
-            Set(cell, "charCell", CharCell(character.transform));
+            Set(cell, "charCell", CharCell(Child("Character", character.transform)));
             Set(cell, "closeButton", Child<Button>("Close", prefab.transform));
             Set(cell, "particles", Child("Particles", prefab.transform));
             Set(cell, "blow", Child("Blow", prefab.transform));

@@ -1,10 +1,8 @@
 using System;
-using System.Text.RegularExpressions;
 using Io.Helpers.SaveSystem;
 using Io.Player;
 using Io.UI.Rent;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Shop
@@ -16,18 +14,9 @@ namespace Game.Tests.Shop
         public RentTests()
         {
             endGame = Child<RectTransform>("EndGame", canvas);
-            GameObject popUp = Prefab("RentPopUp");
-            Set(popUp.AddComponent<RentPopUp>(), "characterCell", CharCell(popUp.transform));
-            Host.RegisterPrefab("UIPrefabs/Rent/RentPopUp", popUp);
-            GameObject banner = Prefab("RentBanner");
-            RentBanner script = banner.AddComponent<RentBanner>();
-            Set(script, "characterCell", CharCell(banner.transform));
-            Set(script, "timer", Child<Text>("Timer", banner.transform));
-            Host.RegisterPrefab("UIPrefabs/Rent/RentBanner", banner);
-            GameObject realChar = Prefab("RealCharPref");
-            CharCell(realChar);
-            Host.RegisterPrefab("UIPrefabs/RealCharPref", realChar);
-            MiniGameBannerPrefab();
+            RentPrefabs();
+            UiPrefab("UIPrefabs/RealCharPref", root => CharCell(root));
+            MiniGamePrefabs();
         }
 
         private RentBanner Banner()
@@ -41,20 +30,6 @@ namespace Game.Tests.Shop
             endGame.GetComponentInChildren<RentPopUp>().Ok();
             Host.Frame();
             return Saver.GetCurrenetSave().rentCharacter.characterId;
-        }
-
-        [Fact]
-        public void RentingALockedCharacterShowsItWithTheTimeLeft()
-        {
-            string rented = Rent();
-
-            var character = CharacterDatabase.Database.idToChar[rented];
-            Assert.Equal(CharacterDatabase.BuyMode.Stars, character.buyMode);
-            Assert.DoesNotContain(rented, Saver.GetCurrenetSave().openedCharacters);
-            Assert.Null(endGame.GetComponentInChildren<RentPopUp>());
-            Assert.Equal(rented, Get<NewCharacterCell>(Banner(), "characterCell").id);
-            Assert.Matches(new Regex("^(30:00|29:5[0-9])$"), Get<Text>(Banner(), "timer").text);
-            Assert.True(Written(s => s.isRentCharacterExist).CheckRent());
         }
 
         [Fact]

@@ -1,11 +1,8 @@
 using System;
 using System.Threading;
-using Io.Ads;
 using Io.Helpers.SaveSystem;
 using Io.Helpers.SaveSystem.Data;
-using Io.UI.Rent;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Game.Tests.Shop
 {
@@ -24,20 +21,6 @@ namespace Game.Tests.Shop
         public void Dispose()
         {
             InstalledPackages(null);
-        }
-
-        /// <summary>The store object, from the "Prefabs/InApp" prefab: the manager and its purchase overlay.</summary>
-        protected static InAppPurchasingManager Store()
-        {
-            if (Resources.Load<GameObject>("Prefabs/InApp") == null)
-            {
-                GameObject prefab = Prefab("InApp");
-                prefab.AddComponent<InAppPurchasingManager>();
-                Child("Overlay", prefab.transform).SetActive(false);
-                Host.RegisterPrefab("Prefabs/InApp", prefab);
-            }
-
-            return InAppPurchasingManager.current;
         }
 
         /// <summary>Frames with a millisecond between them, for backend answers that arrive off the main thread.</summary>
@@ -98,41 +81,6 @@ namespace Game.Tests.Shop
             var go = new GameObject("Canvas");
             go.AddComponent<Canvas>();
             return go.AddComponent<RectTransform>();
-        }
-
-        /// <summary>A character preview as the UI prefabs hold it: a head and a tail of nine pieces.</summary>
-        protected static NewCharacterCell CharCell(Transform parent)
-        {
-            GameObject go = Child("Character", parent);
-            go.SetActive(false);
-            NewCharacterCell cell = CharCell(go);
-            go.SetActive(true);
-            return cell;
-        }
-
-        protected static NewCharacterCell CharCell(GameObject inactive)
-        {
-            var cell = inactive.AddComponent<NewCharacterCell>();
-            cell.head = Child<Image>("Head", inactive.transform).gameObject;
-            cell.tailCore = Child("Tail", inactive.transform);
-            for (int i = 0; i < 9; i++)
-            {
-                Child<Image>("Tail" + i, cell.tailCore.transform);
-            }
-
-            return cell;
-        }
-
-        /// <summary>The bonus-game banner prefab that end-of-round popups fall back to when they close.</summary>
-        protected static void MiniGameBannerPrefab()
-        {
-            GameObject prefab = Prefab("MiniGameBanner");
-            MiniGameBanner banner = prefab.AddComponent<MiniGameBanner>();
-            Set(banner, "timer", Child<Text>("Timer", prefab.transform));
-            Set(banner, "start", Child<Button>("Start", prefab.transform));
-            Set(banner, "blow", Child("Blow", prefab.transform));
-            Set(banner, "hide", Child("Hide", prefab.transform));
-            Host.RegisterPrefab("UIPrefabs/MiniGame/MiniGameBanner", prefab);
         }
 
         protected static void InstalledPackages(string packages)

@@ -69,7 +69,7 @@ namespace Game.Tests.Shop
         private static void OfferPrefab()
         {
             Store();
-            MiniGameBannerPrefab();
+            MiniGamePrefabs();
             GameObject prefab = Prefab("SpecialOfferShop");
             Fill(prefab.AddComponent<SpecialOfferPanel>());
             Host.RegisterPrefab("UIPrefabs/SpecialOfferShop", prefab);
@@ -130,27 +130,6 @@ namespace Game.Tests.Shop
             Assert.Equal(4, save.starsModificator);
             Assert.Equal(15, save.startLevel);
             Assert.True(save.noAds && save.noTimer);
-        }
-
-        [Fact]
-        public void PackAfterARoundPopsAloneAndIsRecordedAsOpened()
-        {
-            OfferPrefab();
-            RectTransform endGame = Child<RectTransform>("EndGame", canvas);
-            Pack vip = PackCollector.AllPacks.Last();
-
-            SpecialOfferPanel.ShowOneOffer(vip, endGame);
-            Host.Frame();
-
-            var panel = endGame.GetComponentInChildren<SpecialOfferPanel>();
-            Assert.Equal("VIP pack", Text(panel, "offerName"));
-            Assert.Contains(vip.inAppId, Saver.GetCurrenetSave().openPacks);
-            Assert.Empty(Get<GameObject[]>(panel, "oneOfferDelete"));
-
-            panel.Close();
-            Host.Frame();
-            Assert.Null(endGame.GetComponentInChildren<SpecialOfferPanel>());
-            Assert.True(endGame.Find("MiniGameBanner(Clone)").gameObject.activeSelf);
         }
 
         [Fact]

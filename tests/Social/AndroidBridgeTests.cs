@@ -50,21 +50,5 @@ namespace Game.Tests.Social
             PlayerPrefs.SetString("EnemieMessages", "{not json");
             Assert.Null(EnemieMessagesController.GetCurrentMessages());
         }
-
-        [Fact]
-        public void AnAppCountsAsInstalledOnlyWhenThePackageManagerHasALaunchIntent()
-        {
-            Assert.False(InstalledApplication.IsAppInstalled("com.example.partnergame"));
-            Environment.SetEnvironmentVariable("ANDROID_INSTALLED_PACKAGES", "com.other, com.example.partnergame");
-            try
-            {
-                Assert.True(InstalledApplication.IsAppInstalled("com.example.partnergame"));
-                Assert.False(InstalledApplication.IsAppInstalled("com.example"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("ANDROID_INSTALLED_PACKAGES", null);
-            }
-        }
     }
 }

@@ -10,23 +10,12 @@ namespace Game.Tests.Social
 {
     public class CharacterPreviewTests : GameTest
     {
-        /// <summary>A preview cell as the prefabs hold it: a head image and nine tail images under a canvas.</summary>
+        /// <summary>A preview cell under a canvas.</summary>
         private static NewCharacterCell BuildCell(string id)
         {
-            var canvas = Ui<Canvas>("Canvas");
-            canvas.gameObject.SetActive(true);
-            return Build<NewCharacterCell>("CharCell", c =>
-            {
-                c.id = id;
-                c.animMaterial = new Material(Shader.Find("UI/Cutoff"));
-                c.head = Ui<Image>("Head", c.transform).gameObject;
-                c.tailCore = new GameObject("TailCore");
-                c.tailCore.transform.SetParent(c.transform, false);
-                for (int i = 0; i < 9; i++)
-                {
-                    Ui<Image>("Tail" + i, c.tailCore.transform).rectTransform.anchoredPosition = new Vector2(0, -10 * (i + 1));
-                }
-            }, canvas.transform);
+            NewCharacterCell cell = CharCell(Ui<RectTransform>("CharCell", Ui<Canvas>("Canvas").transform).gameObject);
+            cell.id = id;
+            return cell;
         }
 
         [Fact]
@@ -60,10 +49,7 @@ namespace Game.Tests.Social
         [Fact]
         public void DroppingACellPutsTheRealPrefabInItsPlace()
         {
-            var prefab = new GameObject("RealCharPref");
-            prefab.SetActive(false);
-            prefab.AddComponent<NewCharacterCell>();
-            Host.RegisterPrefab("UIPrefabs/RealCharPref", prefab);
+            UiPrefab("UIPrefabs/RealCharPref", root => CharCell(root));
             NewCharacterCell cell = BuildCell("no such character");
             cell.SetChar();
             Assert.Contains("Log: Null char", Host.Log);

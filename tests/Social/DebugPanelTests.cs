@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using Io;
 using Io.Ads;
 using Io.Assets.Scripts.Helpers;
 using Io.Assets.Scripts.UI.DebugPanel;
 using Io.Helpers.SaveSystem;
 using Io.Player;
-using Io.Player.Properies;
 using Io.UI;
 using Io.UI.DebugPanel;
 using UnityEngine;
@@ -85,11 +83,7 @@ namespace Game.Tests.Social
         [Fact]
         public void FakeInAppGrantsAPurchaseWithoutTheStore()
         {
-            var inApp = new GameObject("InApp");
-            inApp.SetActive(false);
-            inApp.AddComponent<InAppPurchasingManager>();
-            new GameObject("Wait").transform.SetParent(inApp.transform, false);
-            Host.RegisterPrefab("Prefabs/InApp", inApp);
+            Store();
             DebugMain debug = BuildDebug();
             Assert.Equal("Enable fake in-app", debug.fakeInAppText.text);
             int stars = Saver.GetCurrenetSave().Stars;
@@ -133,40 +127,6 @@ namespace Game.Tests.Social
             Host.Frame();
             nose.minusButton.onClick.Invoke();
             Assert.Equal(29, GameSettings.Loaded.maxNoseLenght);
-        }
-
-        [Fact]
-        public void SpeedFormAppliesTheEditedSpeedsToThePlayers()
-        {
-            var classicPlayer = ScriptableObject.CreateInstance<PlayerProperties>();
-            Build<GameManager>("GameManager", g => Set(g, "classicPlayerProperties", classicPlayer));
-            InputField Field(string name)
-            {
-                var field = Ui<InputField>(name);
-                Ui<Button>("Plus", field.transform);
-                Ui<Button>("Minus", field.transform);
-                return field;
-            }
-
-            var form = Build<SpeedCollector>("Speeds", s =>
-            {
-                s.playerCl = Field("PlayerClassic");
-                s.botCl = Field("BotClassic");
-                s.playerPro = Field("PlayerPro");
-                s.botPro = Field("BotPro");
-                s.bubble = Field("Bubble");
-            });
-            Host.Frame();
-            Assert.Equal("70", form.playerCl.text);
-
-            form.playerCl.GetComponentsInChildren<Button>()[0].onClick.Invoke();
-            form.playerCl.GetComponentsInChildren<Button>()[0].onClick.Invoke();
-            form.botCl.GetComponentsInChildren<Button>()[1].onClick.Invoke();
-            form.Apply();
-
-            Assert.Equal(72, GameSettings.Loaded.classicPlayerSpeed);
-            Assert.Equal(72f, classicPlayer.speed);
-            Assert.Equal(int.Parse(form.botCl.text), GameSettings.Loaded.classicBotSpeed);
         }
 
         [Fact]

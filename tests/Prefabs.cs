@@ -1,0 +1,218 @@
+// The builders of the objects that several kinds of test need, each built one way: the player and bot
+// prefabs, the end panel's fields, the character preview cell, and the prefabs of the store, the bonus-game
+// banner and pop-up, and the rent offer.
+using System;
+using System.Reflection;
+using Io.Ads;
+using Io.Helpers;
+using Io.UI;
+using Io.Player;
+using Io.Player.Bot;
+using Io.Player.Bot.Ai;
+using Io.Player.Properies;
+using Io.Props;
+using Io.UI.EndGame;
+using Io.UI.Rent;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game.Tests
+{
+    public abstract partial class GameTest
+    {
+        /// <summary>An inactive root with a RectTransform, registered as a prefab once fill has built it.</summary>
+        protected static GameObject UiPrefab(string path, Action<GameObject> fill)
+        {
+            GameObject root = Ui<RectTransform>(path.Substring(path.LastIndexOf('/') + 1)).gameObject;
+            root.SetActive(false);
+            fill(root);
+            return Host.RegisterPrefab(path, root);
+        }
+
+        /// <summary>The store, from the "Prefabs/InApp" prefab: the manager and its hidden purchase overlay.</summary>
+        protected static InAppPurchasingManager Store()
+        {
+            if (Resources.Load<GameObject>("Prefabs/InApp") == null)
+            {
+                UiPrefab("Prefabs/InApp", root =>
+                {
+                    root.AddComponent<InAppPurchasingManager>();
+                    Ui<RectTransform>("PurchaseOverlay", root.transform).gameObject.SetActive(false);
+                });
+            }
+
+            return InAppPurchasingManager.current;
+        }
+
+        /// <summary>The bonus-game banner and its pop-up, which end-of-round screens fall back to.</summary>
+        protected static void MiniGamePrefabs()
+        {
+            UiPrefab("UIPrefabs/MiniGame/MiniGameBanner", root => BannerParts(root.AddComponent<MiniGameBanner>()));
+            UiPrefab("UIPrefabs/MiniGame/MiniGamePopUp", root => Set(root.AddComponent<MiniGamePopUp>(), "animation", root.AddComponent<Animation>()));
+        }
+
+        /// <summary>The bonus-game banner's countdown, start button and its two states.</summary>
+        protected static void BannerParts(MiniGameBanner banner)
+        {
+            Set(banner, "timer", Ui<Text>("Timer", banner.transform));
+            Set(banner, "start", Ui<Button>("Start", banner.transform));
+            Set(banner, "blow", Ui<RectTransform>("Blow", banner.transform).gameObject);
+            Set(banner, "hide", Ui<RectTransform>("Hide", banner.transform).gameObject);
+        }
+
+        /// <summary>The rent offer pop-up and the banner of a rented character.</summary>
+        protected static void RentPrefabs()
+        {
+            UiPrefab("UIPrefabs/Rent/RentPopUp", root => Set(root.AddComponent<RentPopUp>(), "characterCell", CharCell(Ui<RectTransform>("Character", root.transform).gameObject)));
+            UiPrefab("UIPrefabs/Rent/RentBanner", root =>
+            {
+                var banner = root.AddComponent<RentBanner>();
+                Set(banner, "characterCell", CharCell(Ui<RectTransform>("Character", root.transform).gameObject));
+                Set(banner, "timer", Ui<Text>("Timer", root.transform));
+            });
+        }
+
+        /// <summary>
+        /// A character preview as the UI prefabs hold it, on the object given: a head, a tail of nine pieces and the
+        /// material its unlock animation fades.
+        /// </summary>
+        protected static NewCharacterCell CharCell(GameObject on)
+        {
+            NewCharacterCell cell = on.GetComponent<NewCharacterCell>() ?? on.AddComponent<NewCharacterCell>();
+            cell.head = Ui<Image>("Head", on.transform).gameObject;
+            cell.tailCore = Ui<RectTransform>("Tail", on.transform).gameObject;
+            for (int i = 0; i < 9; i++)
+            {
+                Ui<Image>("Tail" + i, cell.tailCore.transform);
+            }
+
+            cell.animMaterial = new Material(Shader.Find("Sprites/Default"));
+            return cell;
+        }
+
+        /// <summary>The parts every end panel carries (totals, the respawn timer with its cost, the buttons), and the Classic panel's own labels.</summary>
+        protected static void EndPanelFields(BaseEndGame panel)
+        {
+            Transform root = panel.transform;
+            Set(panel, "addStarsAnimationTime", 1f);
+            Set(panel, "starsCount", Ui<Text>("Stars", root));
+            Set(panel, "trophyCount", Ui<Text>("Trophy", root));
+            Transform restart = Ui<RectTransform>("RestartTime", root);
+            Ui<RectTransform>("Time", restart);
+            Ui<RectTransform>("Money", restart);
+            Set(panel, "timerText", Ui<Text>("Timer", restart));
+            Set(panel, "restartCost", Ui<Text>("Cost", restart));
+            Set(panel, "restartStar", Ui<RectTransform>("Star", restart).gameObject);
+            Set(panel, "timerImage", Ui<Image>("TimerFill", root));
+            Set(panel, "playButton", Ui<Button>("Play", root));
+            GameObject buy = Ui<RectTransform>("BuyNoTimer", root).gameObject;
+            Ui<Text>("Price", buy.transform);
+            Set(panel, "buyButton", buy);
+            Type rewardButton = typeof(BaseEndGame).GetNestedType("AdditionalButton", BindingFlags.NonPublic);
+            foreach (string name in new[] { "video", "invite", "share" })
+            {
+                object button = Activator.CreateInstance(rewardButton);
+                GameObject go = Ui<RectTransform>(name, root).gameObject;
+                Set(button, "button", go);
+                Set(button, "text", Ui<Text>("Reward", go.transform));
+                Set(panel, name + "Button", button);
+            }
+
+            if (panel is EndGamePanel)
+            {
+                foreach (string field in new[] { "newScoreText", "bestScoreText", "battleStarsCount", "battleTrophyCount", "betterThat" })
+                {
+                    Set(panel, field, Ui<Text>(field, root));
+                }
+
+                Set(panel, "killerText", Ui<Text>("KillerText", Ui<RectTransform>("Killer", root)));
+            }
+        }
+
+        /// <summary>
+        /// A creature prefab: the root script; a head body with its sprite, box and circle colliders, visibility
+        /// watcher, hidden crown and light; six tail bodies; the name; the revenge and team flags (hidden); every
+        /// body relaying its trigger contacts to the script. A bot gets the brain and recorders given.
+        /// </summary>
+        protected static GameObject PlayerPrefab<T>(string path, PlayerProperties properties, NetworkPlayerProperties network, BotProperties brain = null, RecorderDirection[] recorders = null) where T : BasePlayer
+        {
+            var root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+            root.SetActive(false);
+            T player = root.AddComponent<T>();
+            var material = new Material(Shader.Find("Sprites/Default"));
+            SpriteRenderer Sprite(GameObject go)
+            {
+                var renderer = go.AddComponent<SpriteRenderer>();
+                renderer.sharedMaterial = material;
+                return renderer;
+            }
+
+            GameObject head = Child("Head", root.transform);
+            var headBody = head.AddComponent<Rigidbody2D>();
+            Sprite(head);
+            head.AddComponent<CircleCollider2D>().radius = 0.4f;
+            head.AddComponent<BoxCollider2D>();
+            head.AddComponent<Trigger2DBridge>();
+            var visual = head.AddComponent<VisualStatus>();
+            SpriteRenderer crown = Sprite(Child("Crown", head.transform));
+            crown.gameObject.SetActive(false);
+            var lightCollider = Child("Light", head.transform).AddComponent<CircleCollider2D>();
+            lightCollider.radius = 3;
+
+            GameObject chain = Child("Tails", root.transform);
+            var tails = new Rigidbody2D[6];
+            for (int i = 0; i < tails.Length; i++)
+            {
+                GameObject tail = Child("Tail" + i, chain.transform);
+                tails[i] = tail.AddComponent<Rigidbody2D>();
+                Sprite(tail);
+                tail.AddComponent<CircleCollider2D>().radius = 0.3f;
+                tail.AddComponent<Trigger2DBridge>();
+            }
+
+            GameObject nameObject = Child("Name", root.transform);
+            nameObject.AddComponent<MeshRenderer>();
+            var nameText = nameObject.AddComponent<TextMesh>();
+
+            GameObject revenge = Child("RevengeFlag", root.transform);
+            Sprite(revenge);
+            player.revengeFlag = revenge.AddComponent<RevengeFlag>();
+            GameObject team = Child("TeamFlag", root.transform);
+            Sprite(team);
+            player.teamFlag = team.AddComponent<TeamFlag>();
+            foreach (MonoBehaviour flag in new MonoBehaviour[] { player.revengeFlag, player.teamFlag })
+            {
+                Set(flag, "playerProperties", properties);
+                Set(flag, "networkProperties", network);
+                Set(flag, "self", player);
+                Set(flag, "visualStatus", visual);
+                flag.gameObject.SetActive(false);
+            }
+
+            Set(player, "staticWeaponMaterial", material);
+            Set(player, "staticWeaponMaterialFade", material);
+            Set(player, "fadeMaterial", material);
+            Set(player, "rigidbody2D", headBody);
+            Set(player, "nameText", nameText);
+            Set(player, "crown", crown);
+            Set(player, "tails", tails);
+            Set(player, "playerProperties", properties);
+            Set(player, "networkProperties", network);
+            Set(player, "lightCollider", lightCollider);
+            if (player is BotController)
+            {
+                Set(player, "botProperties", brain ?? ScriptableObject.CreateInstance<BotProperties>());
+                Set(player, "recorders", recorders ?? new RecorderDirection[0]);
+            }
+
+            return Host.RegisterPrefab(path, root);
+        }
+
+        private static GameObject Child(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+    }
+}
