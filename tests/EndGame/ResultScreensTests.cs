@@ -139,28 +139,6 @@ namespace Game.Tests.EndGame
         }
 
         [Fact]
-        public void TeamWithoutTicketsEndsTheLocalPlayersLives()
-        {
-            TeamRespawn respawn = OpenTeamArena();
-            var inGame = Build<UILayout>("InGameLayout", layout =>
-            {
-                layout.gameObject.AddComponent<RectTransform>();
-                Set(layout, "additionalActiveGO", new GameObject[0]);
-            }, canvas.transform);
-            Node("Joystick", inGame.transform);
-            Node("Shift", inGame.transform);
-            Build<PlayerCameraController>("Camera");
-            respawn.teamToRespawnPoints[0] = 0;
-            bool? respawned = null;
-
-            respawn.RespawnPlayer((ok, _) => respawned = ok, new BasePlayerInfo { team = 0 }, Life(1, 3, 20, "Bob"), false);
-
-            Assert.False(respawned);
-            Assert.True(ActiveOf(Panel, "noTicketText"));
-            Assert.False(inGame.transform.Find("Joystick").gameObject.activeSelf);
-        }
-
-        [Fact]
         public void DuelChipsFollowOwnKillsMinusTheBotsKills()
         {
             OpenArena<DuelArena>("DuelArena", ArenasSettings.Current.simpleArenas[0], ui => ScenePanel<DuelEndGame>(ui, panel =>

@@ -4,7 +4,6 @@ using Io.Location.Arenas;
 using Io.Player;
 using Io.Player.Bot;
 using Io.Player.Properies;
-using Io.UI.EndGame;
 using UnityEngine;
 using Xunit;
 

@@ -45,10 +45,14 @@ namespace Game.Tests.Matches
             PlayerPrefab<BotController>("Prefabs/Bots/StupidBotTail", botProperties, networkProperties, stupidBotBrain);
             Prefab<Transform>("WeaponNew", weapon =>
             {
-                weapon.gameObject.AddComponent<CircleCollider2D>();
+                weapon.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
                 Child<MeshRenderer>("Mesh", weapon).sharedMaterial = material;
             });
-            Prefab<StarObject>("Prefabs/Props/Star");
+            Prefab<StarObject>("Prefabs/Props/Star", star =>
+            {
+                star.gameObject.AddComponent<SpriteRenderer>();
+                star.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+            });
             Prefab<ScorePanel>("UIPrefabs/Scores/BaseScoreUI", ScoreRows, true);
             Prefab<DeathScorePanel>("UIPrefabs/Scores/DeathScoreUI", panel =>
             {
@@ -90,9 +94,9 @@ namespace Game.Tests.Matches
             get { return BasePlayer.allPlayers.ToList(); }
         }
 
-        protected static IEnumerable<BotController> Bots
+        protected static BotController[] Bots
         {
-            get { return BasePlayer.allPlayers.OfType<BotController>().ToList(); }
+            get { return BasePlayer.allPlayers.OfType<BotController>().ToArray(); }
         }
 
         protected static PlayerController Local
@@ -117,9 +121,7 @@ namespace Game.Tests.Matches
         /// <summary>The objects of an arena scene, then the arena component itself with its inspector values.</summary>
         protected T ArenaScene<T>(Action<T> setup = null, Func<Spawner> spawnerKind = null, float border = 100) where T : Component
         {
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>();
-            camera.AddComponent<PlayerCameraController>();
+            BuildCamera();
             (spawnerKind ?? (() => ArenaSpawner<Spawner>()))();
 
             var back = new GameObject("Back");
@@ -138,6 +140,16 @@ namespace Game.Tests.Matches
                 Set(arena, "networkPlayerProperties", networkProperties);
                 Set(arena, "backObject", back.transform);
                 setup?.Invoke(arena);
+            });
+        }
+
+        /// <summary>The main camera with the follow script, as every match scene holds it.</summary>
+        protected static PlayerCameraController BuildCamera()
+        {
+            return Build<PlayerCameraController>("Main Camera", c =>
+            {
+                c.gameObject.tag = "MainCamera";
+                c.gameObject.AddComponent<Camera>();
             });
         }
 
@@ -187,7 +199,7 @@ namespace Game.Tests.Matches
 
         protected static Spawner.SpawnPoint[] Circles(params Vector2[] centers)
         {
-            return centers.Select(c => new Spawner.SpawnPoint { center = c, radius = 5 }).ToArray();
+            return centers.Select(c => new Spawner.SpawnPoint { center = c, radius = 3 }).ToArray();
         }
 
         /// <summary>Runs frames until the arena says the game runs (after its fake lobby wait).</summary>

@@ -1,4 +1,3 @@
-using System.IO;
 using GooglePlayGames;
 using Io.Helpers.SaveSystem;
 using Io.UI;

@@ -60,14 +60,14 @@ namespace Game.Tests.Player
         [Fact]
         public void KingSpawnsKeepToTheEdgesAndTeamsToTheirOwnBases()
         {
-            StartMatch(0, () => BuildSpawner<SpawnerKing>());
+            StartMatch(0, () => ArenaSpawner<SpawnerKing>());
             var king = Enumerable.Range(0, 100).Select(i => Spawner.Current.GetRandomSpawnPoint(new BasePlayerInfo())).ToArray();
             Assert.All(king, p => Assert.True(Mathf.Max(Mathf.Abs(p.x), Mathf.Abs(p.y)) >= 45 && Mathf.Abs(p.x) <= 50 && Mathf.Abs(p.y) <= 50));
 
             var kingSpawner = (SpawnerKing)Spawner.Current;
             Object.DestroyImmediate(kingSpawner);
             SetStatic(typeof(Spawner), "<Current>k__BackingField", null);
-            var teamSpawner = BuildSpawner<SpawnerTeam>(spawner => Set(spawner, "teamSpaners", TeamBases()));
+            var teamSpawner = ArenaSpawner<SpawnerTeam>(spawner => Set(spawner, "teamSpaners", TeamBases()));
             // The player stands on the enemy's first base point, so enemies spawn on their second.
             Local.PlayerInfo.team = 0;
             Local.transform.position = new Vector3(40, 0);

@@ -12,15 +12,10 @@ namespace Game.Tests.Player
     {
         private UIMiniGame ui;
 
-        /// <summary>The mini-game scene: camera, loading overlay, score panel, and the bubble spawner with three kinds.</summary>
+        /// <summary>The mini-game scene: camera, score panel, and the bubble spawner with three kinds (the loading overlay is the kit's).</summary>
         private BubbleMiniGameController Scene()
         {
             BuildCamera();
-            Build<LoadingPanel>("LoadingPanel", panel =>
-            {
-                panel.mainObject = Child("Main", panel.transform);
-                panel.playerCount = Ui<Text>("Count", Child("Players", panel.transform).transform);
-            });
             var root = new GameObject("bubbleMiniGame");
             root.SetActive(false);
             root.tag = "Bubble";

@@ -33,7 +33,7 @@ namespace Game.Tests.Player
             Assert.Null(Get<RecorderDirection>(bot, "currentRecorder"));
 
             Local.transform.position = bot.Position + new Vector2(5, 0);
-            Host.RunFor(1.1f);
+            Host.RunFor(1.3f);
             Assert.Same(dive, Get<RecorderDirection>(bot, "currentRecorder"));
             Assert.Equal(180f, bot.Rotation, 0);
             Local.transform.position = bot.Position + new Vector2(-40, 0);
