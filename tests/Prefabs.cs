@@ -29,6 +29,23 @@ namespace Game.Tests
             return Host.RegisterPrefab(path, root);
         }
 
+        /// <summary>The loading overlay as the scenes hold it, hidden: its lobby counter, team hint text and the Pro and Duel hints.</summary>
+        protected static LoadingPanel LoadingOverlay()
+        {
+            return Build<LoadingPanel>("LoadingPanel", panel =>
+            {
+                panel.mainObject = Ui<RectTransform>("Overlay", panel.transform).gameObject;
+                panel.playerCount = Ui<Text>("Count", Ui<RectTransform>("Lobby", panel.transform));
+                panel.hints = Ui<Text>("TeamHint", panel.transform).gameObject;
+                panel.simpleArenaHint = Ui<RectTransform>("ProHint", panel.transform).gameObject;
+                panel.duelArenaHint = Ui<RectTransform>("DuelHint", panel.transform).gameObject;
+                foreach (GameObject part in new[] { panel.mainObject, panel.hints, panel.simpleArenaHint, panel.duelArenaHint })
+                {
+                    part.SetActive(false);
+                }
+            });
+        }
+
         /// <summary>The store, from the "Prefabs/InApp" prefab: the manager and its hidden purchase overlay.</summary>
         protected static InAppPurchasingManager Store()
         {

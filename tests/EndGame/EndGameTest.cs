@@ -67,11 +67,7 @@ namespace Game.Tests.EndGame
             Host.Frame();
             canvas = Ui<Canvas>("Canvas");
             sceneUi?.Invoke(canvas.transform);
-            loading = Build<LoadingPanel>("LoadingPanel", panel =>
-            {
-                panel.mainObject = Node("Main", panel.transform);
-                panel.playerCount = Ui<Text>("Count", Node("Players", panel.transform).transform);
-            });
+            loading = LoadingOverlay();
             loading.Show(false);
 
             var arenaObject = new GameObject(scene);

@@ -81,12 +81,7 @@ namespace Game.Tests.Matches
 
             Store();
             UiPrefab("UIPrefabs/RealCharPref", root => CharCell(root));
-            loadingPanel = Build<LoadingPanel>("LoadingPanel", panel =>
-            {
-                panel.mainObject = Child<Transform>("Loading", panel.transform).gameObject;
-                panel.playerCount = Ui<Text>("Count", Ui<RectTransform>("Counter", panel.transform));
-                panel.hints = panel.simpleArenaHint = panel.duelArenaHint = Child<Transform>("Hints", panel.transform).gameObject;
-            });
+            loadingPanel = LoadingOverlay();
         }
 
         protected static IEnumerable<BasePlayer> Players

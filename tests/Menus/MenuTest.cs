@@ -58,19 +58,9 @@ namespace Game.Tests.Menus
             return UILayout.GetLayout(layout, typeof(UILayout)).gameObject.activeSelf;
         }
 
-        /// <summary>The overlay with its lobby counter, team hint text and the Pro and Duel hints.</summary>
         protected LoadingPanel BuildLoadingPanel()
         {
-            Loading = Build<LoadingPanel>("LoadingPanel", panel =>
-            {
-                panel.mainObject = Child("Overlay", panel.transform);
-                panel.playerCount = Ui<Text>("Count", Child("Lobby", panel.transform).transform);
-                panel.hints = Ui<Text>("TeamHint", panel.transform).gameObject;
-                panel.hints.SetActive(false);
-                panel.simpleArenaHint = Child("ProHint", panel.transform);
-                panel.duelArenaHint = Child("DuelHint", panel.transform);
-            });
-            return Loading;
+            return Loading = LoadingOverlay();
         }
 
         protected static MainMenu BuildMainMenu(bool isActive = false)

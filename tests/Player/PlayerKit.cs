@@ -1,8 +1,6 @@
 using System;
-using System.Reflection;
 using Assets.Scripts.CrossPlatformInput;
 using Game.Tests.Matches;
-using Io.Assets.Scripts.Props;
 using Io.CrossPlatformInput;
 using Io.Location;
 using Io.Location.Arenas;

@@ -126,11 +126,7 @@ namespace Game.Tests.Shop
         [Fact]
         public void TweetingUnlocksACharacterForGood()
         {
-            Build<LoadingPanel>("LoadingPanel", loading =>
-            {
-                loading.mainObject = Child("Main", loading.transform);
-                loading.playerCount = Child<Text>("Count", Child("Players", loading.transform).transform);
-            });
+            LoadingOverlay();
             OpenShop();
 
             OpenDetail(CellOf("8"));
