@@ -12,6 +12,10 @@ using Io.Player.Bot.Ai;
 using Io.Player.Properies;
 using Io.Props;
 using Io.UI.EndGame;
+using Io.Sounds;
+using Io.Ads.Packages;
+using Io.UI.CharacterUnlock;
+using Io.UI.CoinShop;
 using Io.UI.Rent;
 using UnityEngine;
 using UnityEngine.UI;
@@ -87,6 +91,122 @@ namespace Game.Tests
                 Set(banner, "characterCell", CharCell(Ui<RectTransform>("Character", root.transform).gameObject));
                 Set(banner, "timer", Ui<Text>("Timer", root.transform));
             });
+        }
+
+        /// <summary>The "WeaponNew" prefab a sword is copied from: a trigger circle and its mesh.</summary>
+        protected static void WeaponPrefab()
+        {
+            var weapon = new GameObject("WeaponNew");
+            weapon.SetActive(false);
+            weapon.AddComponent<CircleCollider2D>().isTrigger = true;
+            Child("Mesh", weapon.transform).AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            Host.RegisterPrefab("WeaponNew", weapon);
+        }
+
+        /// <summary>The SoundManager prefab: one clip per sound type, on its layer with its priority; split layers pool their sources.</summary>
+        protected static void SoundManagerPrefab(int[] layerSplit, params (SoundType type, AudioClip clip, int layer, int priority)[] rows)
+        {
+            var prefab = new GameObject("SoundManager");
+            prefab.SetActive(false);
+            SoundManager manager = prefab.AddComponent<SoundManager>();
+            Type containerType = typeof(SoundManager).GetNestedType("AudioContainer", BindingFlags.NonPublic);
+            Array containers = Array.CreateInstance(containerType, rows.Length);
+            for (int i = 0; i < rows.Length; i++)
+            {
+                object container = Activator.CreateInstance(containerType);
+                Set(container, "type", rows[i].type);
+                Set(container, "clips", new[] { rows[i].clip });
+                Set(container, "layer", rows[i].layer);
+                Set(container, "priority", rows[i].priority);
+                containers.SetValue(container, i);
+            }
+
+            Set(manager, "containers", containers);
+            Set(manager, "layerSplit", layerSplit);
+            Host.RegisterPrefab("SoundManager", prefab);
+        }
+
+        /// <summary>The message pop-up on the object given: title, message (size 24), spinner and close button.</summary>
+        protected static MessagePanel MessagePanelParts(GameObject go)
+        {
+            go.AddComponent<RectTransform>();
+            MessagePanel panel = go.AddComponent<MessagePanel>();
+            Set(panel, "title", Ui<Text>("Title", go.transform));
+            Text message = Ui<Text>("Message", go.transform);
+            message.fontSize = 24;
+            Set(panel, "message", message);
+            Set(panel, "loading", Ui<RectTransform>("Loading", go.transform).transform);
+            Set(panel, "closeButton", Ui<Button>("Close", go.transform));
+            return panel;
+        }
+
+        /// <summary>The rate prompt prefab: title, message, Later and Rate buttons and the window it shows and hides.</summary>
+        protected static GameObject RatePanelPrefab()
+        {
+            return UiPrefab("UIPrefabs/RatePanel", root =>
+            {
+                var rate = root.AddComponent<RatePanel>();
+                Set(rate, "title", Ui<Text>("Title", root.transform));
+                Set(rate, "message", Ui<Text>("Message", root.transform));
+                Set(rate, "middleButton", Ui<Button>("Later", root.transform));
+                Set(rate, "rightButton", Ui<Button>("Rate", root.transform));
+                Set(rate, "targetGameObject", Ui<RectTransform>("Window", root.transform).gameObject);
+            });
+        }
+
+        /// <summary>The featured-character banner prefab: its animation and the character cell.</summary>
+        protected static void FeaturedBannerPrefab()
+        {
+            UiPrefab("UIPrefabs/BestCharBaner", root =>
+            {
+                root.AddComponent<Animation>();
+                root.AddComponent<CharacterUnlockPanel>().characterCell = CharCell(Ui<RectTransform>("Character", root.transform).gameObject);
+            });
+        }
+
+        /// <summary>The one-pack offer prefab that end-of-round screens open.</summary>
+        protected static void OfferShopPrefab()
+        {
+            UiPrefab("UIPrefabs/SpecialOfferShop", root => OfferPanelParts(root.AddComponent<SpecialOfferPanel>()));
+        }
+
+        /// <summary>
+        /// The pack offer window's fields as the shop screen and the "UIPrefabs/SpecialOfferShop" prefab hold them: its
+        /// labels, and the button, character and no-ads prefabs it copies for the pack's elements.
+        /// </summary>
+        protected static void OfferPanelParts(SpecialOfferPanel panel)
+        {
+            Transform window = Ui<RectTransform>("Window", panel.transform);
+            GameObject Part(string name, Transform parent) => Ui<RectTransform>(name, parent).gameObject;
+            GameObject button = UiPrefab("Shop/InAppButton", root =>
+            {
+                InAppUniversalButton script = root.AddComponent<InAppUniversalButton>();
+                Set(script, "backImage", Ui<Image>("Image", root.transform));
+                Set(script, "text", Ui<Text>("Name", root.transform));
+                Set(script, "plus", Part("Plus", root.transform));
+                Set(script, "newCharCell", UiPrefab("Shop/Character", character => CharCell(character)));
+                Set(script, "buttons", new[]
+                {
+                    new InAppUniversalButton.InAppButton { reward = ElementReward.Coins, value = 6000 },
+                    new InAppUniversalButton.InAppButton { reward = ElementReward.Modificator, value = 2 },
+                    new InAppUniversalButton.InAppButton { reward = ElementReward.Level, value = 5 },
+                    new InAppUniversalButton.InAppButton { reward = ElementReward.Premium }
+                });
+            });
+            Set(panel, "inAppUniversalButtonPrefab", button);
+            Set(panel, "noAdsPrefab", UiPrefab("Shop/NoAds", noAds => Part("Plus", noAds.transform)));
+            Set(panel, "offerName", Ui<Text>("Name", window));
+            Set(panel, "percentSale", Ui<Text>("Percent", window));
+            Set(panel, "oldPrice", Ui<Text>("OldPrice", window));
+            Set(panel, "newPrice", Ui<Text>("NewPrice", window));
+            Set(panel, "oldPriceCrossLine", Ui<Image>("Cross", window));
+            GameObject stationar = Part("NoAds", window);
+            Part("Plus", stationar.transform);
+            Set(panel, "noAdsStationar", stationar);
+            Set(panel, "content", Part("Content", window).transform);
+            Set(panel, "initializedContent", Part("Offers", window).transform);
+            Set(panel, "oneOfferDelete", new[] { Part("Arrows", window) });
+            Set(panel, "buyButton", Ui<RectTransform>("Buy", window));
         }
 
         /// <summary>

@@ -27,15 +27,7 @@ namespace Game.Tests.EndGame
             Saver.SetPrefsBool("audio", false);
             UiPrefab("UIPrefabs/EndGamePanel", root => EndPanelFields(root.AddComponent<EndGamePanel>()));
             Store();
-            UiPrefab("UIPrefabs/RatePanel", root =>
-            {
-                var rate = root.AddComponent<RatePanel>();
-                Set(rate, "title", Ui<Text>("Title", root.transform));
-                Set(rate, "message", Ui<Text>("Message", root.transform));
-                Set(rate, "middleButton", Ui<Button>("Later", root.transform));
-                Set(rate, "rightButton", Ui<Button>("Rate", root.transform));
-                Set(rate, "targetGameObject", Node("Window", root.transform));
-            });
+            RatePanelPrefab();
             MiniGamePrefabs();
             RentPrefabs();
         }

@@ -9,7 +9,6 @@ using Io.UI;
 using Io.UI.CoinShop;
 using Io.UI.Rent;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.EndGame
@@ -125,7 +124,7 @@ namespace Game.Tests.EndGame
         [Fact]
         public void DuePackOfferShowsTheFirstUnseenPackOnce()
         {
-            UiPrefab("UIPrefabs/SpecialOfferShop", OfferShop);
+            OfferShopPrefab();
             OpenArena<SimpleArena>("SimpleArena", ArenasSettings.Current.simpleArenas[0]);
             save.nextShowPack = 0;
 
@@ -150,7 +149,7 @@ namespace Game.Tests.EndGame
         [Fact]
         public void LastUnseenPackRestartsTheCycleWithALongerGap()
         {
-            UiPrefab("UIPrefabs/SpecialOfferShop", OfferShop);
+            OfferShopPrefab();
             OpenArena<SimpleArena>("SimpleArena", ArenasSettings.Current.simpleArenas[0]);
             save.nextShowPack = 0;
             save.lastShownPacks.AddRange(PackCollector.AllPacks.Where(p => !p.openByDef && p.name != "VIP pack").Select(p => p.inAppId));
@@ -161,36 +160,6 @@ namespace Game.Tests.EndGame
             Assert.Empty(save.lastShownPacks);
             Assert.Equal(2, save.currentDelay);
             Assert.InRange(new DateTime(save.nextShowPack), DateTime.UtcNow.AddDays(5).AddMinutes(-1), DateTime.UtcNow.AddDays(5));
-        }
-
-        /// <summary>The one-pack offer window: labels, a holder for the pack's buttons and a button to copy per element.</summary>
-        private static void OfferShop(GameObject root)
-        {
-            var offer = root.AddComponent<SpecialOfferPanel>();
-            Transform window = Node("Window", root.transform).transform;
-            GameObject button = Node("ButtonTemplate", root.transform);
-            button.SetActive(false);
-            var universal = button.AddComponent<InAppUniversalButton>();
-            Set(universal, "buttons", new[] { new InAppUniversalButton.InAppButton { reward = ElementReward.Coins, value = 6000 } });
-            Set(universal, "backImage", Ui<Image>("Image", button.transform));
-            Set(universal, "text", Ui<Text>("Name", button.transform));
-            Set(universal, "plus", Node("Plus", button.transform));
-            Set(universal, "boostText", Node("Boost", button.transform));
-            Set(offer, "inAppUniversalButtonPrefab", button);
-            Set(offer, "noAdsPrefab", Node("NoAdsTemplate", root.transform));
-            foreach (string field in new[] { "offerName", "percentSale", "oldPrice", "newPrice" })
-            {
-                Set(offer, field, Ui<Text>(field, window));
-            }
-
-            Set(offer, "oldPriceCrossLine", Ui<Image>("CrossLine", window));
-            GameObject noAds = Node("NoAds", window);
-            Node("Plus", noAds.transform);
-            Set(offer, "noAdsStationar", noAds);
-            Set(offer, "content", Node("Content", window).transform);
-            Set(offer, "initializedContent", Node("Initialized", window).transform);
-            Set(offer, "oneOfferDelete", new[] { Node("Next", window) });
-            Set(offer, "buyButton", Node("Buy", window).GetComponent<RectTransform>());
         }
     }
 }

@@ -43,11 +43,7 @@ namespace Game.Tests.Matches
             PlayerPrefab<PlayerController>("Prefabs/Players/PlayerTail", playerProperties, networkProperties);
             PlayerPrefab<BotController>("Prefabs/Bots/PlayerBotTail", botProperties, networkProperties, botBrain);
             PlayerPrefab<BotController>("Prefabs/Bots/StupidBotTail", botProperties, networkProperties, stupidBotBrain);
-            Prefab<Transform>("WeaponNew", weapon =>
-            {
-                weapon.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
-                Child<MeshRenderer>("Mesh", weapon).sharedMaterial = material;
-            });
+            WeaponPrefab();
             Prefab<StarObject>("Prefabs/Props/Star", star =>
             {
                 star.gameObject.AddComponent<SpriteRenderer>();

@@ -71,9 +71,7 @@ namespace Game.Tests.Menus
             var save = Saver.GetCurrenetSave();
             save.isNeedToShowBestChar = true;
             save.bestCharNextTime = 0;
-            var banner = new GameObject("BestCharBaner");
-            banner.AddComponent<RectTransform>();
-            Host.RegisterPrefab("UIPrefabs/BestCharBaner", banner);
+            FeaturedBannerPrefab();
 
             OpenMenu();
             Assert.True(Host.RunUntil(() => RealDateTime.isInitialized, 600));

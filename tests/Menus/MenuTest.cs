@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Io.Sounds;
 using Io.UI;
 using Io.UI.Main;
@@ -121,20 +120,8 @@ namespace Game.Tests.Menus
         protected static void RegisterPopups()
         {
             Build<Canvas>("Canvas");
-            GameObject message = Child("MessagePanel", null);
-            message.AddComponent<RectTransform>();
-            MessagePanel panel = message.AddComponent<MessagePanel>();
-            Set(panel, "title", Ui<Text>("Title", message.transform));
-            Set(panel, "message", Ui<Text>("Message", message.transform));
-            Set(panel, "loading", Ui<Image>("Spinner", message.transform).transform);
-            Set(panel, "closeButton", Ui<Button>("Close", message.transform));
-            Host.RegisterPrefab("UIPrefabs/MessagePanel", message);
-
-            GameObject rate = Child("RatePanel", null);
-            rate.AddComponent<RectTransform>();
-            RatePanel ratePanel = rate.AddComponent<RatePanel>();
-            Set(ratePanel, "targetGameObject", Child("Window", rate.transform));
-            Host.RegisterPrefab("UIPrefabs/RatePanel", rate);
+            Host.RegisterPrefab("UIPrefabs/MessagePanel", MessagePanelParts(Child("MessagePanel", null)).gameObject);
+            RatePanelPrefab();
         }
 
         /// <summary>Whether the clip is playing on the sound manager.</summary>
@@ -162,23 +149,7 @@ namespace Game.Tests.Menus
         /// <summary>The SoundManager prefab: the click and the can't-buy sound, each on its own layer.</summary>
         private void RegisterSounds()
         {
-            GameObject prefab = Child("SoundManager", null);
-            SoundManager manager = prefab.AddComponent<SoundManager>();
-            Type containerType = typeof(SoundManager).GetNestedType("AudioContainer", BindingFlags.NonPublic);
-            Array containers = Array.CreateInstance(containerType, 2);
-            (SoundType type, AudioClip clip)[] rows = { (SoundType.UiClick, Click), (SoundType.OnCantBuy, CantBuy) };
-            for (int i = 0; i < rows.Length; i++)
-            {
-                object container = Activator.CreateInstance(containerType);
-                Set(container, "type", rows[i].type);
-                Set(container, "clips", new[] { rows[i].clip });
-                Set(container, "layer", i);
-                containers.SetValue(container, i);
-            }
-
-            Set(manager, "containers", containers);
-            Set(manager, "layerSplit", new int[0]);
-            Host.RegisterPrefab("SoundManager", prefab);
+            SoundManagerPrefab(new int[0], (SoundType.UiClick, Click, 0, 0), (SoundType.OnCantBuy, CantBuy, 1, 0));
         }
     }
 }

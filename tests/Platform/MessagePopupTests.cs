@@ -12,7 +12,7 @@ namespace Game.Tests.Platform
         public void PlayingOfflineShowsTheConnectionWarning()
         {
             Host.RegisterPrefab("UIPrefabs/DefaultCanvas", Inactive("DefaultCanvas").AddComponent<Canvas>().gameObject);
-            Host.RegisterPrefab("UIPrefabs/MessagePanel", Panel(Inactive("MessagePanel")).gameObject);
+            Host.RegisterPrefab("UIPrefabs/MessagePanel", MessagePanelParts(Inactive("MessagePanel")).gameObject);
             var menuObject = new GameObject("MainMenu");
             menuObject.SetActive(false);
             Set(menuObject.AddComponent<MainMenu>(), "nameField", Ui<InputField>("Name"));
@@ -38,9 +38,9 @@ namespace Game.Tests.Platform
         public void AWaitMessageSpinsWithoutACloseButtonUntilHidden()
         {
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
-            MessagePanel panel = Panel(Inactive("MessagePanel", canvas.transform));
+            MessagePanel panel = MessagePanelParts(Inactive("MessagePanel", canvas.transform));
             panel.gameObject.SetActive(true);
-            MessagePanel copy = Panel(new GameObject("Copy"));
+            MessagePanel copy = MessagePanelParts(new GameObject("Copy"));
             Host.Frame();
             Assert.False(panel.gameObject.activeSelf);
             Assert.True(copy == null);
@@ -64,21 +64,6 @@ namespace Game.Tests.Platform
             go.SetActive(false);
             go.transform.SetParent(parent, false);
             return go;
-        }
-
-        /// <summary>The panel as its prefab holds it: title, message (size 24), spinner and close button.</summary>
-        private static MessagePanel Panel(GameObject go)
-        {
-            go.AddComponent<RectTransform>();
-            MessagePanel panel = go.AddComponent<MessagePanel>();
-            Set(panel, "title", Ui<Text>("Title", go.transform));
-            Text message = Ui<Text>("Message", go.transform);
-            message.fontSize = 24;
-            Set(panel, "message", message);
-            Set(panel, "loading", new GameObject("Loading").transform);
-            Get<Transform>(panel, "loading").SetParent(go.transform, false);
-            Set(panel, "closeButton", Ui<Button>("Close", go.transform));
-            return panel;
         }
     }
 }

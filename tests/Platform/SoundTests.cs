@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using Io.Assets.Scripts.Sounds;
 using Io.Helpers.SaveSystem;
 using Io.Sounds;
@@ -20,31 +18,9 @@ namespace Game.Tests.Platform
 
         public SoundTests()
         {
-            // The SoundManager prefab: click alone on layer 0; kill, select and kill-top share layer 1 by priority;
-            // bubbles on layer 2, split into a pool.
-            var prefab = new GameObject("SoundManager");
-            prefab.SetActive(false);
-            SoundManager manager = prefab.AddComponent<SoundManager>();
-            Type containerType = typeof(SoundManager).GetNestedType("AudioContainer", BindingFlags.NonPublic);
-            Array containers = Array.CreateInstance(containerType, 5);
-            (SoundType type, AudioClip clip, int layer, int priority)[] rows =
-            {
-                (SoundType.UiClick, click, 0, 0), (SoundType.OnKill, kill, 1, 2), (SoundType.OnSelect, select, 1, 1),
-                (SoundType.OnKillTop, killTop, 1, 3), (SoundType.OnBubble, bubble, 2, 0)
-            };
-            for (int i = 0; i < rows.Length; i++)
-            {
-                object container = Activator.CreateInstance(containerType);
-                Set(container, "type", rows[i].type);
-                Set(container, "clips", new[] { rows[i].clip });
-                Set(container, "layer", rows[i].layer);
-                Set(container, "priority", rows[i].priority);
-                containers.SetValue(container, i);
-            }
-
-            Set(manager, "containers", containers);
-            Set(manager, "layerSplit", new[] { 2 });
-            Host.RegisterPrefab("SoundManager", prefab);
+            // Click alone on layer 0; kill, select and kill-top share layer 1 by priority; bubbles on layer 2, split into a pool.
+            SoundManagerPrefab(new[] { 2 }, (SoundType.UiClick, click, 0, 0), (SoundType.OnKill, kill, 1, 2), (SoundType.OnSelect, select, 1, 1),
+                (SoundType.OnKillTop, killTop, 1, 3), (SoundType.OnBubble, bubble, 2, 0));
         }
 
         [Fact]

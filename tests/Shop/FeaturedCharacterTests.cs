@@ -12,10 +12,7 @@ namespace Game.Tests.Shop
 
         public FeaturedCharacterTests()
         {
-            GameObject prefab = Prefab("BestCharBaner");
-            prefab.AddComponent<Animation>();
-            prefab.AddComponent<CharacterUnlockPanel>().characterCell = CharCell(Child("Character", prefab.transform));
-            Host.RegisterPrefab("UIPrefabs/BestCharBaner", prefab);
+            FeaturedBannerPrefab();
             var save = Saver.GetCurrenetSave();
             save.isNeedToShowBestChar = true;
             save.bestCharNextTime = DateTime.UtcNow.AddMinutes(-1).Ticks;

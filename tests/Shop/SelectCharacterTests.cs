@@ -109,7 +109,7 @@ namespace Game.Tests.Shop
             save.startGame = DateTime.UtcNow.AddDays(-2).Ticks;
             save.endGameSave.count = 100;
             GameSettings.Loaded.rateSettings.timeOut = 0;
-            Build<RatePanel>("RatePanel", rate => Set(rate, "targetGameObject", Child("Window", rate.transform)), canvas);
+            RatePanelPrefab();
             OpenShop();
             var cell = CellOf("10");
 

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
-using InAppButton = Io.UI.CoinShop.InAppUniversalButton.InAppButton;
 
 namespace Game.Tests.Shop
 {
@@ -20,48 +19,10 @@ namespace Game.Tests.Shop
             canvas = Canvas();
         }
 
-        /// <summary>The fields of the offer panel as the shop screen and the "UIPrefabs/SpecialOfferShop" prefab hold them.</summary>
-        private static void Fill(SpecialOfferPanel panel)
-        {
-            Transform window = Child("Window", panel.transform).transform;
-            GameObject button = Prefab("InAppButton");
-            InAppUniversalButton script = button.AddComponent<InAppUniversalButton>();
-            Set(script, "backImage", Child<Image>("Image", button.transform));
-            Set(script, "text", Child<Text>("Name", button.transform));
-            Set(script, "plus", Child("Plus", button.transform));
-            GameObject character = Prefab("Character");
-            CharCell(character);
-            Set(script, "newCharCell", Host.RegisterPrefab("Shop/Character", character));
-            Set(script, "buttons", new[]
-            {
-                new InAppButton { reward = ElementReward.Coins, value = 6000 },
-                new InAppButton { reward = ElementReward.Modificator, value = 2 },
-                new InAppButton { reward = ElementReward.Level, value = 5 },
-                new InAppButton { reward = ElementReward.Premium }
-            });
-            GameObject noAds = Prefab("NoAdsButton");
-            Child("Plus", noAds.transform);
-
-            Set(panel, "inAppUniversalButtonPrefab", Host.RegisterPrefab("Shop/InAppButton", button));
-            Set(panel, "noAdsPrefab", Host.RegisterPrefab("Shop/NoAds", noAds));
-            Set(panel, "offerName", Child<Text>("Name", window));
-            Set(panel, "percentSale", Child<Text>("Percent", window));
-            Set(panel, "oldPrice", Child<Text>("OldPrice", window));
-            Set(panel, "newPrice", Child<Text>("NewPrice", window));
-            Set(panel, "oldPriceCrossLine", Child<Image>("Cross", window));
-            GameObject stationar = Child("NoAds", window);
-            Child("Plus", stationar.transform);
-            Set(panel, "noAdsStationar", stationar);
-            Set(panel, "content", Child("Content", window).transform);
-            Set(panel, "initializedContent", Child("Offers", window).transform);
-            Set(panel, "oneOfferDelete", new[] { Child("Arrows", window) });
-            Set(panel, "buyButton", Child<RectTransform>("Buy", window));
-        }
-
         private SpecialOfferPanel ShopPanel()
         {
             Store();
-            var panel = Build<SpecialOfferPanel>("SpecialOffer", Fill, canvas);
+            var panel = Build<SpecialOfferPanel>("SpecialOffer", OfferPanelParts, canvas);
             Host.Frame();
             return panel;
         }
@@ -70,9 +31,7 @@ namespace Game.Tests.Shop
         {
             Store();
             MiniGamePrefabs();
-            GameObject prefab = Prefab("SpecialOfferShop");
-            Fill(prefab.AddComponent<SpecialOfferPanel>());
-            Host.RegisterPrefab("UIPrefabs/SpecialOfferShop", prefab);
+            OfferShopPrefab();
         }
 
         private static string Text(SpecialOfferPanel panel, string field)

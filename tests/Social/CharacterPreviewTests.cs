@@ -67,13 +67,7 @@ namespace Game.Tests.Social
         [Fact]
         public void ARigGetsTheCharactersSpritesAndOneSizedWeaponPerSword()
         {
-            var weaponPrefab = new GameObject("WeaponNew");
-            weaponPrefab.SetActive(false);
-            weaponPrefab.AddComponent<CircleCollider2D>();
-            var mesh = new GameObject("Mesh");
-            mesh.transform.SetParent(weaponPrefab.transform, false);
-            mesh.AddComponent<MeshRenderer>();
-            Host.RegisterPrefab("WeaponNew", weaponPrefab);
+            WeaponPrefab();
             CharacterDatabase.Character character = CharacterDatabase.Database.characters.Single(c => c.internalId == "3");
 
             var cell = Build<RealCharacterCell>("Rig", r =>

@@ -15,7 +15,7 @@ namespace Game.Tests.Social
         [Fact]
         public void PlayingAKeyShowsItsOverlayWithItsSoundAndStopCallsBack()
         {
-            Sounds.Register(SoundType.OnRevenge);
+            SoundManagerPrefab(new int[0], (SoundType.OnRevenge, AudioClip.Create("OnRevenge", 44100, 1, 44100, false), 0, 0));
             AnimationUI revenge = Overlay("Revenge");
             GameObject copy = Overlay("Revenge").gameObject;
             Host.Frame();

@@ -22,14 +22,7 @@ namespace Game.Tests.Social
         private static GameObject RegisterPanel()
         {
             Ui<Canvas>("Canvas").gameObject.SetActive(true);
-            var prefab = new GameObject("RatePanel");
-            prefab.SetActive(false);
-            prefab.AddComponent<RectTransform>();
-            var window = new GameObject("Window");
-            window.transform.SetParent(prefab.transform, false);
-            Set(prefab.AddComponent<RatePanel>(), "targetGameObject", window);
-            Host.RegisterPrefab("UIPrefabs/RatePanel", prefab);
-            return prefab;
+            return RatePanelPrefab();
         }
 
         private static GameObject Window
