@@ -93,7 +93,7 @@ namespace Game.Tests.EndGame
             Assert.True(save.isRentCharacterExist);
             Assert.Equal(id, save.rentCharacter.characterId);
             Assert.InRange(new DateTime(save.rentCharacter.endRentTime), DateTime.UtcNow.AddMinutes(29), DateTime.UtcNow.AddMinutes(30));
-            Assert.StartsWith("29:", TextOf(Shown<RentBanner>(), "timer"));
+            Assert.Matches("^(30:00|29:5[0-9])$", TextOf(Shown<RentBanner>(), "timer"));
             Assert.Null(Shown<RentPopUp>());
 
             Death();
