@@ -1,21 +1,21 @@
-// The builders of the objects that several kinds of test need, each built one way: the player and bot
-// prefabs, the end panel's fields, the character preview cell, and the prefabs of the store, the bonus-game
-// banner and pop-up, and the rent offer.
+// The builders of the objects that several kinds of test need, each built one way: prefabs the game loads by
+// path (players and bots, weapon, end panel, pop-ups, banners, store, sound manager, pack offer) and the parts
+// that scenes and prefabs share (loading overlay, character cell, end panel fields).
 using System;
 using System.Reflection;
 using Io.Ads;
+using Io.Ads.Packages;
 using Io.Helpers;
-using Io.UI;
 using Io.Player;
 using Io.Player.Bot;
 using Io.Player.Bot.Ai;
 using Io.Player.Properies;
 using Io.Props;
-using Io.UI.EndGame;
 using Io.Sounds;
-using Io.Ads.Packages;
+using Io.UI;
 using Io.UI.CharacterUnlock;
 using Io.UI.CoinShop;
+using Io.UI.EndGame;
 using Io.UI.Rent;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,7 +6,6 @@ using Io.Location;
 using Io.Location.Arenas;
 using Io.Network;
 using Io.Player;
-using Io.Player.Bot;
 using Io.Player.Bot.Ai;
 using Io.UI;
 using UnityEngine;
@@ -22,8 +21,6 @@ namespace Game.Tests.Player
     /// </summary>
     public abstract class PlayerTest : MatchTest, IDisposable
     {
-        protected RecorderDirection[] botRecorders = new RecorderDirection[0];
-
         /// <summary>Nothing the test drove may have thrown inside a frame (the host logs it and goes on).</summary>
         public void Dispose()
         {
@@ -47,7 +44,6 @@ namespace Game.Tests.Player
         /// </summary>
         protected SimpleArena StartMatch(int bots, Func<Spawner> spawner = null)
         {
-            PlayerPrefab<BotController>("Prefabs/Bots/PlayerBotTail", botProperties, networkProperties, botBrain, botRecorders);
             LocationSettings settings = JsonUtility.FromJson<LocationSettings>(JsonUtility.ToJson(ArenasSettings.Current.simpleArenas[0]));
             settings.playerCount = bots;
             Choose(settings);

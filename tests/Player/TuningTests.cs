@@ -1,4 +1,5 @@
 using Io.Player;
+using Io.Player.Bot;
 using Io.Player.Bot.Ai;
 using UnityEngine;
 using Xunit;
@@ -24,7 +25,7 @@ namespace Game.Tests.Player
             dive.executeWhenInvisible = true;
             dive.executeCondition = new[] { new RecorderDirection.ConditionChanced { chance = 1, chanceToExecute = 1, condition = RecorderDirection.Condition.IsEnemyNear } };
             dive.stopConditions = new RecorderDirection.ConditionChanced[0];
-            botRecorders = new[] { dive };
+            PlayerPrefab<BotController>("Prefabs/Bots/PlayerBotTail", botProperties, networkProperties, botBrain, new[] { dive });
             StartMatch(1);
             WaitProtection();
             BasePlayer bot = Bots[0];
