@@ -87,6 +87,11 @@ namespace Game.Tests.EndGame
 
             ShowEnd(KingEndGameStatistic.CreateFromBase(Life(0, 0, 40, "Bob"), false, false), () => { });
             Assert.Equal(18, save.kingTrophy.Trophy);
+
+            // A respawn without kills shows the loss clamped against the King total, as the real end applies it.
+            save.kingTrophy.Trophy = 3;
+            ShowEnd(KingEndGameStatistic.CreateFromBase(Life(0, 0, 40, "Bob"), false, false), () => { }, false);
+            Assert.Equal("-3", TextOf(Panel, "revardTrophy"));
         }
 
         [Fact]

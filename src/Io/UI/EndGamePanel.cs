@@ -60,6 +60,7 @@ namespace Io.UI
                 killerText.font = LocalizationManager.GetFont();
                 int fontSize;
                 killerText.text = LocalizationManager.GetString("KillerText", out fontSize).Replace("%byPlayer%", enemie.name).Replace("%D%", enemie.deathByPlayer.ToString()).Replace("%K%", enemie.killPlayer.ToString());
+                killerText.fontSize = fontSize;
             }
             else
             {

@@ -65,9 +65,12 @@ namespace Io.UI
             else
             {
                 additionalStars = statistic.stars;
-                // No kills costs half of revardTrophy. Unlike the other modes, the loss here is
-                // not clamped against the saved total.
+                // No kills costs half of revardTrophy, clamped against the saved King total.
                 additionalTrophy = -ArenaHelper.Settings.revardTrophy / 2;
+                if (save.kingTrophy.Trophy + additionalTrophy < 0)
+                {
+                    additionalTrophy = -save.kingTrophy.Trophy;
+                }
             }
             
         }

@@ -438,7 +438,7 @@ namespace Io.UI.EndGame {
                 // A normalised 0..1 progress. The 1.01 limit lets the last frames reach the full
                 // value before the exact totals are written.
                 var time = (Time.realtimeSinceStartup - this.startStarsTime) / this.addStarsAnimationTime;
-                if (time < 1.01) {
+                if (time < 1) {
                     this.starsCount.text = Mathf.FloorToInt(initialStars + additionalStars * time).ToString();
                     if (ArenaHelper.currentMode != Mode.Offline) {
                         this.trophyCount.text = Mathf.FloorToInt(initialTrophy + additionalTrophy * time).ToString();
@@ -465,10 +465,10 @@ namespace Io.UI.EndGame {
             float progressDelta = 1 - (progress / this.save.endGameSave.lastRespwanTime);
             TimeSpan span = end - DateTime.UtcNow;
 
-            // span.Seconds is only the seconds part, from 0 to 59, so this clamp compares that
-            // part alone with the maximum.
-            if (span.Seconds > GameSettings.Loaded.respawnSettings.maxRespawnTime) {
-                this.save.endGameSave.lastEndGameTime = DateTime.UtcNow.AddSeconds(GameSettings.Loaded.respawnSettings.maxRespawnTime).Ticks;
+            // A wait left longer than the maximum is capped by moving its start back, so it ends
+            // maxRespawnTime from now.
+            if (span.TotalSeconds > GameSettings.Loaded.respawnSettings.maxRespawnTime) {
+                this.save.endGameSave.lastEndGameTime = DateTime.UtcNow.AddSeconds(GameSettings.Loaded.respawnSettings.maxRespawnTime - this.save.endGameSave.lastRespwanTime).Ticks;
             }
 
             // Under one second left counts as finished, so the display never shows 00:00 while the
@@ -722,8 +722,8 @@ namespace Io.UI.EndGame {
         public void UpdateStars() {
             this.starsAnimEnd = false;
             this.startStarsTime = Time.realtimeSinceStartup;
+            this.initialStars += additionalStars;
             additionalStars = save.Stars - initialStars;
-            this.initialStars = save.Stars;
         }
 
         /// <summary>

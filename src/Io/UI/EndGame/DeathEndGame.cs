@@ -126,12 +126,12 @@ namespace Io.UI.EndGame
             mainText.font = LocalizationManager.GetFont();
             int fontSize;
             // Rebuilds the text from the saved place when the screen is reopened. Place 1 means
-            // the player survived, and above 3 the survivor count is shown.
+            // the player survived, and from 10 on the survivor count is shown.
             mainText.text = save.endGameSave.place == 1 ? LocalizationManager.GetString("DeathMatchResultAll", out fontSize):
-                save.endGameSave.place > 3 ? LocalizationManager.GetString("PlayersLeft", out fontSize).Replace("%c%", (save.endGameSave.place - 1).ToString()) : LocalizationManager.GetString("DeathMatchResult", out fontSize).Replace("%c%", save.endGameSave.place == 2 ? save.endGameSave.place + "nd" : save.endGameSave.place + "rd");
+                save.endGameSave.place >= 10 ? LocalizationManager.GetString("PlayersLeft", out fontSize).Replace("%c%", (save.endGameSave.place - 1).ToString()) : LocalizationManager.GetString("DeathMatchResult", out fontSize).Replace("%c%", save.endGameSave.place + (LocalizationManager.loadedLang == SystemLanguage.Russian ? "" : save.endGameSave.place == 2 ? "nd" : save.endGameSave.place == 3 ? "rd" : "th"));
             mainText.fontSize = fontSize;
 
-            if (save.endGameSave.place >= 10)
+            if (save.endGameSave.place >= 5)
             {
                 starsImage.SetActive(false);
                 trophyImage.SetActive(false);

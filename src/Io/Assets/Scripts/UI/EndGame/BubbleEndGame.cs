@@ -83,9 +83,8 @@ namespace Io.Assets.Scripts.UI.EndGame
             {
                 // Fraction of the count-up done, e.g. 0.5 s into a 2 s animation gives 0.5.
                 float prsnt = (Time.realtimeSinceStartup - startStarsTime) / addStarsAnimationTime;
-                // The 1.01 threshold lets the last partial frame land before the exact total is
-                // written.
-                if (prsnt < 1.01f)
+                // Once the fraction reaches 1 the exact total is written.
+                if (prsnt < 1f)
                 {
                     starsCount.text = Mathf.FloorToInt(initialStars + additionalStars * prsnt).ToString();
                 }
