@@ -107,5 +107,19 @@ namespace Game.Tests.Matches
             Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
             Assert.Empty(Players);
         }
+
+        [Fact]
+        public void AnArenaLeftDuringTheLobbyWaitNoLongerReactsToCatchingUpTime()
+        {
+            Load("SimpleArena", () => ArenaScene<SimpleArena>());
+            Host.Frames(2);
+            Load("Bubbles", () => { });
+            Host.SetPause(true);
+            Host.Frames(10);
+            Host.SetPause(false);
+            Host.Frames(8);
+
+            Assert.Equal("Bubbles", SceneManager.GetActiveScene().name);
+        }
     }
 }

@@ -35,6 +35,8 @@ namespace Game.Tests.Matches
             Assert.Equal((settings.playerCount * 2 - 1).ToString(), left.text);
 
             LocationSettings[] brains = ArenasSettings.Current.deathArenas;
+            bool endSeen = false;
+            arena.GameEndChange += () => endSeen = arena.IsGameEnd;
             int kills = 1;
             while (arena.IsGameRun)
             {
@@ -54,6 +56,7 @@ namespace Game.Tests.Matches
             }
 
             Assert.Equal(settings.playerCount * 2 - 1, kills);
+            Assert.True(endSeen);
             Assert.False(Local.isDead);
             Assert.True(Host.RunUntil(() => BaseEndGame.IsNowShowing, 50));
             AssertNoErrors();

@@ -102,6 +102,7 @@ namespace Game.Tests.Matches
             }
 
             Assert.False(arena.IsGameRun);
+            Assert.True(arena.IsGameEnd);
             Assert.True(Host.RunUntil(() => BaseEndGame.IsNowShowing, 50));
             Assert.True(Local.IsInit);
             AssertNoErrors();

@@ -102,12 +102,12 @@ namespace Io.Location
             {
                 return isGameEnd;
             }
-            // GameEndChange fires before the field is written, so handlers that read IsGameEnd
-            // still see the old value.
+            // The field is written before GameEndChange fires, so handlers that read IsGameEnd
+            // see the new value.
             protected set
             {
-                GameEndChange();
                 isGameEnd = value;
+                GameEndChange();
             }
         }
 
@@ -437,8 +437,8 @@ namespace Io.Location
         }
 
         /// <summary>
-        /// The AfterSpeedUpWhenLoading handler removes itself; only the long-lived handlers are
-        /// detached here.
+        /// The AfterSpeedUpWhenLoading handler removes itself once the wait is over; it is detached
+        /// here too, for an arena destroyed during the wait.
         /// </summary>
         protected virtual void OnDestroy()
         {
@@ -449,6 +449,7 @@ namespace Io.Location
             characterCreatorHelper = null;
             InternetStatusManager.OnStatusChanged -= GameManagerOnOnConnectionChanges;
             InternetStatusManager.AfterSpeedUp -= InternetStatusManagerOnAfterSpeedUp;
+            InternetStatusManager.AfterSpeedUp -= AfterSpeedUpWhenLoading;
         }
 
         public virtual void PlayerExit(BasePlayerInfo info)
@@ -467,12 +468,12 @@ namespace Io.Location
         }
 
         /// <summary>
-        /// Clears both flags, so an ended game reports IsGameEnd as false.
+        /// Stops the game and marks it ended.
         /// </summary>
         public void EndGame()
         {
             IsGameRun = false;
-            IsGameEnd = false;
+            IsGameEnd = true;
         }
 
         public void ResumeGame()

@@ -152,7 +152,7 @@ namespace Io.Location.Arenas
                 // local player is still alive and not immortal.
                 if (this.leftPlayers <= 1)
                 {
-                    this.IsGameEnd = false;
+                    this.IsGameEnd = true;
                     this.IsGameRun = false;
 
                     BasePlayer localPlayer = BasePlayer.allPlayers.FirstOrDefault(p => p.ControllLocal);

@@ -216,7 +216,7 @@ namespace Io.Location.Arenas
             if (teamsDead >= (this.players.Length - 1))
             {
                 this.IsGameRun = false;
-                this.IsGameEnd = false;
+                this.IsGameEnd = true;
                 bool isWinner = BasePlayer.localPlayer.PlayerInfo.team == winTeamIndex;
 
                 string animationKey = isWinner ? "MatchWin" : "MatchLose";
@@ -303,12 +303,12 @@ namespace Io.Location.Arenas
         }
 
         /// <summary>
-        /// Runs for the whole match: every 3 to 5 seconds the wolf kills one random bot that is
-        /// alive, set up, mortal, off screen and not itself a wolf. The kill ignores team.
+        /// Runs until the match is decided: every 3 to 5 seconds the living wolf kills one random
+        /// bot that is alive, set up, mortal, off screen and not itself a wolf. The kill ignores team.
         /// </summary>
         protected IEnumerator BigBadWolfsEatYou(BotController wolf)
         {
-            while (true)
+            while (!this.IsGameEnd)
             {
                 yield return new WaitForSeconds(Random.Range(3, 6));
 
@@ -322,7 +322,7 @@ namespace Io.Location.Arenas
                     }
                 }
 
-                if (playerThatCanBeEated.Count > 0)
+                if (playerThatCanBeEated.Count > 0 && !wolf.isDead && !this.IsGameEnd)
                 {
                     playerThatCanBeEated[Random.Range(0, playerThatCanBeEated.Count)].DoKillBy(wolf);
                 }
