@@ -62,5 +62,16 @@ namespace Game.Tests.Player
             Assert.Empty(pool.activeStars);
             Assert.Empty(pool.GetComponentsInChildren<StarObject>());
         }
+
+        [Fact]
+        public void ThePoolOfASceneLoadedAgainStaysTheOnlyOne()
+        {
+            Host.SceneSetups["Bubbles"] = () => Build<StarPool>("StarPool");
+            SceneManager.LoadScene("Bubbles");
+            Host.Frame();
+            SceneManager.LoadScene("Bubbles");
+            Host.Frames(2);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<StarPool>());
+        }
     }
 }

@@ -168,6 +168,7 @@ namespace Io.Player
                 return;
             }
 
+            current = this;
             DontDestroyOnLoad(this);
             // On loading build index 1 the queue is topped back up to poolSize; it never shrinks
             // here.

@@ -54,6 +54,7 @@ namespace Io.Assets.Scripts.Props
                 return;
             }
 
+            current = this;
             DontDestroyOnLoad(this);
             // Returns every active star to the pool whenever a scene loads so no stars carry over.
             SceneManager.sceneLoaded += (scene, mode) =>
