@@ -10,6 +10,7 @@ namespace Game.Tests.Player
     {
         private const string Eye = "6542b236-f3c5-463d-9f9e-23033f8bd9d2";
         private const string FourTails = "14a03569-d26b-4496-92e5-dfe8cb1855fe";
+        private const string SixTails = "b313fc7e-8db9-492c-903c-2ac9316774fe";
 
         [Fact]
         public void SavedCharacterGivesTheBodyItsSpritesTailAndWeapons()
@@ -96,6 +97,41 @@ namespace Game.Tests.Player
             Assert.Equal(4, Local.GetComponentsInChildren<Rigidbody2D>().Length - 1);
             Assert.Single(Get<Transform[]>(Local, "weaponTransforms"));
             Assert.Single(Local.GetComponentsInChildren<MeshRenderer>(), r => r.gameObject.name == "Mesh");
+        }
+
+        [Fact]
+        public void SwitchingToALongerCharacterGrowsTheTailWithPiecesThatCanBeHit()
+        {
+            Saver.GetCurrenetSave().currentCharacter = FourTails;
+            StartMatch(1);
+            WaitProtection();
+            Local.InitChar(SixTails);
+            Host.Frame();
+
+            var tails = TailsOf(Local);
+            Assert.Equal(6, Local.GetComponentsInChildren<Rigidbody2D>().Length - 1);
+            Assert.Same(CharacterDatabase.Database.idToChar[SixTails].lastTail, tails[5].GetComponent<SpriteRenderer>().sprite);
+            Touch(tails[4].gameObject, WeaponOf(Bots[0]));
+            Assert.True(Local.isDead);
+        }
+
+        [Fact]
+        public void SwitchingCharacterScalesTheHeadHitOnceByItsSprite()
+        {
+            var eye = CharacterDatabase.Database.idToChar[Eye];
+            Sprite head = eye.head;
+            eye.head = Sprite.Create(head.texture, head.rect, new Vector2(0.5f, 0.5f), 50);
+            try
+            {
+                Saver.GetCurrenetSave().currentCharacter = Eye;
+                StartMatch(0);
+                Local.InitChar(Eye);
+                Assert.Equal(0.8f, Local.HeadTransform.GetComponent<CircleCollider2D>().radius, 3);
+            }
+            finally
+            {
+                eye.head = head;
+            }
         }
     }
 }

@@ -33,6 +33,8 @@ namespace Game.Tests.Player
             Assert.Equal(Initial(Local) + 6, Segments(Local));
             var weapon = Get<Transform[]>(Local, "weaponTransforms")[0];
             Assert.Equal(0.64f * (Initial(Local) + 6), weapon.localScale.y, 3);
+            // The hit circle stays where the spawn put it: texture height 0.64 over distance 0.5.
+            Assert.Equal(0.64f / 0.5f, WeaponOf(Local).offset.y, 3);
         }
 
         [Fact]

@@ -896,8 +896,8 @@ namespace Io.Player
             if (character.tailsLengt > 0)
             {
                 // Serialized tails beyond the character's length are destroyed and removed from
-                // renderers. If tailsLengt is larger than the serialized count, the extra slots
-                // stay null.
+                // renderers. If tailsLengt is larger than the current count, the extra slots get
+                // copies of the first tail.
                 var newTails = new Rigidbody2D[character.tailsLengt];
                 for (int i = 0; i < tails.Length; i++)
                     if (i < character.tailsLengt)
@@ -907,6 +907,11 @@ namespace Io.Player
                         renderers.Remove(tails[i].GetComponent<SpriteRenderer>());
                         Destroy(tails[i].gameObject);
                     }
+                for (int i = tails.Length; i < newTails.Length; i++)
+                {
+                    newTails[i] = Instantiate(tails[0], tails[0].transform.parent);
+                    newTails[i].GetComponent<Trigger2DBridge>().OnTriggerEnter2DEvent += OnTriggerEnter2D;
+                }
                 tails = newTails;
             }
 
@@ -1028,8 +1033,8 @@ namespace Io.Player
                 tailChainDistanceMax /= 0.2f*character.tailsLengt;
 
 
-            // This multiplies the current size, so the sizes scale again each time the character
-            // is initialised.
+            // This multiplies the current size; InitChar first divides out the previous
+            // character's factor.
             HeadTransform.GetComponentInChildren<BoxCollider2D>().size *= 100/character.head.pixelsPerUnit;
             HeadTransform.GetComponentInChildren<CircleCollider2D>().radius *= 100/character.head.pixelsPerUnit;
 
@@ -1103,11 +1108,10 @@ namespace Io.Player
             weaponTransforms[index].localScale = new Vector3(sizeX,
                 weapon.size.y*texsizeY*(weapon.initialCount + maxNeedWeapon), transform.localScale.z);
             weaponColliders[index].radius = 0.1f/weaponTransforms[index].localScale.y*2.25f;
-            // As in InitializeCharacter, the count cancels out, leaving distance / texsizeY here,
-            // which is the reciprocal of the offset used there.
+            // As in InitializeCharacter, the count cancels out, leaving texsizeY / distance.
             weaponColliders[index].offset = new Vector2(0,
                 ((float) weapon.initialCount + maxNeedWeapon)/
-                (weapon.initialCount + maxNeedWeapon)*(weapon.distance/texsizeY));
+                ((weapon.initialCount + maxNeedWeapon)*weapon.distance/texsizeY));
         }
 
         protected virtual void ChangeName()
@@ -1131,6 +1135,8 @@ namespace Io.Player
 
             for (int i = 0; i < weaponTransforms.Length; i++)
                 Destroy(weaponTransforms[i].gameObject);
+            HeadTransform.GetComponentInChildren<BoxCollider2D>().size /= 100/character.head.pixelsPerUnit;
+            HeadTransform.GetComponentInChildren<CircleCollider2D>().radius /= 100/character.head.pixelsPerUnit;
 
             // Resetting lastHUE to 0 makes the new particles shift by the full HUE.
             lastHUE = 0;
@@ -1217,7 +1223,7 @@ namespace Io.Player
             if (show)
                 crown.gameObject.SetActive(true);
             // Resuming partway through shortens the remaining fade. For example, with fadeTime 1
-            // and the state at 0.4, showing takes only 0.6 s; the time used is 0.4 here.
+            // and the state at 0.4, showing takes only 0.6 s from 0.4; the time used is 0.4 here.
             float additionalTime = playerProperties.fadeTime*(show ? currentCrountState : (1 - currentCrountState));
             float startFadeTime = Time.time;
             
@@ -1225,14 +1231,14 @@ namespace Io.Player
             {
                 if (show)
                 {
-                    currentCrountState = ((Time.time - startFadeTime)/
-                                          (playerProperties.fadeTime - additionalTime));
+                    currentCrountState = ((Time.time - startFadeTime + additionalTime)/
+                                          playerProperties.fadeTime);
                     crown.material.SetFloat("_Cutoff", currentCrountState);
                 }
                 else
                 {
-                    currentCrountState = 1 - ((Time.time - startFadeTime)/
-                                              (playerProperties.fadeTime - additionalTime));
+                    currentCrountState = 1 - ((Time.time - startFadeTime + additionalTime)/
+                                              playerProperties.fadeTime);
                     crown.material.SetFloat("_Cutoff", currentCrountState);
                 }
                 yield return new WaitForEndOfFrame();

@@ -141,14 +141,14 @@ namespace Io.Props
             {
                 if (show)
                 {
-                    curentState = (Time.time - startFadeTime) /
-                                  (playerProperties.fadeTime - (playerProperties.fadeTime - additionalTime));
+                    curentState = (Time.time - startFadeTime + (playerProperties.fadeTime - additionalTime)) /
+                                  playerProperties.fadeTime;
                     TeamMaterial.SetFloat("_Cutoff", curentState);
                 }
                 else
                 {
-                    curentState = 1 - ((Time.time - startFadeTime) /
-                                       (playerProperties.fadeTime - (playerProperties.fadeTime - additionalTime)));
+                    curentState = 1 - ((Time.time - startFadeTime + (playerProperties.fadeTime - additionalTime)) /
+                                       playerProperties.fadeTime);
                     TeamMaterial.SetFloat("_Cutoff", curentState);
                 }
 
