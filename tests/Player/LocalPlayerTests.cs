@@ -1,5 +1,6 @@
 using System.Linq;
 using Io.Helpers.SaveSystem;
+using Io.Location;
 using Io.Player;
 using Io.UI.EndGame;
 using UnityEngine;
@@ -38,6 +39,20 @@ namespace Game.Tests.Player
             Assert.InRange(Spawns.Min(s => Vector2.Distance(s, Local.Position)), 0f, 3f);
             Assert.True(Vector2.Distance(deathSpot, Local.Position) >= 15);
             Assert.Equal(Local.Position, (Vector2)cameraController.transform.position);
+        }
+
+        [Fact]
+        public void DeathByAPlayerThatIsNoBotOpensTheEndScreen()
+        {
+            StartMatch(0);
+            WaitProtection();
+            var rival = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Players/PlayerTail")).GetComponent<PlayerController>();
+            rival.SetPlayerInfo(new BasePlayerInfo { name = "Rival", characterId = Local.PlayerInfo.characterId });
+            Host.Frame();
+
+            Local.DoKillBy(rival);
+            Host.RunFor(0.3f);
+            Assert.True(BaseEndGame.IsNowShowing);
         }
 
         [Fact]

@@ -126,9 +126,9 @@ namespace Io.Player
 
         public BaseEndGameStatistic GetEndGameStatistic()
         {
-            // Rented characters accumulate play time; WasKillBy adds the same span, so each call
-            // adds time again.
-            if (SaveSystem.Saver.GetCurrenetSave().rentCharacter != null)
+            // Rented characters accumulate play time; WasKillBy has already added the span of a
+            // life that ended in death.
+            if (SaveSystem.Saver.GetCurrenetSave().rentCharacter != null && !isDead)
             {
                 SaveSystem.Saver.GetCurrenetSave().rentCharacter.played += Time.time - startTime;
             }
@@ -215,9 +215,8 @@ namespace Io.Player
                 wasTop = topPlayer == this
             };
 
-            // The cast assumes the killer is a BotController; a non-bot killer must never be in
-            // waitingForPlayerDeath.
-            if (BotController.waitingForPlayerDeath.Contains((BotController)killer) && ArenaHelper.currentMode != Mode.KillTheKing)
+            // A killer that is not a BotController is never in waitingForPlayerDeath.
+            if (BotController.waitingForPlayerDeath.Contains(killer as BotController) && ArenaHelper.currentMode != Mode.KillTheKing)
             {
                 // Clearing flag skips the normal respawn below, so only the revenge path
                 // calculates respawn here.
