@@ -66,6 +66,17 @@ namespace Game.Tests.Player
         }
 
         [Fact]
+        public void ASingleBubbleScoresOne()
+        {
+            var controller = Scene();
+            Host.Frame();
+            BubbleMiniGame bubble = controller.bubbles.Single(b => b.IsActive);
+            bubble.Spawn(Vector2.zero, 2, 1, 1, 1);
+            bubble.Catch();
+            Assert.Equal("1", ui.scoreText.text);
+        }
+
+        [Fact]
         public void SpeedButtonsStepTheKindsByFiveAndExitGoesToTheMenu()
         {
             Scene();

@@ -157,8 +157,8 @@ namespace Io.Props
             particle.Play(false);
             StartCoroutine(Animate(particle.main.duration));
 
-            // Score always grows by 3, whatever the bubble size.
-            UIMiniGame.UpdateScore(3);
+            // Score grows by the bubble's count, 1 to 3.
+            UIMiniGame.UpdateScore(rewardCoef);
         }
 
         public void InitProp()

@@ -101,8 +101,9 @@ namespace Io.Props
                     // raises the bubble 2.5 units per second at 50 steps per second.
                     rigidbody2D.MovePosition(transform.position + new Vector3(0, gravityScale));
                 }
-                // Reaching maxHeight deactivates the bubble so it can be spawned again.
-                if (rigidbody2D.position.y >= maxHeight)
+                // Reaching maxHeight deactivates the bubble so it can be spawned again; the
+                // transform is read, as off screen only the transform moves.
+                if (transform.position.y >= maxHeight)
                 {
                     SetActive(false);
                 }
@@ -193,8 +194,9 @@ namespace Io.Props
             }
             particle.Play(false);
             StartCoroutine(Animate(particle.main.duration));
-            // The reward always goes to the local player, whichever player touched the bubble.
-            BasePlayer.localPlayer.AddStarsBubble(rewardCoef, true);
+            // Only the local player collects stars; another player just pops the bubble.
+            if (player == BasePlayer.localPlayer)
+                BasePlayer.localPlayer.AddStarsBubble(rewardCoef, true);
         }
     }
 }
