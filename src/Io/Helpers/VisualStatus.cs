@@ -37,7 +37,7 @@ namespace Io.Helpers
             // Visibility is not recalculated while IsSpeedUp is set.
             if (InternetStatusManager.IsSpeedUp)
                 return;
-            if (!calculate || agent == null)
+            if (!calculate || agent == null || mainCamera == null)
                 return;
             var screenPoint = mainCamera.WorldToViewportPoint(transform.position);
             // The viewport runs from 0 to 1, so 1.25 allows a quarter-screen margin before the

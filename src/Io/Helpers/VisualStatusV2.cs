@@ -41,7 +41,7 @@ namespace Io.Helpers
         {
             if (InternetStatusManager.IsSpeedUp)
                 return;
-            if (!calculate || agent == null)
+            if (!calculate || agent == null || mainCameraTrans == null)
                 return;
             var xRelToCamera = Mathf.Abs(transform.position.x - mainCameraTrans.position.x) / halfCameraSize.x;
             var yRelToCamera = Mathf.Abs(transform.position.y - mainCameraTrans.position.y) / halfCameraSize.y;

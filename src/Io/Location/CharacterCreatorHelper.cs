@@ -90,8 +90,8 @@ namespace Io.Location
                         if (levels[j].random && Random.value < 0.5f)
                         {
                             int maxLevel = levels[minIndexForRandom < 0 ? j - 1 : minIndexForRandom].maxLevel + 1;
-                            if (maxLevel > CharacterDatabase.maxLevel)
-                                maxLevel = CharacterDatabase.maxLevel;
+                            if (maxLevel > CharacterDatabase.maxLevel + 1)
+                                maxLevel = CharacterDatabase.maxLevel + 1;
                             // The upper bound of Range(int, int) is exclusive, hence the +1 on
                             // maxLevel.
                             characters = CharacterDatabase.levelToChar[Random.Range(levels[0].minLevel, maxLevel)];

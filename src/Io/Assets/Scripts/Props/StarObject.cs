@@ -262,8 +262,8 @@ namespace Io.Assets.Scripts.Props
                 initialDestanationMovingProgress += moveToSpeed * 4f * Time.deltaTime;
                 if (initialDestanationMovingProgress >= 1f)
                 {
-                    selfHashX = Mathf.Round(transform.position.x * 10) / 10f;
-                    selfHashY = Mathf.Round(transform.position.y * 10) / 10f;
+                    selfHashX = Mathf.Round(initialDestanation.x * 10) / 10f;
+                    selfHashY = Mathf.Round(initialDestanation.y * 10) / 10f;
                 }
 
                 transform.position = Vector2.Lerp(fromDestanation, initialDestanation, initialDestanationMovingProgress);

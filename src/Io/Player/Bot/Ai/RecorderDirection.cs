@@ -91,12 +91,12 @@ namespace Io.Player.Bot.Ai
                 {
                     int count = 0;
                     for (int i = 0; i < BasePlayer.allPlayers.Count; i++)
-                        if (Vector2.Distance(controller.Position, BasePlayer.allPlayers[i].Position) < controller.locationSettings.firstDistance)
+                        if (BasePlayer.allPlayers[i] != controller && Vector2.Distance(controller.Position, BasePlayer.allPlayers[i].Position) < controller.locationSettings.firstDistance)
                             count++;
 
 
-                    // The same count as IsEnemyNear with a threshold of 1, so if the bot itself is
-                    // in allPlayers this holds even with no one else nearby.
+                    // The bot itself is skipped, so this holds with at least one other player
+                    // inside firstDistance.
                     return count >= 1;
 
                 }},                
