@@ -15,6 +15,7 @@ using Io.Assets.Scripts.Helpers;
 using System.Linq;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 using System;
 using System.Threading.Tasks;
 using Io.Ads.Packages;
@@ -75,7 +76,7 @@ public class SaveDataBase : MonoBehaviour
         {
             // Writing the source JSON inside the clear's continuation makes it the last value the
             // target node receives.
-            reference.Child("Android").Child(to).Child("ArenasSettings").SetRawJsonValueAsync(string.Empty).ContinueWith(task1 =>
+            reference.Child("Android").Child(to).Child("ArenasSettings").SetRawJsonValueAsync(string.Empty).ContinueWithOnMainThread(task1 =>
            {
                reference.Child("Android").Child(to).Child("ArenasSettings").SetRawJsonValueAsync(task2.Result.GetRawJsonValue());
                Camera.main.backgroundColor = Color.green;
@@ -93,7 +94,7 @@ public class SaveDataBase : MonoBehaviour
 
         task.ContinueWith((task2) =>
         {
-            reference.Child("Android").Child(version).Child("ArenasSettings").Child(to).SetRawJsonValueAsync(string.Empty).ContinueWith(task1 =>
+            reference.Child("Android").Child(version).Child("ArenasSettings").Child(to).SetRawJsonValueAsync(string.Empty).ContinueWithOnMainThread(task1 =>
            {
                reference.Child("Android").Child(version).Child("ArenasSettings").Child(to).SetRawJsonValueAsync(task2.Result.GetRawJsonValue());
                Camera.main.backgroundColor = Color.green;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Firebase;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 using Io.Ads;
 using Io.Ads.Packages;
 using Io.Assets.Scripts.Ads;
@@ -77,9 +78,9 @@ namespace Io
         {
             FirebaseAuth auth = FirebaseAuth.DefaultInstance;
 
-            // ContinueWith may run the continuation off the main thread, so this callback must not
-            // rely on main-thread-only Unity calls.
-            auth.SignInAnonymouslyAsync().ContinueWith(task => {
+            // The continuation runs on the main thread, as the loads below read Unity's data path
+            // and raise events to scripts.
+            auth.SignInAnonymouslyAsync().ContinueWithOnMainThread(task => {
                 // On cancellation or failure, costs, arenas and in-app prices are loaded from
                 // local files instead.
                 if (task.IsCanceled)

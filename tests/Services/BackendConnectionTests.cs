@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -57,6 +58,18 @@ namespace Game.Tests.Services
             var again = Build<DatabaseReports>("DatabaseReports");
             Host.Frame();
             Assert.True(again == null);
+        }
+
+        [Fact]
+        public void SignInTellsTheGameOnTheMainThread()
+        {
+            Store();
+            int thread = 0;
+            DatabaseReports.OnReady += () => thread = Environment.CurrentManagedThreadId;
+            Build<DatabaseReports>("DatabaseReports");
+
+            Assert.True(ServiceData.WaitFor(() => thread != 0));
+            Assert.Equal(Environment.CurrentManagedThreadId, thread);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Io;
 using Io.Assets.Scripts.Helpers;
 using Io.Helpers.Encription;
@@ -52,6 +53,18 @@ namespace Game.Tests.Services
             Relaunch();
             Assert.True(ServiceData.WaitForSaveFile(save => save.lastGameSettingsUpdate > firstUpdate));
             Assert.Equal(300, GameSettings.Loaded.moneyOnStart);
+        }
+
+        [Fact]
+        public void BackendSettingsAreTakenOnAFrame()
+        {
+            ServiceData.WriteDatabase("{'Android':{'168':{'GameSettings':{'moneyOnStart':250}}}}");
+            Build<DatabaseReports>("DatabaseReports");
+
+            Assert.True(ServiceData.WaitFor(() => DatabaseReports.IsReady));
+
+            Assert.False(SpinWait.SpinUntil(() => GameSettings.Loaded.moneyOnStart == 250, 200));
+            Assert.True(ServiceData.WaitFor(() => GameSettings.Loaded.moneyOnStart == 250));
         }
 
         [Fact]

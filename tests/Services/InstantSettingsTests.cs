@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using Io.Assets.Scripts.Helpers;
 using UnityEngine;
 using Xunit;
@@ -33,6 +34,18 @@ namespace Game.Tests.Services
             InstantSettings.Load();
             Assert.Equal(2, InstantSettings.CurrentSettings.videoAdsType);
             Assert.Equal(new[] { "7", "9" }, InstantSettings.CurrentSettings.disableCharacters);
+        }
+
+        [Fact]
+        public void RemoteConfigIsTakenOnAFrame()
+        {
+            File.WriteAllText(DataPath("FirebaseRemoteConfig.json"), "{\"disableCharacters\":\"7\",\"alternativeConfig\":\"b\"}");
+            InstantSettings.Load();
+
+            Host.Frame();
+
+            Assert.False(SpinWait.SpinUntil(() => InstantSettings.CurrentSettings.alternativeConfig == "b", 200));
+            Assert.True(ServiceData.WaitFor(() => InstantSettings.CurrentSettings.alternativeConfig == "b"));
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace Game.Tests.Services
 {
     /// <summary>
     /// The files these services read, written as the game or its servers write them, and the wait for work the game
-    /// does off the main thread (the save writer, Firebase continuations).
+    /// does off the main thread (the save writer) or on the frames after a Firebase task ends (its continuations).
     /// </summary>
     internal static class ServiceData
     {
@@ -20,7 +20,11 @@ namespace Game.Tests.Services
 
         public static bool WaitFor(Func<bool> condition)
         {
-            return SpinWait.SpinUntil(condition, 5000);
+            return Host.RunUntil(() =>
+            {
+                Thread.Sleep(1);
+                return condition();
+            }, 5000);
         }
 
         /// <summary>Waits until the save writer has put a save that passes the check on disk.</summary>

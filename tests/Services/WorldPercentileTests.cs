@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Io;
 using Io.Assets.Scripts.Helpers;
 using Io.Helpers.SaveSystem;
@@ -72,6 +73,19 @@ namespace Game.Tests.Services
             Saver.GetCurrenetSave().lastLoadResultTime = DateTime.UtcNow.AddDays(-1.5).Ticks;
             ScoreManager.GetScores();
             Assert.True(ServiceData.WaitFor(() => Percentile(Mode.Classic, 10, out found) == 1f));
+        }
+
+        [Fact]
+        public void HistogramFromTheServerIsTakenOnAFrame()
+        {
+            Connect();
+            long loaded = Saver.GetCurrenetSave().lastLoadResultTime;
+            Saver.GetCurrenetSave().lastLoadResultTime = DateTime.UtcNow.AddDays(-1.5).Ticks;
+
+            ScoreManager.GetScores();
+
+            Assert.False(SpinWait.SpinUntil(() => Saver.GetCurrenetSave().lastLoadResultTime > loaded, 200));
+            Assert.True(ServiceData.WaitFor(() => Saver.GetCurrenetSave().lastLoadResultTime > loaded));
         }
 
         [Fact]

@@ -50,6 +50,21 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
+        public void BackendCatalogueReachesTheListenersOnTheMainThread()
+        {
+            File.WriteAllText(DataPath("FirebaseDatabase.json"), "{\"Android\":{\"168\":{\"PackCollection\":" + RemotePack + "}}}");
+            Store();
+            int thread = 0;
+            PackCollector.OnPacksReload += () => thread = Environment.CurrentManagedThreadId;
+            Assert.Equal(5, PackCollector.AllPacks.Length);
+
+            new GameObject("Database").AddComponent<DatabaseReports>();
+
+            Assert.True(RunUntilAnswered(() => thread != 0));
+            Assert.Equal(Environment.CurrentManagedThreadId, thread);
+        }
+
+        [Fact]
         public void PackGrantsItsRewardsWithDefaultsForUnreadableValues()
         {
             SetStatic(typeof(PackCollector), "loaded", JsonUtility.FromJson<PackCollector>(

@@ -84,9 +84,19 @@ namespace UnityEngine
                 }
             }
 
-            foreach (Action action in nextUpdate.ToList())
+            List<Action> due;
+            lock (nextUpdate)
             {
-                nextUpdate.Remove(action);
+                due = nextUpdate.ToList();
+            }
+
+            foreach (Action action in due)
+            {
+                lock (nextUpdate)
+                {
+                    nextUpdate.Remove(action);
+                }
+
                 action();
             }
 
@@ -140,10 +150,14 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs the action in the next frame, just before Update, as the event system delivers a touch or a click.</summary>
+        /// <summary>Runs the action in the next frame, just before Update, as the event system delivers a touch or a click.
+        /// Any thread may call it: the action runs on the thread that runs the frames, as Unity's main thread.</summary>
         public static void OnNextUpdate(Action action)
         {
-            nextUpdate.Add(action);
+            lock (nextUpdate)
+            {
+                nextUpdate.Add(action);
+            }
         }
 
         /// <summary>Makes Input.GetKeyDown true for the key during the next frame.</summary>
@@ -226,7 +240,11 @@ namespace UnityEngine
 
             pendingDestroys.Clear();
             pendingLoads.Clear();
-            nextUpdate.Clear();
+            lock (nextUpdate)
+            {
+                nextUpdate.Clear();
+            }
+
             resources.Clear();
             SceneSetups.Clear();
             SceneManager.ClearSceneLoaded();

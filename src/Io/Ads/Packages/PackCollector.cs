@@ -5,6 +5,7 @@ using BaseSavingData = Io.Helpers.SaveSystem.Data.Save;
 using Saver = Io.Helpers.SaveSystem.Saver;
 using Encriptor = Io.Helpers.Encription.Encriptor;
 using System.IO;
+using Firebase.Extensions;
 
 namespace Io.Ads.Packages
 {
@@ -115,7 +116,7 @@ namespace Io.Ads.Packages
                         DatabaseReports.OnReady += () =>
                         {
                             task = DatabaseReports.GetPacks();
-                            task.ContinueWith(result =>
+                            task.ContinueWithOnMainThread(result =>
                             {
                                 // IsCompleted is also true for a faulted task. In that case
                                 // reading Result throws inside the continuation, and the cached
@@ -166,7 +167,7 @@ namespace Io.Ads.Packages
 
                     // Same handling as the deferred branch above, used when the database answers
                     // right away.
-                    task.ContinueWith(result =>
+                    task.ContinueWithOnMainThread(result =>
                     {
                         if (result.IsCompleted)
                         {
@@ -214,7 +215,7 @@ namespace Io.Ads.Packages
             // already removed at this point.
             if (task == null)
                 return;
-            task.ContinueWith(result =>
+            task.ContinueWithOnMainThread(result =>
             {
                 if (result.IsCompleted)
                 {

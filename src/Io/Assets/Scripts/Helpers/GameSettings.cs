@@ -1,3 +1,4 @@
+using Firebase.Extensions;
 using Io.Assets.Scripts.Helpers;
 using Io.Helpers;
 using Io.Helpers.Encription;
@@ -323,12 +324,12 @@ namespace Io.Assets.Scripts.Helpers
                         DatabaseReports.OnReady += () =>
                         {
                             task = DatabaseReports.GetGameSettings();
-                            task.ContinueWith(loadingAction);
+                            task.ContinueWithOnMainThread(loadingAction);
                         };
                     }
                     else
                     {
-                        task.ContinueWith(loadingAction);
+                        task.ContinueWithOnMainThread(loadingAction);
                     }
                 }
             }

@@ -1,6 +1,7 @@
 using Io.Assets.Scripts.Ads;
 using System;
 using System.IO;
+using Firebase.Extensions;
 using UnityEngine;
 
 namespace Io.Assets.Scripts.Helpers
@@ -95,7 +96,7 @@ namespace Io.Assets.Scripts.Helpers
         void OnFirebaseReady()
         {
 
-            Firebase.RemoteConfig.FirebaseRemoteConfig.FetchAsync(TimeSpan.FromHours(1)).ContinueWith(task =>
+            Firebase.RemoteConfig.FirebaseRemoteConfig.FetchAsync(TimeSpan.FromHours(1)).ContinueWithOnMainThread(task =>
             {
                 if (task.IsCompleted)
                 {

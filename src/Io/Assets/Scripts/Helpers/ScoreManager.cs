@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Firebase.Database;
+using Firebase.Extensions;
 using Io.Location.Arenas;
 using UnityEngine;
 
@@ -159,7 +160,7 @@ namespace Io.Assets.Scripts.Helpers
         /// </summary>
         private static void GetFromDatabase()
         {
-            DatabaseReports.reference.Child("Scores151").GetValueAsync().ContinueWith(task =>
+            DatabaseReports.reference.Child("Scores151").GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 var dict = (Dictionary<string, object>)task.Result.Value;
                 var dictClassic = (Dictionary<string, object>)dict["ClassicScores"];
@@ -171,7 +172,7 @@ namespace Io.Assets.Scripts.Helpers
                     smashScores = dictSmash.Where(d => d.Key != "f" && d.Value != null && d.Value.ToString() != string.Empty).ToDictionary(v => int.Parse(v.Key), v => int.Parse(v.Value.ToString())),
                     proScores = dictPro.Where(d => d.Key != "f" && d.Value != null && d.Value.ToString() != string.Empty).ToDictionary(v => int.Parse(v.Key), v => int.Parse(v.Value.ToString()))
                 };
-                // The continuation runs off the main thread. It writes the cache, then marks the
+                // The continuation runs on the main thread. It writes the cache, then marks the
                 // load time so GetScores reads the file for the next day.
                 File.WriteAllText(Application.persistentDataPath + "/SavedResults151.json", JsonUtility.ToJson(databaseScore));
                 Io.Helpers.SaveSystem.Saver.GetCurrenetSave().lastLoadResultTime = DateTime.UtcNow.Ticks;
