@@ -82,6 +82,21 @@ namespace Game.Tests.Platform
             Assert.DoesNotContain(Host.Log, line => line.StartsWith("Error:"));
         }
 
+        [Fact]
+        public void AFailedNewFetchKeepsTheNetworkTimeFound()
+        {
+            Serve("\n59277 21-03-04 05:06:07 00 0 0  50.0 UTC(NIST) * \n");
+            RealDateTime.InitTime();
+            Assert.True(Host.RunUntil(() => RealDateTime.isInitialized, 1000));
+            listener.Stop();
+
+            RealDateTime.InitTimeHard();
+            Assert.True(Host.RunUntil(() => !RealDateTime.isInitializing, 1000));
+
+            Assert.True(RealDateTime.isInitialized);
+            Assert.InRange((RealDateTime.Now - new DateTime(2021, 3, 4, 5, 6, 7)).TotalMinutes, 0, 1);
+        }
+
         /// <summary>A daytime server of this test that sends the reply given, and points RealDateTime at it.</summary>
         private int Serve(string reply)
         {

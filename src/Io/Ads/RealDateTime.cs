@@ -69,7 +69,7 @@ namespace Io.Ads
             }
             else
             {
-                isInitialized = false;
+                isInitialized = wasFound;
                 // After a failure, a time found earlier is kept and keeps advancing. Only if no
                 // time was ever found does it reset to the device clock.
                 if (!wasFound)
@@ -117,7 +117,10 @@ namespace Io.Ads
             {
                 try
                 {
-                    System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient();
+                    using System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient();
+                    // A read that stalls gives up after the same 10 seconds that the caller waits,
+                    // so the fetch ends and the caller's Result does not block for long.
+                    client.ReceiveTimeout = 10000;
                     string soket = string.Empty;
                     // The daytime protocol: the reply is read until the server closes
                     // the connection.
