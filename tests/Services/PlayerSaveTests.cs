@@ -116,6 +116,17 @@ namespace Game.Tests.Services
         }
 
         [Fact]
+        public void CoinsSpentLocallyDoNotCountAsEarnedWhenTheCloudCopyHasEarnedMore()
+        {
+            Saver.GetCurrenetSave().RemoveStars(60);
+            ServiceData.WriteCloudSave(new Save { version = Application.version, Stars = 120 });
+
+            SignIn();
+
+            Assert.Equal(120, Saver.GetCurrenetSave().Stars);
+        }
+
+        [Fact]
         public void RicherCloudCopyIsMergedAfterSignInAndTheMergeIsUploadedOnPause()
         {
             Save local = Saver.GetCurrenetSave();

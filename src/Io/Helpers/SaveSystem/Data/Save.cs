@@ -236,11 +236,10 @@ namespace Io.Helpers.SaveSystem.Data
             }
             set
             {
-                // Every positive assignment adds to totalEarnStar, even when the new value is a
-                // total rather than a gain.
-                if (value > 0)
+                // Only a rise of the total adds to totalEarnStar, so spending adds nothing.
+                if (value > Stars)
                 {
-                    totalEarnStar += value;
+                    totalEarnStar += value - Stars;
                 }
 
                 stars = value + delta;
