@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using Io.Localization;
 using UnityEngine;
@@ -54,6 +55,34 @@ namespace Game.Tests.Platform
                 Assert.Equal(40, size);
                 Assert.Equal("Arial.ttf", LocalizationManager.GetFont().name);
                 Assert.Equal("en-US", CultureInfo.CurrentCulture.Name);
+            }
+        }
+
+        [Fact]
+        public void ChineseVariantWithoutItsFileGetsChinese()
+        {
+            using (new LanguageFiles((SystemLanguage.Chinese, "<Localization><Font>def</Font><Culture>zh-CN</Culture><Buy>Goumai</Buy></Localization>")))
+            {
+                LocalizationManager.ChangeLang("ChineseTraditional");
+                Assert.Equal("Goumai", LocalizationManager.GetString("Buy"));
+
+                LocalizationManager.ChangeLang("ChineseSimplified");
+                Assert.Equal("Goumai", LocalizationManager.GetString("Buy"));
+                Assert.Equal(SystemLanguage.Chinese, LocalizationManager.loadedLang);
+            }
+        }
+
+        [Fact]
+        public void FirstUseInTheEnumsFirstLanguageGetsEnglish()
+        {
+            SetStatic(typeof(LocalizationManager), "loadedLang", default(SystemLanguage));
+            GetStatic<Dictionary<string, string>>(typeof(LocalizationManager), "strings").Clear();
+
+            using (new LanguageFiles())
+            {
+                LocalizationManager.ChangeLang("Afrikaans");
+
+                Assert.Equal("Buy", LocalizationManager.GetString("Buy"));
             }
         }
 

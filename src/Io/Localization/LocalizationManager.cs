@@ -110,9 +110,9 @@ namespace Io.Localization
 
         private static bool UpdateLanguage(SystemLanguage newLanguage)
         {
-            // Also true on first use when the system language matches the enum's default value,
-            // which is then taken as already loaded without reading any file.
-            if (loadedLang == newLanguage)
+            // Loaded only while the tables hold it: a failed load clears them, and on first use
+            // the enum's default value names no loaded language.
+            if (loadedLang == newLanguage && strings.Count != 0)
                 return true;
             var result = LoadStrings(newLanguage);
             if (!result)
@@ -138,6 +138,10 @@ namespace Io.Localization
             // Blocks the calling thread until the file is read, because callers need the strings
             // straight away.
             while (!request.isDone) { if (request.error != null) return false; }
+            // A missing file fails the load, so the caller falls back to Chinese, Russian or
+            // English; those take the bundled English below instead.
+            if (request.error != null && lang != SystemLanguage.Chinese && lang != SystemLanguage.Russian && lang != SystemLanguage.English)
+                return false;
             XDocument doc;
             try
             {
