@@ -55,6 +55,7 @@ namespace Game.Tests.Shop
             string internalId = CharacterDatabase.Database.idToChar[rented].internalId;
 
             OpenShop();
+            Assert.True(Saver.GetCurrenetSave().isRentCharacterExist);
             Assert.True(Green(Background(CellOf(internalId))));
             Assert.Equal(Color.white, Background(CellOf("0")));
 

@@ -669,7 +669,7 @@ namespace Io.UI
             switch (state)
             {
                 case SelectState.Current:
-                    if (selectedCharacter != null)
+                    if (selectedCharacter != null && selectedCharacter != this)
                     {
                         if (selectedCharacter.isRent)
                         {
@@ -686,8 +686,8 @@ namespace Io.UI
                         selectedCharacter.SwitchState();
                     }
 
-                    // Assigned after the demotion, so if selectedCharacter is already this cell it
-                    // demotes itself and is then set back to Current here.
+                    // Assigned after the demotion; a cell that is already selectedCharacter (as
+                    // InitState sets it) is not demoted.
                     selectedCharacter = this;
                     buy.SetActive(false);
                     install.SetActive(false);
