@@ -124,6 +124,18 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
+        public void APlayerWhoRatedBeforeUnlocksTheRateCharacter()
+        {
+            Saver.GetCurrenetSave().rate = true;
+            OpenShop();
+
+            OpenDetail(CellOf("10"));
+            CellOf("10").OnRealRateButton();
+
+            Unlocked("10");
+        }
+
+        [Fact]
         public void TweetingUnlocksACharacterForGood()
         {
             LoadingOverlay();

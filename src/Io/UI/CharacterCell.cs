@@ -554,8 +554,8 @@ namespace Io.UI
         }
 
         /// <summary>
-        /// Unlike the other methods, a successful rating sets currentCharacter without adding the
-        /// character to openedCharacters.
+        /// A successful rating unlocks the character unless RatePanel already added it to
+        /// openedCharacters, and makes it current.
         /// </summary>
         public void OnRealRateButton()
         {
@@ -567,6 +567,8 @@ namespace Io.UI
                 if (b)
                 {
                     var save = Saver.GetCurrenetSave();
+                    if (!save.openedCharacters.Contains(character.id))
+                        save.openedCharacters.Add(character.id);
                     save.currentCharacter = character.id;
                     Saver.SaveSave();
                     state = SelectState.Current;
