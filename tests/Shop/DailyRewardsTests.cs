@@ -143,6 +143,24 @@ namespace Game.Tests.Shop
         }
 
         [Fact]
+        public void OpeningByItselfAfterTheButtonBuildsNoSecondRow()
+        {
+            MainScene();
+            var save = ClaimedDays(1, 23);
+            panel.ShowWithoutCheck();
+            Host.Frames(40);
+            int cells = panel.GetComponentsInChildren<DailyRewardCell>().Length;
+            panel.Close();
+
+            save.lastInGameTimeDaily = DateTime.UtcNow.AddHours(-25).Ticks;
+            DaylyRewardsController.OnRealTimeWasFound();
+            Host.Frames(40);
+
+            Assert.Equal(cells, panel.GetComponentsInChildren<DailyRewardCell>().Length);
+            Assert.True(save.rewards[1].recived);
+        }
+
+        [Fact]
         public void CharacterDayGivesTheCharacterToPlay()
         {
             MainScene();

@@ -91,7 +91,7 @@ namespace Io.DailyRewards
 			}
 			var lastEnter = new DateTime(save.lastInGameTimeDaily);
 			// Only opens when at least 1440 minutes have passed since lastInGameTimeDaily;
-			// otherwise nothing is built.
+			// otherwise nothing is built. Cells already built are shown again, not rebuilt.
 			if ((RealDateTime.Now - lastEnter).TotalMinutes >= TimeToEarnDayly)
 			{
 				gameObject.SetActive(true);
@@ -100,6 +100,8 @@ namespace Io.DailyRewards
 			else
 				return;
 			gameObject.SetActive(true);
+			if(isWasInitialized)
+				return;
 			StartCoroutine(CreateCellWithCor(save));
 		}
 
@@ -270,7 +272,8 @@ namespace Io.DailyRewards
 					yield return null;
 			}
 
-			// Set only after every cell exists, so ShowWithoutCheck does not build the list twice.
+			// Set only after every cell exists, so Show and ShowWithoutCheck do not build the list
+			// twice.
 			isWasInitialized = true;
 		}
 
