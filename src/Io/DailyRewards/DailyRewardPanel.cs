@@ -175,7 +175,7 @@ namespace Io.DailyRewards
 		public void Right()
 		{
 			SoundManager.Play(SoundType.UiClick);
-			if (scrollRect.horizontalNormalizedPosition + Saver.GetCurrenetSave().rewards.Length*0.001f > 0)
+			if (scrollRect.horizontalNormalizedPosition + Saver.GetCurrenetSave().rewards.Length*0.001f < 1)
 			{
 				scrollRect.horizontalNormalizedPosition += Saver.GetCurrenetSave().rewards.Length*0.001f;
 			}
@@ -209,13 +209,15 @@ namespace Io.DailyRewards
 			// gaps, plus half a cell, minus half the viewport width.
 			var pos = group.padding.left + width * moveTo + group.spacing * moveTo + width / 2 -
 			          scrollRect.GetComponent<RectTransform>().sizeDelta.x / 2;
-			if (pos > contentPanel.sizeDelta.x)
+			// The scroll range is the content width less the viewport width.
+			var range = contentPanel.sizeDelta.x - scrollRect.GetComponent<RectTransform>().sizeDelta.x;
+			if (pos > range)
 			{
-				pos = contentPanel.sizeDelta.x;
+				pos = range;
 			}
 
 			// Converted to a normalized scroll position and clamped to 0..1.
-			scrollRect.horizontalNormalizedPosition = Mathf.Clamp01(pos / contentPanel.sizeDelta.x);
+			scrollRect.horizontalNormalizedPosition = Mathf.Clamp01(pos / range);
 			foreach (var action in actions)
 			{
 				action();
