@@ -36,8 +36,8 @@ public class ArenaCell : MonoBehaviour
     private bool isLink = false;
     private bool isOpen = false;
     /// <summary>
-    /// Static and set for the whole unlock animation; ArenaSelect and NextArena ignore input while
-    /// it is true.
+    /// Static and set for the whole unlock animation, or until the new cell reloads the scene;
+    /// ArenaSelect and NextArena ignore input while it is true.
     /// </summary>
     public static bool isAnimNow = false;
 
@@ -189,6 +189,8 @@ public class ArenaCell : MonoBehaviour
         }
         else if (isLink)
         {
+            // The reload may cut the unlock animation short, before Move clears the flag.
+            isAnimNow = false;
             Io.Ads.AdsManager.Instance.HideBanner();
             Io.Sounds.SoundManager.Play(Io.Sounds.SoundType.UiClick);
             UnityEngine.SceneManagement.SceneManager

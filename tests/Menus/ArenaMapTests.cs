@@ -142,8 +142,8 @@ namespace Game.Tests.Menus
             Assert.True(Shown(UILayout.Layout.InGame));
         }
 
-        [Fact]
-        public void ANewArenaUnlocksWithItsAnimationThenItsCellReloadsTheArena()
+        /// <summary>The arena scene with the map open on the unlock of arena 4.</summary>
+        private Scene UnlockFourthArena()
         {
             Host.SceneSetups["SimpleArena"] = () =>
             {
@@ -154,10 +154,15 @@ namespace Game.Tests.Menus
             Saver.GetCurrenetSave().currentArena = 2;
             SceneManager.LoadScene("SimpleArena");
             Host.Frame();
-            Scene arena = SceneManager.GetActiveScene();
-
             UILayout.SetLayoutActive(UILayout.Layout.ArenaSelect);
             map.Show(3);
+            return SceneManager.GetActiveScene();
+        }
+
+        [Fact]
+        public void ANewArenaUnlocksWithItsAnimationThenItsCellReloadsTheArena()
+        {
+            Scene arena = UnlockFourthArena();
 
             Assert.True(ArenaCell.isAnimNow);
             Assert.True(Sounding(unlockSound));
@@ -180,6 +185,19 @@ namespace Game.Tests.Menus
             Assert.True(Loading.CurrentState);
             Assert.True(Host.RunUntil(() => !arena.isLoaded, 10));
             Assert.Equal("SimpleArena", ActiveScene);
+        }
+
+        [Fact]
+        public void ATapOnTheNewCellWhileItFliesBackReloadsAnArenaThatTakesInput()
+        {
+            Scene arena = UnlockFourthArena();
+            Assert.True(Host.RunUntil(() => Get<bool>(cells[3], "isLink"), 200));
+
+            cells[3].NextArena();
+            Assert.True(Host.RunUntil(() => !arena.isLoaded, 10));
+            map.MoveRight();
+
+            Assert.Equal(0.05f, Get<ScrollRect>(map, "scrollRect").horizontalNormalizedPosition, 5);
         }
 
         [Fact]
