@@ -108,9 +108,9 @@ namespace Game.Tests.Menus
             Assert.Equal("180", Get<Text>(map, "trophyCount").text);
 
             ScrollRect scroll = Get<ScrollRect>(map, "scrollRect");
-            Assert.Equal((20 + 200 + 10 + 100 - 300) / 1200f, scroll.horizontalNormalizedPosition, 5);
+            Assert.Equal((20 + 200 + 10 + 100 - 300) / (1200f - 600f), scroll.horizontalNormalizedPosition, 5);
             map.MoveRight();
-            Assert.Equal(0.075f, scroll.horizontalNormalizedPosition, 5);
+            Assert.Equal(0.1f, scroll.horizontalNormalizedPosition, 5);
             map.MoveLeft();
             map.MoveLeft();
             Assert.Equal(0f, scroll.horizontalNormalizedPosition);

@@ -51,18 +51,19 @@ namespace Io.UI.Main
             var needPos = layoutGroup.padding.left + width * current + layoutGroup.spacing * current +
                           width / 2 -
                           scrollRect.GetComponent<RectTransform>().sizeDelta.x / 2;
-            // The offset is clamped to the content width so the normalized value is never above 1.
-            // A negative offset is not clamped.
-            if (needPos > contentRect.sizeDelta.x)
+            // The offset is clamped to the scroll range (content width less viewport width) so the
+            // normalized value is never above 1. A negative offset is not clamped.
+            var range = contentRect.sizeDelta.x - scrollRect.GetComponent<RectTransform>().sizeDelta.x;
+            if (needPos > range)
             {
-                needPos = contentRect.sizeDelta.x;
+                needPos = range;
             }
 
-            // A zero content width would divide by zero, so the position falls back to the left
+            // A zero scroll range would divide by zero, so the position falls back to the left
             // end.
-            if (contentRect.sizeDelta.x > 0)
+            if (range > 0)
             {
-                scrollRect.horizontalNormalizedPosition = needPos / contentRect.sizeDelta.x;
+                scrollRect.horizontalNormalizedPosition = needPos / range;
             }
             else
             {
@@ -139,13 +140,14 @@ namespace Io.UI.Main
             var needPos = layoutGroup.padding.left + width * rightIndex + layoutGroup.spacing * rightIndex +
                           width / 2 -
                           scrollRect.GetComponent<RectTransform>().sizeDelta.x / 2;
-            if (needPos > contentRect.sizeDelta.x)
+            var range = contentRect.sizeDelta.x - scrollRect.GetComponent<RectTransform>().sizeDelta.x;
+            if (needPos > range)
             {
-                needPos = contentRect.sizeDelta.x;
+                needPos = range;
             }
 
-            // Unlike OpenCurrent, this has no guard for a zero content width.
-            scrollRect.horizontalNormalizedPosition = needPos / contentRect.sizeDelta.x;
+            // Unlike OpenCurrent, this has no guard for a zero scroll range.
+            scrollRect.horizontalNormalizedPosition = needPos / range;
             // Only the arena just before rightIndex gets the full current look. Earlier ones get
             // the light open look, and then the new arena animates in.
             for (var i = 0; i < rightIndex; i++)
