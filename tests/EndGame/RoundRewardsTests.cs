@@ -84,6 +84,7 @@ namespace Game.Tests.EndGame
 
             Assert.Equal(1, save.currentArena);
             Assert.Equal(1, save.maxCurrentArena);
+            Assert.Contains("Progression:Complete:Classic:0", GameAnalyticsSDK.GameAnalytics.Events);
             Assert.Same(ArenasSettings.Current.simpleArenas[1], ChosenSettings());
             Panel.OnBuyButton();
             Assert.False(loading.CurrentState);

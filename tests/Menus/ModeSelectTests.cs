@@ -47,6 +47,8 @@ namespace Game.Tests.Menus
             Assert.Equal(2, save.currentArena);
             Assert.Equal(2, save.maxCurrentArena);
             Assert.Contains("Design:Arena:UnlockNext:Arena:2", GameAnalytics.Events);
+            Assert.Contains("Progression:Complete:Classic:0", GameAnalytics.Events);
+            Assert.Contains("Progression:Start:Classic:2", GameAnalytics.Events);
             Assert.True(Loading.CurrentState);
             Assert.True(Host.RunUntil(() => ActiveScene == "SimpleArena", 10));
         }
@@ -70,7 +72,7 @@ namespace Game.Tests.Menus
             Assert.Same(ArenasSettings.Current.deathArenas[1], QueuedArena);
             Assert.Equal(1, save.currentArena);
             Assert.Equal(2, save.maxCurrentArena);
-            Assert.Contains("Progression:Complete:Survival:2", GameAnalytics.Events);
+            Assert.Contains("Progression:Fail:Survival:2", GameAnalytics.Events);
             Assert.Contains("Progression:Start:Survival:1", GameAnalytics.Events);
             Assert.True(Host.RunUntil(() => ActiveScene == "DeathArena", 10));
         }

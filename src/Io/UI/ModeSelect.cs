@@ -222,15 +222,16 @@ namespace Io.UI
                 }
             }
 
-            // Progression events go to GameAnalytics: a move up logs the old arena as a fail, and
-            // a drop logs it as complete and the new arena as started.
+            // Progression events go to GameAnalytics: a move up logs the old arena as complete, a
+            // drop logs it as a fail, and either way the new arena is logged as started.
             if (currentArena < arenaNum)
             {
-                GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, GetResources(mode), currentArena);
+                GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, GetResources(mode), currentArena);
+                GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, GetResources(mode), arenaNum);
             }
             else if (currentArena > arenaNum)
             {
-                GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, GetResources(mode), currentArena);
+                GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, GetResources(mode), currentArena);
                 GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, GetResources(mode), arenaNum);
             }
 

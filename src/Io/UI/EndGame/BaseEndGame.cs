@@ -861,12 +861,13 @@ namespace Io.UI.EndGame {
                 }
             }
 
-            // The analytics take a move up as Fail and a move down as Complete of the old arena
-            // plus Start of the new one.
+            // The analytics take a move up as Complete and a move down as Fail of the old arena,
+            // each plus Start of the new one.
             if (currentArena < neededIndex) {
-                GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, GetResources(), currentArena);
-            } else if (currentArena > neededIndex) {
                 GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, GetResources(), currentArena);
+                GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Start, GetResources(), neededIndex);
+            } else if (currentArena > neededIndex) {
+                GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, GetResources(), currentArena);
                 GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Start, GetResources(), neededIndex);
             }
 
