@@ -117,6 +117,10 @@ namespace Game.Tests.Matches
             Saver.GetCurrenetSave().duelChipps = 60;
             Load("DuelSelect", LobbyScene);
             Assert.True(Host.RunUntil(() => Picked != null, 2000));
+            // Not while the picked fish grows.
+            lobby.Respin();
+            Assert.Equal(60, Saver.GetCurrenetSave().duelChipps);
+            Assert.True(Host.RunUntil(() => wheel.IsFree, 100));
 
             lobby.Respin();
             Assert.Equal(10, Saver.GetCurrenetSave().duelChipps);
@@ -134,6 +138,22 @@ namespace Game.Tests.Matches
             Assert.True(Host.RunUntil(() => !wheel.IsFree, 100));
             Assert.Equal(210, Saver.GetCurrenetSave().duelChipps);
             AssertNoErrors();
+        }
+
+        [Fact]
+        public void ASecondSpinWhileThePickedFishShrinksIsIgnored()
+        {
+            Load("DuelSelect", LobbyScene);
+            Assert.True(Host.RunUntil(() => Picked != null, 2000));
+            Transform picked = Get<RealCharacterCell>(wheel, "scaledCell").transform;
+            Host.RunFor(0.6f);
+
+            wheel.StartSpin();
+            Host.Frame();
+            wheel.StartSpinOnDrag(null);
+            Host.RunFor(1f);
+
+            Assert.Equal(1f, picked.localScale.x, 4);
         }
     }
 }

@@ -3,8 +3,8 @@
  * random time. The wheel then eases onto the centre of the sector under the pointer, reports that
  * cell's id through OnCompleate and enlarges the cell. Update runs both phases, with isSpinning
  * and isStablize as the state; StartStabilize works out the snap offset and StopPin reads the
- * final sector. A spin request is ignored while either phase is active, and an enlarged cell is
- * shrunk back before the next spin begins.
+ * final sector. A spin request is ignored while either phase or a cell's scale animation is
+ * active, and an enlarged cell is shrunk back before the next spin begins.
  */
 using System;
 using System.Collections;
@@ -42,11 +42,12 @@ namespace Io.SpinerGame
         private float speedToReduce;
         private bool isSpinning;
         private bool isStablize;
+        private bool isScaling;
         private bool allowArrowRotation;
         private float starStabilize;
         private float initialAngle;
 
-        public bool IsFree => !isStablize && !isSpinning;
+        public bool IsFree => !isStablize && !isSpinning && !isScaling;
 
         private RealCharacterCell scaledCell;
 
@@ -81,7 +82,7 @@ namespace Io.SpinerGame
         [ContextMenu("Spin")]
         public void StartSpin()
         {
-            if(isSpinning || isStablize) return;
+            if(isSpinning || isStablize || isScaling) return;
             prevoiusArrowRotation = 180;
             // The cell enlarged by the last result is scaled by 1/scaleSize back to its size, and
             // the rotation starts only when that animation ends.
@@ -97,7 +98,7 @@ namespace Io.SpinerGame
 
         public void StartSpinOnDrag(PointerEventData eventData)
         {
-            if(isSpinning || isStablize) return;
+            if(isSpinning || isStablize || isScaling) return;
             if (scaledCell != null)
             {
                 StartCoroutine(DoCellAnim(scaledCell, 1 / scaleSize, DoRotate));
@@ -248,6 +249,7 @@ namespace Io.SpinerGame
 
         private IEnumerator DoCellAnim(RealCharacterCell cell, float to, Action onComleate = null)
         {
+            isScaling = true;
             Vector3 initialScale = cell.transform.localScale;
 
             // The change is worked out from the current scale, so a target of 1.2 grows scale 1 to
@@ -264,6 +266,7 @@ namespace Io.SpinerGame
             }
 
             cell.transform.localScale = initialScale - needScaleDelta;
+            isScaling = false;
             onComleate?.Invoke();
         }
     }
