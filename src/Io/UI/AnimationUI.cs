@@ -42,7 +42,11 @@ namespace Io.UI
         public static void Kill(string key)
         {
             if (allAnimationUis.ContainsKey(key))
+            {
+                // Unregistered at once, as Destroy waits for the end of the frame.
                 Destroy(allAnimationUis[key].gameObject);
+                allAnimationUis.Remove(key);
+            }
         }
 
         public void InternalPlay(System.Action onEnd)
@@ -56,9 +60,12 @@ namespace Io.UI
 
         public void Stop()
         {
-            // onEnd is kept after it runs, so a later Stop without a new Play calls it again.
-            if (onEnd != null)
-                onEnd();
+            // onEnd is cleared before it runs, so a later Stop without a new Play does not call it
+            // again.
+            var end = onEnd;
+            onEnd = null;
+            if (end != null)
+                end();
 
             gameObject.SetActive(false);
         }
