@@ -98,8 +98,8 @@ namespace Game.Tests.Shop
         public void ArrowsScrollOneCellAtATimeExceptWhileADetailIsOpen()
         {
             OpenShop();
-            // Steps over every cell but the disabled and hidden ones.
-            int steps = panel.idToCell.Count - 9;
+            // Steps over every cell but the disabled and hidden ones (invite and rate too).
+            int steps = panel.idToCell.Count - 11;
 
             panel.OnRight();
             panel.OnRight();

@@ -185,7 +185,11 @@ namespace Io.UI
                 }
                 else
                 {
-                    total++;
+                    // Invite and Rate cells hidden by Start are not counted either.
+                    if (item.Value.gameObject.activeSelf)
+                    {
+                        total++;
+                    }
                     item.Value.OnCostReload();
                 }
             }
@@ -239,6 +243,7 @@ namespace Io.UI
                     {
                         AnaliticsManager.LogAnaliticsEvent(GoogleAnaliticEvent.CharacterShop, "ButtonPressed", "Button", $"Character{character.internalId} {(character.buyMode == BuyMode.Default ? string.Empty : character.buyMode.ToString())} unlocked");
                         Saver.GetCurrenetSave().openedCharacters.Add(character.id);
+                        Saver.SaveSave();
                     }
                 }
             }
