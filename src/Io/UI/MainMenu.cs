@@ -250,9 +250,8 @@ namespace Io.UI
 
         public void OnSettingsButton()
         {
-            // This compares elapsed time against the constant 0.75, so clicks are ignored only
-            // during the first 1.25s after startup.
-            if (Time.realtimeSinceStartup - time < 0.5f)
+            // Clicks are ignored during the first 0.5 s after the menu loads.
+            if (Time.realtimeSinceStartup - loadTime < 0.5f)
             {
                 return;
             }

@@ -137,12 +137,13 @@ namespace Io.UI.CoinShop
             text.rectTransform.sizeDelta = button.textSize;
             text.fontSize = button.textFontSize;
 
-            // A localization key replaces the text and font size copied from the preset.
+            // A localization key replaces the text copied from the preset, and its font size too
+            // when the key gives one.
             if (!string.IsNullOrEmpty(button.textLocalizationKey))
             {
                 text.font = LocalizationManager.GetFont();
                 text.text = LocalizationManager.GetString(button.textLocalizationKey, out int fontSize);
-                text.fontSize = fontSize;
+                text.fontSize = fontSize > 0 ? fontSize : button.textFontSize;
             }
         }
 

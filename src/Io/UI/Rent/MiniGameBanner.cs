@@ -110,8 +110,9 @@ namespace Io.UI.Rent
                 }
                 else
                 {
-                    Show();
+                    // Show comes last, as in RealDateTimeOnRealTimeWasUpdate, so its 3-second lock holds.
                     isReadyToShow=true;
+                    Show();
                 }   
             }
 

@@ -71,6 +71,12 @@ namespace Io.UI.Rent
             animation.Play("Open 1");
         }
 
+        private void OnDestroy()
+        {
+            // A popup destroyed before the speed-up ends drops its handler.
+            InternetStatusManager.AfterSpeedUp -= InternetStatusManagerOnAfterSpeedUp;
+        }
+
         public void Close()
         {
             SoundManager.Play(SoundType.UiClick);
