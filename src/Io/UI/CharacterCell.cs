@@ -554,8 +554,8 @@ namespace Io.UI
         }
 
         /// <summary>
-        /// Unlike the other methods, a successful rating sets currentCharacter without adding the
-        /// character to openedCharacters.
+        /// A successful rating unlocks the character unless RatePanel already added it to
+        /// openedCharacters, and makes it current.
         /// </summary>
         public void OnRealRateButton()
         {
@@ -567,6 +567,8 @@ namespace Io.UI
                 if (b)
                 {
                     var save = Saver.GetCurrenetSave();
+                    if (!save.openedCharacters.Contains(character.id))
+                        save.openedCharacters.Add(character.id);
                     save.currentCharacter = character.id;
                     Saver.SaveSave();
                     state = SelectState.Current;
@@ -669,7 +671,7 @@ namespace Io.UI
             switch (state)
             {
                 case SelectState.Current:
-                    if (selectedCharacter != null)
+                    if (selectedCharacter != null && selectedCharacter != this)
                     {
                         if (selectedCharacter.isRent)
                         {
@@ -686,8 +688,8 @@ namespace Io.UI
                         selectedCharacter.SwitchState();
                     }
 
-                    // Assigned after the demotion, so if selectedCharacter is already this cell it
-                    // demotes itself and is then set back to Current here.
+                    // Assigned after the demotion; a cell that is already selectedCharacter (as
+                    // InitState sets it) is not demoted.
                     selectedCharacter = this;
                     buy.SetActive(false);
                     install.SetActive(false);
