@@ -19,8 +19,7 @@ namespace WebpAtlasses
 			Sprite[] array = new Sprite[spriteAtlas.spriteCount];
 			spriteAtlas.GetSprites(array);
 			List<Texture2D> list = new List<Texture2D>();
-			Sprite[] array2 = array;
-			foreach (Sprite sprite in array2)
+			foreach (Sprite sprite in array)
 			{
 				// Many sprites share one atlas page, so duplicates are skipped; the order follows
 				// first appearance.
@@ -35,8 +34,7 @@ namespace WebpAtlasses
 		public static void ResizeAtlasTextures(SpriteAtlas atlas)
 		{
 			Texture2D[] allTextures = GetAllTextures(atlas);
-			Texture2D[] array = allTextures;
-			foreach (Texture2D texture2D in array)
+			foreach (Texture2D texture2D in allTextures)
 			{
 				texture2D.Resize(1, 1, TextureFormat.RGBA32, mipmap: false);
 				texture2D.Apply(updateMipmaps: false);

@@ -31,8 +31,7 @@ namespace WebpAtlasses
 			}
 			if (atllasesToLoad != null && atllasesToLoad.Length != 0)
 			{
-				SpriteAtlas[] array = atllasesToLoad;
-				foreach (SpriteAtlas spriteAtlas in array)
+				foreach (SpriteAtlas spriteAtlas in atllasesToLoad)
 				{
 					for (int j = 0; j < database.atlases.Count; j++)
 					{
