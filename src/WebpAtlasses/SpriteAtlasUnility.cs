@@ -16,28 +16,28 @@ namespace WebpAtlasses
 
 		public static Texture2D[] GetAllTextures(this SpriteAtlas spriteAtlas)
 		{
-			Sprite[] array = new Sprite[spriteAtlas.spriteCount];
-			spriteAtlas.GetSprites(array);
-			List<Texture2D> list = new List<Texture2D>();
-			foreach (Sprite sprite in array)
+			Sprite[] sprites = new Sprite[spriteAtlas.spriteCount];
+			spriteAtlas.GetSprites(sprites);
+			List<Texture2D> textures = new List<Texture2D>();
+			foreach (Sprite sprite in sprites)
 			{
 				// Many sprites share one atlas page, so duplicates are skipped; the order follows
 				// first appearance.
-				if (!list.Contains(sprite.texture))
+				if (!textures.Contains(sprite.texture))
 				{
-					list.Add(sprite.texture);
+					textures.Add(sprite.texture);
 				}
 			}
-			return list.ToArray();
+			return textures.ToArray();
 		}
 
 		public static void ResizeAtlasTextures(SpriteAtlas atlas)
 		{
 			Texture2D[] allTextures = GetAllTextures(atlas);
-			foreach (Texture2D texture2D in allTextures)
+			foreach (Texture2D texture in allTextures)
 			{
-				texture2D.Resize(1, 1, TextureFormat.RGBA32, mipmap: false);
-				texture2D.Apply(updateMipmaps: false);
+				texture.Resize(1, 1, TextureFormat.RGBA32, mipmap: false);
+				texture.Apply(updateMipmaps: false);
 			}
 		}
 	}

@@ -51,12 +51,12 @@ namespace WebpAtlasses
 			}
 			else if (loadAll)
 			{
-				foreach (WebpDatabase.WebpSettings atlase in database.atlases)
+				foreach (WebpDatabase.WebpSettings webpSettings in database.atlases)
 				{
-					if (!atlase.loaded && atlase.datas != null && atlase.datas.Length >= 1)
+					if (!webpSettings.loaded && webpSettings.datas != null && webpSettings.datas.Length >= 1)
 					{
-						WebpAtlasWorker.SwapData(atlase.unityAtlas.GetAllTextures(), atlase);
-						atlase.loaded = true;
+						WebpAtlasWorker.SwapData(webpSettings.unityAtlas.GetAllTextures(), webpSettings);
+						webpSettings.loaded = true;
 					}
 				}
 			}

@@ -11,17 +11,17 @@ namespace WebpAtlasses
 	{
 		public static Texture2D[] GetData(WebpDatabase.WebpSettings webpSettings)
 		{
-			Texture2D[] array = new Texture2D[webpSettings.datas.Length];
+			Texture2D[] textures = new Texture2D[webpSettings.datas.Length];
 			int width;
 			int height;
 			Error error = default(Error);
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < textures.Length; i++)
 			{
 				Texture2DExt.GetWebPDimensions(webpSettings.datas[i].data, out width, out height);
-				array[i] = new Texture2D(width, height, TextureFormat.RGBA32, mipmap: false);
-				Texture2DExt.LoadWebP(array[i], webpSettings.datas[i].data, ref error);
+				textures[i] = new Texture2D(width, height, TextureFormat.RGBA32, mipmap: false);
+				Texture2DExt.LoadWebP(textures[i], webpSettings.datas[i].data, ref error);
 			}
-			return array;
+			return textures;
 		}
 
 		public static void SwapData(Texture2D[] atlasTextures, WebpDatabase.WebpSettings webpSettings)
