@@ -39,7 +39,7 @@ namespace WebpAtlasses
 			{
 				// Only 1×1 textures, as left by ResizeAtlasTextures, are refilled; textures of any
 				// other size are left untouched.
-				if (!(atlasTextures[i].height != 1) && !(atlasTextures[i].width != 1))
+				if (atlasTextures[i].height == 1 && atlasTextures[i].width == 1)
 				{
 					Texture2DExt.GetWebPDimensions(webpSettings.datas[i].data, out width, out height);
 					// Resized to the WebP image's own dimensions before decoding into it.
