@@ -212,7 +212,7 @@ namespace Io.Location
                     // Simulated lobby fill: it starts at 0..90% of BotCount and climbs 1..4 per
                     // tick until it reaches BotCount. For example, with BotCount 20 it may start
                     // at 7 and rise through 10, 12 and so on up to 20, capped at the end.
-                    var curPlayers = UnityEngine.Random.Range(0, (int) (((float) this.BotCount) * 0.9f));
+                    var curPlayers = UnityEngine.Random.Range(0, (int) (this.BotCount * 0.9f));
                     while (curPlayers < this.BotCount)
                     {
                         curPlayers += UnityEngine.Random.Range(1, 5);

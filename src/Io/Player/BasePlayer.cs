@@ -1110,7 +1110,7 @@ namespace Io.Player
             weaponColliders[index].radius = 0.1f/weaponTransforms[index].localScale.y*2.25f;
             // As in InitializeCharacter, the count cancels out, leaving texsizeY / distance.
             weaponColliders[index].offset = new Vector2(0,
-                ((float) weapon.initialCount + maxNeedWeapon)/
+                (weapon.initialCount + maxNeedWeapon)/
                 ((weapon.initialCount + maxNeedWeapon)*weapon.distance/texsizeY));
         }
 

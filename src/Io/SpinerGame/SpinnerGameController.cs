@@ -94,7 +94,7 @@ namespace Io.SpinerGame
             float worldScreenHeight = background.sprite.bounds.size.x;
             float worldScreenWidth = background.sprite.bounds.size.y;
             
-            float width = (float) Camera.main.orthographicSize * 2.0f;
+            float width = Camera.main.orthographicSize * 2.0f;
             float height = width / Screen.height * Screen.width;
 
             background.transform.localScale = new Vector3(

@@ -168,7 +168,7 @@ namespace Assets.Scripts.CrossPlatformInput
             {
                 // Without ghost mode, the knob jumps to the press point without clamping, so the
                 // axes can exceed 1 until the next drag.
-                joystickButton.position = (Vector3) eventData.pressPosition;
+                joystickButton.position = eventData.pressPosition;
             }
 
             UpdateVirtualAxes(joystickButton.position);
