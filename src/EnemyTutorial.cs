@@ -62,13 +62,11 @@ public class EnemyTutorial : MonoBehaviour
 		// killing the player in the meantime.
 		GetComponentInChildren<EnemyWeaponTutorial>().doDestroy = false;
 		Object.Destroy(GetComponentInChildren<EnemyWeaponTutorial>());
-		SpriteRenderer[] array = spriteRend;
-		foreach (SpriteRenderer spriteRenderer in array)
+		foreach (SpriteRenderer spriteRenderer in spriteRend)
 		{
 			spriteRenderer.sharedMaterial = spriteHideMat1;
 		}
-		MeshRenderer[] array2 = weaponsRend;
-		foreach (MeshRenderer meshRenderer in array2)
+		foreach (MeshRenderer meshRenderer in weaponsRend)
 		{
 			meshRenderer.sharedMaterial = weaponHideMat1;
 		}

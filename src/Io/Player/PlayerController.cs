@@ -223,10 +223,9 @@ namespace Io.Player
                 flag = false;
                 BotController.waitingForPlayerDeath.Remove((BotController)killer);
 
-                var _killedPlayers = killedPlayers;
-                // The statistic keeps the current dictionary object; line 246 swaps in a new one
-                // rather than clearing, so the stats passed on are not emptied.
-                endGameStats.kills = _killedPlayers;
+                // The statistic keeps the current dictionary object; the end of this method swaps
+                // in a new one rather than clearing, so the stats passed on are not emptied.
+                endGameStats.kills = killedPlayers;
 
                 AnimationUI.Play("Vengeance", () =>
                 {
