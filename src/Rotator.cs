@@ -25,7 +25,7 @@ public class Rotator : MonoBehaviour
 			return;
 		}
 		// Ranges from 0 to 0.2, so the scale pulses between 1 and 1.2.
-		float num = 0.2f * ((1f + Mathf.Sin(Time.time * 10f)) / 2f);
-		base.transform.localScale = new Vector3(1f + num, 1f + num, 1f + num);
+		float pulse = 0.2f * ((1f + Mathf.Sin(Time.time * 10f)) / 2f);
+		base.transform.localScale = new Vector3(1f + pulse, 1f + pulse, 1f + pulse);
 	}
 }

@@ -275,7 +275,7 @@ namespace Io.Location
         /// Runs only once, because it unsubscribes itself first; if the scene change throws, it
         /// falls back to scene 0.
         /// </summary>
-        private void AfterSpeedUpWhenLoading(float f)
+        private void AfterSpeedUpWhenLoading(float time)
         {
             try
             {
@@ -393,11 +393,11 @@ namespace Io.Location
             // false as the second flag.
             if (info.basePlayer is PlayerController)
             {
-                var onRespawn1 = onRespawn;
+                var originalOnRespawn = onRespawn;
                 onRespawn = (b, n) =>
                 {
                     this.SetScene();
-                    onRespawn1(b, false);
+                    originalOnRespawn(b, false);
                 };
                 respawn.RespawnPlayer(onRespawn, info, endGameStatistic, doInitialDelay);
             }

@@ -360,9 +360,9 @@ namespace Io.Player
 
         public void SetPlayerTeam()
         {
-            var component = teamFlag.GetComponent<SpriteRenderer>();
+            var flagRenderer = teamFlag.GetComponent<SpriteRenderer>();
             // The team index must be a valid index into networkProperties.teams.
-            component.sprite = networkProperties.teams[PlayerInfo.team].sprite;
+            flagRenderer.sprite = networkProperties.teams[PlayerInfo.team].sprite;
             teamFlag.IsVisible = true;
         }
 
@@ -697,10 +697,10 @@ namespace Io.Player
 
                 sprintCoefLerp = Mathf.Lerp(sprintCoefLerp, isSprint ? .75f : 1, isSprint ? .1f : .15f);
                 // The first segment sits only one sixth of the link spacing behind the head.
-                Vector2 b = rigidbody2D.position -
+                Vector2 segmentPosition = rigidbody2D.position -
                             (Vector2) ((rigidbody2D.transform.rotation*new Vector3{y = 1})*tailDistance*sprintCoefLerp/6f);
 
-                tails[0].MovePosition(b);
+                tails[0].MovePosition(segmentPosition);
                 // Each segment turns toward the rotation its leader had on the previous step, by
                 // at most maxTailAngle per step, which gives the trailing bend.
                 tails[0].MoveRotation(Mathf.MoveTowardsAngle(tails[0].rotation, lastHeadRotation,
@@ -714,8 +714,8 @@ namespace Io.Player
 
                     // Each later segment is placed a full spacing behind its predecessor, along
                     // the predecessor's facing.
-                    b -= (Vector2) ((pre.transform.rotation*new Vector3{y = 1})*tailDistance*sprintCoefLerp);
-                    tail.MovePosition(b);
+                    segmentPosition -= (Vector2) ((pre.transform.rotation*new Vector3{y = 1})*tailDistance*sprintCoefLerp);
+                    tail.MovePosition(segmentPosition);
                     tail.MoveRotation(Mathf.MoveTowardsAngle(tails[i].rotation, pre.rotation,
                         playerProperties.maxTailAngle));
                 }
@@ -1149,9 +1149,9 @@ namespace Io.Player
                 renderers.Add(tails[i].GetComponent<SpriteRenderer>());
         }
 
-        public void SetPlayerProperties(PlayerProperties botProperties)
+        public void SetPlayerProperties(PlayerProperties properties)
         {
-            playerProperties = botProperties;
+            playerProperties = properties;
         }
 
 

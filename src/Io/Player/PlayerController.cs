@@ -193,7 +193,7 @@ namespace Io.Player
         protected override void WasKillBy(BasePlayer killer)
         {
             ArenaHelper.currentArena.ReportStatus(PlayerInfo, false);
-            var flag = true;
+            var doNormalRespawn = true;
             if (ArenaHelper.currentMode != Mode.KillTheKing)
             {
                 killer.revengeFlag.ToggleOn();
@@ -218,9 +218,9 @@ namespace Io.Player
             // A killer that is not a BotController is never in waitingForPlayerDeath.
             if (BotController.waitingForPlayerDeath.Contains(killer as BotController) && ArenaHelper.currentMode != Mode.KillTheKing)
             {
-                // Clearing flag skips the normal respawn below, so only the revenge path
+                // Clearing doNormalRespawn skips the respawn below, so only the revenge path
                 // calculates respawn here.
-                flag = false;
+                doNormalRespawn = false;
                 BotController.waitingForPlayerDeath.Remove((BotController)killer);
 
                 // The statistic keeps the current dictionary object; the end of this method swaps
@@ -249,7 +249,7 @@ namespace Io.Player
 
             }
 
-            if (flag)
+            if (doNormalRespawn)
             {
                 ArenaHelper.currentArena.CalculateRespawn(PlayerInfo, endGameStats, (respawn, changeName) =>
                 {

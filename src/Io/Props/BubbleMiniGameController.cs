@@ -123,7 +123,7 @@ namespace Io.Props
 					// doubles it.
 					var speed = Random.Range(bubbleParameters.speed.x, bubbleParameters.speed.y)*(flySpeed/50f);
 				    float size = bubbleParameters.size;
-                    int l = chanceIndex;
+                    int countIndex = chanceIndex;
 
                     // Larger types split half the time into a shrunken single bubble, with size
                     // divided by 2.5 or 1.5 and count set to 1.
@@ -132,7 +132,7 @@ namespace Io.Props
                         if (Random.value < 0.5f)
                         {
                             size = size / 2.5f;
-                            l = 0;
+                            countIndex = 0;
                         }
 				    }
                     else if (chanceIndex == 1)
@@ -140,12 +140,12 @@ namespace Io.Props
                         if (Random.value < 0.5f)
                         {
                             size = size / 1.5f;
-                            l = 0;
+                            countIndex = 0;
                         }
 				    }
 
 					// Order keeps the type index so a shrunken bubble still sorts as its type.
-					bubbles[i].Spawn(pos, speed, size, chanceIndex+1, l+1);
+					bubbles[i].Spawn(pos, speed, size, chanceIndex+1, countIndex+1);
 				    currentBubble++;
 					return;
 				}

@@ -194,11 +194,11 @@ namespace Io.SpinerGame
             enemieCell.charCell.SetChar(false);
             OnPlayerReady(false, true);
 
-            CharacterDatabase.Character currentChat = CharacterDatabase.Database.internalIdToChar[enemieId];
+            CharacterDatabase.Character enemieChar = CharacterDatabase.Database.internalIdToChar[enemieId];
             // Each weapon of the picked character adds 0.01, which makes a change less likely.
             // With 3 weapons and enemyChangeChar at 0.1, the re-roll happens when Random.value is
             // at most 0.07.
-            var percent = Random.value + 0.01f * currentChat.weapons.Length;
+            var percent = Random.value + 0.01f * enemieChar.weapons.Length;
 
             if (percent <= timings.enemyChangeChar)
             {
@@ -326,7 +326,7 @@ namespace Io.SpinerGame
             }
         }
 
-        private void SpinGameOnOnCompleate(string s)
+        private void SpinGameOnOnCompleate(string characterId)
         {
             selfCell.unknown.SetActive(false);
             // The first result reveals the hidden cell; a later one replaces the shown character
@@ -340,8 +340,8 @@ namespace Io.SpinerGame
                 selfCell.charCell.gameObject.SetActive(true);
             }
             
-            selfId = s;
-            selfCell.charCell.id = s;
+            selfId = characterId;
+            selfCell.charCell.id = characterId;
             selfCell.charCell.SetChar(false);
             
             foreach (var respinButton in respinButtons)

@@ -80,10 +80,10 @@ namespace Io.Location.Arenas
 
         public override BotController CreateBot(BasePlayerInfo playerInfo, Vector2 playerPosition)
         {
-            BotController returnValue = base.CreateBot(playerInfo, playerPosition);
+            BotController bot = base.CreateBot(playerInfo, playerPosition);
             // Every deathmatch bot starts at zero, whatever score the base creation gave it.
             playerInfo.basePlayer.Score = 0;
-            return returnValue;
+            return bot;
         }
 
         public override void CalculateRespawn(BasePlayerInfo info, BaseEndGameStatistic endGameStatistic, Action<bool, bool> onRespawn, bool doInitialDelay)

@@ -83,7 +83,7 @@ namespace Io.Location.Arenas
         /// <returns>Возвращение контроллера созданного бота.</returns>
         public override BotController CreateBot(BasePlayerInfo playerInfo, Vector2 playerPosition)
         {
-            BotController returnValue = base.CreateBot(playerInfo, playerPosition);
+            BotController bot = base.CreateBot(playerInfo, playerPosition);
 
             // With a king, every bot gets a random score shown: one time in ten it is 0, otherwise
             // 5 to 24.
@@ -96,25 +96,25 @@ namespace Io.Location.Arenas
             // the bots together in creation order.
             if (this.topPlayer == this.currentPlayer)
             {
-                returnValue.transform.position = ArenaHelper.TransformPoint(UnityEngine.Random.insideUnitCircle);
-                returnValue.Score = 4;
+                bot.transform.position = ArenaHelper.TransformPoint(UnityEngine.Random.insideUnitCircle);
+                bot.Score = 4;
             }
             else
             {
-                returnValue.Score = 0;
+                bot.Score = 0;
 
                 if (this.topPlayer != 0)
                 {
-                    returnValue.transform.position = Spawner.Current.GetRandomDirectionPoint(new Vector2(0f, 0f));
+                    bot.transform.position = Spawner.Current.GetRandomDirectionPoint(new Vector2(0f, 0f));
                     if (this.killOnStart > 0)
                     {
                         --this.killOnStart;
-                        returnValue.hideAfterInitialize = true;
+                        bot.hideAfterInitialize = true;
                     }
                 }
                 else
                 {
-                    returnValue.transform.position = Spawner.Current.GetRandomSpawnPoint(playerInfo, false);
+                    bot.transform.position = Spawner.Current.GetRandomSpawnPoint(playerInfo, false);
                 }
             }
 
@@ -122,9 +122,9 @@ namespace Io.Location.Arenas
 
             // Team 4 is used for every fighter in this mode.
             playerInfo.team = 4;
-            returnValue.SetPlayerTeam();
+            bot.SetPlayerTeam();
 
-            return returnValue;
+            return bot;
         }
 
         /// <summary>Создание игрока.</summary>

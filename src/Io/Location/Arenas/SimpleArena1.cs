@@ -11,17 +11,17 @@ namespace Io.Location.Arenas
     {
         public override BotController CreateBot(BasePlayerInfo playerInfo, Vector2 playerPosition)
         {
-            BotController returnValue = base.CreateBot(playerInfo, playerPosition);
+            BotController bot = base.CreateBot(playerInfo, playerPosition);
             // Properties are applied after the base creation so they replace whatever it set.
-            returnValue.SetPlayerProperties(this.botProperties);
-            return returnValue;
+            bot.SetPlayerProperties(this.botProperties);
+            return bot;
         }
 
         public override PlayerController CreatePlayer(BasePlayerInfo playerInfo)
         {
-            PlayerController returnValue = base.CreatePlayer(playerInfo);
-            returnValue.SetPlayerProperties(this.playerProp);
-            return returnValue;
+            PlayerController player = base.CreatePlayer(playerInfo);
+            player.SetPlayerProperties(this.playerProp);
+            return player;
         }
 
         protected override void SetScene()

@@ -54,17 +54,17 @@ namespace Io.Location.Arenas
                 // roll gives 8, 8 and 4 bots plus the player.
                 for (int j = 0; j < botCount + ((strongerSelfBot && selfTeam != i) ? 3 : 0) - ((selfTeam == i) ? 1 : 0); j++)
                 {
-                    BasePlayerInfo team = new BasePlayerInfo {team = i};
-                    CreateBot(team, Vector2.zero);
-                    team.basePlayer.Score = 0;
-                    team.basePlayer.SetPlayerTeam();
+                    BasePlayerInfo info = new BasePlayerInfo {team = i};
+                    CreateBot(info, Vector2.zero);
+                    info.basePlayer.Score = 0;
+                    info.basePlayer.SetPlayerTeam();
                 }
                 if (selfTeam == i)
                 {
-                    BasePlayerInfo team = new BasePlayerInfo {team = i};
-                    CreatePlayer(team);
-                    team.basePlayer.Score = 0;
-                    team.basePlayer.SetPlayerTeam();
+                    BasePlayerInfo info = new BasePlayerInfo {team = i};
+                    CreatePlayer(info);
+                    info.basePlayer.Score = 0;
+                    info.basePlayer.SetPlayerTeam();
                 }
             }
             // Integer division: 100/3 is 33.

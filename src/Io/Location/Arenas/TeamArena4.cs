@@ -51,17 +51,17 @@ namespace Io.Location.Arenas
                 // 7, 7, 7 and 3 bots plus the player.
                 for (int j = 0; j < botCount + ((strongerSelfBot && selfTeam != i) ? 3 : 0) - ((selfTeam == i) ? 1 : 0); j++)
                 {
-                    BasePlayerInfo team = new BasePlayerInfo {team = i};
-                    CreateBot(team, Vector2.zero);
-                    team.basePlayer.Score = 0;
-                    team.basePlayer.SetPlayerTeam();
+                    BasePlayerInfo info = new BasePlayerInfo {team = i};
+                    CreateBot(info, Vector2.zero);
+                    info.basePlayer.Score = 0;
+                    info.basePlayer.SetPlayerTeam();
                 }
                 if (selfTeam == i)
                 {
-                    BasePlayerInfo team = new BasePlayerInfo {team = i};
-                    CreatePlayer(team);
-                    team.basePlayer.Score = 0;
-                    team.basePlayer.SetPlayerTeam();
+                    BasePlayerInfo info = new BasePlayerInfo {team = i};
+                    CreatePlayer(info);
+                    info.basePlayer.Score = 0;
+                    info.basePlayer.SetPlayerTeam();
                 }
             }
             // Each of the four teams gets 100/4 = 25.
