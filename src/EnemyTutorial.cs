@@ -37,9 +37,9 @@ public class EnemyTutorial : MonoBehaviour
 	/// </summary>
 	private bool isHiden;
 
-	private Material weaponHideMat1;
+	private Material weaponHideMatCopy;
 
-	private Material spriteHideMat1;
+	private Material spriteHideMatCopy;
 
 	private static int killed;
 
@@ -53,10 +53,10 @@ public class EnemyTutorial : MonoBehaviour
 		isHiden = true;
 		// Copies keep the fade on this enemy; changing the shared asset would fade every renderer
 		// that uses it.
-		weaponHideMat1 = Object.Instantiate(weaponHideMat);
-		weaponHideMat1.name = "1";
-		spriteHideMat1 = Object.Instantiate(spriteHideMat);
-		spriteHideMat1.name = "2";
+		weaponHideMatCopy = Object.Instantiate(weaponHideMat);
+		weaponHideMatCopy.name = "1";
+		spriteHideMatCopy = Object.Instantiate(spriteHideMat);
+		spriteHideMatCopy.name = "2";
 		GetComponent<Animation>().enabled = false;
 		// Destroy only takes effect at frame end, so the flag is cleared first to stop the weapon
 		// killing the player in the meantime.
@@ -64,11 +64,11 @@ public class EnemyTutorial : MonoBehaviour
 		Object.Destroy(GetComponentInChildren<EnemyWeaponTutorial>());
 		foreach (SpriteRenderer spriteRenderer in spriteRend)
 		{
-			spriteRenderer.sharedMaterial = spriteHideMat1;
+			spriteRenderer.sharedMaterial = spriteHideMatCopy;
 		}
 		foreach (MeshRenderer meshRenderer in weaponsRend)
 		{
-			meshRenderer.sharedMaterial = weaponHideMat1;
+			meshRenderer.sharedMaterial = weaponHideMatCopy;
 		}
 		target.SetActive(false);
 		OnKill();
@@ -82,8 +82,8 @@ public class EnemyTutorial : MonoBehaviour
 		{
 			// Falls linearly from 1 to 0, for example 1 - 0.4/0.8 = 0.5 at 0.4 seconds.
 			float current = 1f - (Time.time - startTime) / 0.8f;
-			spriteHideMat1.SetFloat("_Cutoff", current);
-			weaponHideMat1.SetFloat("_Cutoff", current);
+			spriteHideMatCopy.SetFloat("_Cutoff", current);
+			weaponHideMatCopy.SetFloat("_Cutoff", current);
 			yield return null;
 		}
 		base.gameObject.SetActive(false);

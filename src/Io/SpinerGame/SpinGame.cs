@@ -2,7 +2,7 @@
  * Drives a character wheel. A spin starts at a random speed that falls linearly to zero over a
  * random time. The wheel then eases onto the centre of the sector under the pointer, reports that
  * cell's id through OnCompleate and enlarges the cell. Update runs both phases, with isSpinning
- * and isStablize as the state; StartStabilize works out the snap offset and StopPin reads the
+ * and isStablize as the state; StartStabilize works out the snap offset and StopSpin reads the
  * final sector. A spin request is ignored while either phase or a cell's scale animation is
  * active, and an enlarged cell is shrunk back before the next spin begins.
  */
@@ -117,7 +117,7 @@ namespace Io.SpinerGame
                 {
                     // In the snap phase rotationSpeed holds an angle offset, not a speed. The
                     // wheel moves linearly from initialAngle by that offset over stabalizeTime,
-                    // then is set exactly to the end angle before StopPin reads it.
+                    // then is set exactly to the end angle before StopSpin reads it.
                     circleTransform.eulerAngles = new Vector3(0, 0, 
                         initialAngle + rotationSpeed * (Time.time - starStabilize) / stabalizeTime);
                     if (Time.time - starStabilize > stabalizeTime)
@@ -125,7 +125,7 @@ namespace Io.SpinerGame
                         circleTransform.eulerAngles = new Vector3(0, 0, initialAngle + rotationSpeed);
                         isSpinning = false;
                         isStablize = false;
-                        StopPin();
+                        StopSpin();
                     }
 
                     return;
@@ -222,7 +222,7 @@ namespace Io.SpinerGame
             isSpinning = true;
         }
 
-        private void StopPin()
+        private void StopSpin()
         {
             var angle = circleTransform.eulerAngles.z + deltaSelect;
             if (angle <= 0)
