@@ -212,7 +212,7 @@ namespace Io.Location
                     // Simulated lobby fill: it starts at 0..90% of BotCount and climbs 1..4 per
                     // tick until it reaches BotCount. For example, with BotCount 20 it may start
                     // at 7 and rise through 10, 12 and so on up to 20, capped at the end.
-                    var curPlayers = UnityEngine.Random.Range(0, (int) (((float) this.BotCount) * 0.9f));
+                    var curPlayers = UnityEngine.Random.Range(0, (int) (this.BotCount * 0.9f));
                     while (curPlayers < this.BotCount)
                     {
                         curPlayers += UnityEngine.Random.Range(1, 5);
@@ -275,7 +275,7 @@ namespace Io.Location
         /// Runs only once, because it unsubscribes itself first; if the scene change throws, it
         /// falls back to scene 0.
         /// </summary>
-        private void AfterSpeedUpWhenLoading(float f)
+        private void AfterSpeedUpWhenLoading(float time)
         {
             try
             {
@@ -393,11 +393,11 @@ namespace Io.Location
             // false as the second flag.
             if (info.basePlayer is PlayerController)
             {
-                var onRespawn1 = onRespawn;
+                var originalOnRespawn = onRespawn;
                 onRespawn = (b, n) =>
                 {
                     this.SetScene();
-                    onRespawn1(b, false);
+                    originalOnRespawn(b, false);
                 };
                 respawn.RespawnPlayer(onRespawn, info, endGameStatistic, doInitialDelay);
             }
