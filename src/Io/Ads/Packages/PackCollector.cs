@@ -133,12 +133,12 @@ namespace Io.Ads.Packages
                                     InAppPurchasingManager.current.IntializeNewProduct(loaded.allPacks.Select(p => p.inAppId).ToArray());
                                     OnPacksReload.Invoke();
                                     File.WriteAllBytes(Application.persistentDataPath + "/Packs", Encriptor.Encrypt(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(loaded)), System.Text.Encoding.UTF8.GetBytes("PLACEHOLDER_KEY_")));
-                                    var ss = Saver.GetCurrenetSave();
-                                    ss.lastLoadPackageTime = DateTime.Now.Ticks;
+                                    var save = Saver.GetCurrenetSave();
+                                    save.lastLoadPackageTime = DateTime.Now.Ticks;
                                     var needFirstShow = false;
                                     for (int i = 0; i < loaded.allPacks.Length; i++)
                                     {
-                                        if (!ss.openPacks.Contains(loaded.allPacks[i].inAppId))
+                                        if (!save.openPacks.Contains(loaded.allPacks[i].inAppId))
                                         {
                                             needFirstShow = true;
                                             break;
@@ -150,9 +150,9 @@ namespace Io.Ads.Packages
                                         // to initialDelay days from now. Example: with
                                         // initialDelay 1, a stored time 40 days out becomes
                                         // tomorrow. Nearer times stay as they are.
-                                        if ((new DateTime(ss.nextShowPack) - DateTime.UtcNow).TotalDays > 30)
+                                        if ((new DateTime(save.nextShowPack) - DateTime.UtcNow).TotalDays > 30)
                                         {
-                                            ss.nextShowPack = DateTime.UtcNow.AddDays(loaded.initialDelay).Ticks;
+                                            save.nextShowPack = DateTime.UtcNow.AddDays(loaded.initialDelay).Ticks;
                                         }
                                     }
                                     // The save is written once, after both the fetch time and any
@@ -177,12 +177,12 @@ namespace Io.Ads.Packages
                             InAppPurchasingManager.current.IntializeNewProduct(loaded.allPacks.Select(p => p.inAppId).ToArray());
                             OnPacksReload.Invoke();
                             File.WriteAllBytes(Application.persistentDataPath + "/Packs", Encriptor.Encrypt(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(loaded)), System.Text.Encoding.UTF8.GetBytes("PLACEHOLDER_KEY_")));
-                            var ss = Saver.GetCurrenetSave();
-                            ss.lastLoadPackageTime = DateTime.Now.Ticks;
+                            var save = Saver.GetCurrenetSave();
+                            save.lastLoadPackageTime = DateTime.Now.Ticks;
                             var needFirstShow = false;
                             for (int i = 0; i < loaded.allPacks.Length; i++)
                             {
-                                if (!ss.openPacks.Contains(loaded.allPacks[i].inAppId))
+                                if (!save.openPacks.Contains(loaded.allPacks[i].inAppId))
                                 {
                                     needFirstShow = true;
                                     break;
@@ -190,9 +190,9 @@ namespace Io.Ads.Packages
                             }
                             if (needFirstShow)
                             {
-                                if ((new DateTime(ss.nextShowPack) - DateTime.UtcNow).TotalDays > 30)
+                                if ((new DateTime(save.nextShowPack) - DateTime.UtcNow).TotalDays > 30)
                                 {
-                                    ss.nextShowPack = DateTime.UtcNow.AddDays(loaded.initialDelay).Ticks;
+                                    save.nextShowPack = DateTime.UtcNow.AddDays(loaded.initialDelay).Ticks;
                                 }
                             }
                             Saver.SaveSave(false);
@@ -225,8 +225,8 @@ namespace Io.Ads.Packages
                     InAppPurchasingManager.current.IntializeNewProduct(loaded.allPacks.Select(p => p.inAppId).ToArray());
                     OnPacksReload.Invoke();
                     File.WriteAllBytes(Application.persistentDataPath + "/Packs", Encriptor.Encrypt(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(loaded)), System.Text.Encoding.UTF8.GetBytes("PLACEHOLDER_KEY_")));
-                    var ss = Saver.GetCurrenetSave();
-                    ss.lastLoadPackageTime = DateTime.Now.Ticks;
+                    var save = Saver.GetCurrenetSave();
+                    save.lastLoadPackageTime = DateTime.Now.Ticks;
                     Saver.SaveSave(false);
                 }
             });

@@ -160,13 +160,13 @@ namespace Io.Helpers.SaveSystem
 
         private static bool InternalSave()
         {
-            bool s;
+            bool success;
             byte[] data;
             lock (saveLock)
             {
-                data = SaveSerializer.GetSerizalizedSave(currentSave, out s);
+                data = SaveSerializer.GetSerizalizedSave(currentSave, out success);
             }
-            if (s) return WriteToFile(data);
+            if (success) return WriteToFile(data);
             return false;
         }
 

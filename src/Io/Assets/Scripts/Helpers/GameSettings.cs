@@ -234,11 +234,11 @@ namespace Io.Assets.Scripts.Helpers
             if (installCharSettingses != null)
             {
                 InstallCharSettings installChar = null;
-                foreach (var o in installCharSettingses)
+                foreach (var charSettings in installCharSettingses)
                 {
-                    if (o.id == character.internalId)
+                    if (charSettings.id == character.internalId)
                     {
-                        installChar = o;
+                        installChar = charSettings;
                         break;
                     }
                 }
