@@ -125,8 +125,8 @@ namespace Io.Ads
                     // The daytime protocol: the reply is read until the server closes
                     // the connection.
                     client.Connect(server, port);
-                    var t1 = DateTime.UtcNow;
-                    while ((DateTime.UtcNow - t1).TotalSeconds < 1d)
+                    var connectStart = DateTime.UtcNow;
+                    while ((DateTime.UtcNow - connectStart).TotalSeconds < 1d)
                     {
                         if (client.Connected)
                             break;
@@ -188,12 +188,12 @@ namespace Io.Ads
         {
             var task = System.Threading.Tasks.Task.Run(() =>
             {
-                var r = GetServerTime(out var isC);
-                return new TimeResult { isFound = isC, time = r };
+                var time = GetServerTime(out var isFound);
+                return new TimeResult { isFound = isFound, time = time };
             });
-            var st = Time.realtimeSinceStartup;
+            var startTime = Time.realtimeSinceStartup;
             // Waits at most 10 seconds, polling every 0.2 seconds.
-            while (Time.realtimeSinceStartup - st < 10 && !task.IsCompleted && !task.IsCanceled && !task.IsFaulted)
+            while (Time.realtimeSinceStartup - startTime < 10 && !task.IsCompleted && !task.IsCanceled && !task.IsFaulted)
             {
                 yield return new WaitForSecondsRealtime(0.2f);
             }

@@ -146,8 +146,8 @@ namespace Io.SocialExtentions
         {
             // Opens likeId when the Facebook Android app package has a launch intent, and the web
             // likeUrl otherwise.
-            var intent = InstalledApplication.IsAppInstalled("com.facebook.katana");
-            if (intent)
+            var isInstalled = InstalledApplication.IsAppInstalled("com.facebook.katana");
+            if (isInstalled)
             {
                 Application.OpenURL(GameSettings.Loaded.facebookSettings.likeId);
             }

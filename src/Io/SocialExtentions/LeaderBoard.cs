@@ -184,7 +184,7 @@ namespace Io.SocialExtentions
             if (IsAuthenticate)
             {
                 // The authenticated path shows all-time scores.
-                PlayGamesPlatform.Instance.ShowLeaderboardUI(id, LeaderboardTimeSpan.AllTime, (@esatus) => { Debug.Log("UI status - " + @esatus); });
+                PlayGamesPlatform.Instance.ShowLeaderboardUI(id, LeaderboardTimeSpan.AllTime, (status) => { Debug.Log("UI status - " + status); });
             }
             else
             {
