@@ -133,29 +133,29 @@ namespace Io.Network
             {
                 if (i == 0 || i == points.Length - 1)
                 {
-                    bool boll = true;
+                    bool isFree = true;
                     for (int j = 0; j < BasePlayer.allPlayers.Count; j++)
                     {
-                        boll &= !IsPointInDirPoint(ref points[i].points[0], BasePlayer.allPlayers[j].Position);
-                        if (!boll)
+                        isFree &= !IsPointInDirPoint(ref points[i].points[0], BasePlayer.allPlayers[j].Position);
+                        if (!isFree)
                         {
                             break;
                         }
                     }
-                    if (boll)
+                    if (isFree)
                     {
                         acceptable.Add(points[i].points[0]);
                     }
-                    boll = true;
+                    isFree = true;
                     for (int j = 0; j < BasePlayer.allPlayers.Count; j++)
                     {
-                        boll &= !IsPointInDirPoint(ref points[i].points[points[i].points.Length - 1], BasePlayer.allPlayers[j].Position);
-                        if (!boll)
+                        isFree &= !IsPointInDirPoint(ref points[i].points[points[i].points.Length - 1], BasePlayer.allPlayers[j].Position);
+                        if (!isFree)
                         {
                             break;
                         }
                     }
-                    if (boll)
+                    if (isFree)
                     {
                         acceptable.Add(points[i].points[points[i].points.Length - 1]);
                     }

@@ -293,10 +293,10 @@ namespace Io.Assets.Scripts.Props
         {
             if (initialDestanationMovingProgress >= 1f)
             {
-                var playerI = other.gameObject.GetComponentInParent<BasePlayer>();
-                if (playerI != null)
+                var player = other.gameObject.GetComponentInParent<BasePlayer>();
+                if (player != null)
                 {
-                    targetPlayer = playerI;
+                    targetPlayer = player;
                     AddStarToPlayer();
                 }
             }

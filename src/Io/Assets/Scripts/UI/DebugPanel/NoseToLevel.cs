@@ -42,11 +42,11 @@ namespace Io.Assets.Scripts.UI.DebugPanel
             noseInput.text = (nose + 1).ToString();
         }
 
-        private void Call(string arg0)
+        private void Call(string noseText)
         {
             // On empty or non-numeric text int.Parse throws, so the level field keeps its last
             // value.
-            int nose = int.Parse(arg0);
+            int nose = int.Parse(noseText);
 
             levelInput.text = WeaponHelper.GetLevelForNose(nose).ToString();
         }

@@ -19,11 +19,11 @@ namespace Io.Assets.Scripts.UI.Tutorial
 		{
 			if (doDestroy)
 			{
-				BasePlayer componentInParent = other.GetComponentInParent<BasePlayer>();
-				if (componentInParent != null && !componentInParent.IsImmortal)
+				BasePlayer player = other.GetComponentInParent<BasePlayer>();
+				if (player != null && !player.IsImmortal)
 				{
 					SoundManager.Play(SoundType.OnEndGameOpen);
-					componentInParent.DoKill(true);
+					player.DoKill(true);
 				}
 			}
 		}
