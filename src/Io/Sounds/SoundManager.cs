@@ -180,16 +180,14 @@ namespace Io.Sounds
             // Nothing is created or played while the saved audio flag is off.
             if (Saver.GetPrefsBool("audio") == false)
                 return;
-            var source = CheckExist();
-            source.PlaySound(type);
+            CheckExist().PlaySound(type);
         }
 
         public static void Play(AudioClip clip)
         {
             if (Saver.GetPrefsBool("audio") == false)
                 return;
-            var source = CheckExist();
-            source.PlaySound(clip);
+            CheckExist().PlaySound(clip);
         }
 
         private static SoundManager CheckExist()

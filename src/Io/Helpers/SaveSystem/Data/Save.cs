@@ -373,9 +373,7 @@ namespace Io.Helpers.SaveSystem.Data
             {
                 assemblyName = Assembly.GetExecutingAssembly().FullName;
 
-                var currentlyBindableType = Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
-
-                return currentlyBindableType;
+                return Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
             }
             return null;
         }  

@@ -109,10 +109,9 @@ namespace Io.Assets.Scripts.Location.Arenas
         public override PlayerController CreatePlayer(BasePlayerInfo playerInfo)
         {
             PlayerController player = base.CreatePlayer(playerInfo);
-            BasePlayerInfo playerInfo1 = player.PlayerInfo;
             // The tutorial player gets the empty Guid string as its character id instead of a
             // pooled character.
-            playerInfo1.characterId = System.Guid.Empty.ToString();
+            player.PlayerInfo.characterId = System.Guid.Empty.ToString();
             return player;
         }
 
