@@ -166,7 +166,7 @@ namespace Io.Assets.Scripts.Location.Arenas
                 {
                     Io.Location.Arenas.ArenaHelper.currentArena.EndGame();
                 }
-                SceneManager.LoadSceneAsync(1);
+                SceneManager.LoadSceneAsync((int)SceneData.SceneList.RestartMenu);
                 LoadingPanel.Instance.Show(true);
             }
         }
@@ -321,7 +321,7 @@ namespace Io.Assets.Scripts.Location.Arenas
                         {
                             Io.Location.Arenas.ArenaHelper.currentArena.EndGame();
                         }
-                        SceneManager.LoadSceneAsync(1);
+                        SceneManager.LoadSceneAsync((int)SceneData.SceneList.RestartMenu);
                         LoadingPanel.Instance.Show(true);
                     }
                 });
