@@ -248,7 +248,7 @@ namespace Io.Assets.Scripts.Location.Arenas
         private System.Collections.IEnumerator SpawnEnemies()
         {
             yield return new WaitForSecondsRealtime(1f);
-            Vector3 playerPos = (Vector3) BasePlayer.localPlayer.Position;
+            Vector3 playerPos = BasePlayer.localPlayer.Position;
             // If the player is within 15 units of the arena edge, the centre is moved 15 units
             // inward so no spawn lands outside. For a 100-wide back object, x = 40 moves to 25.
             if (Mathf.Abs(playerPos.x) + 15f > backObject.localScale.x/2)
