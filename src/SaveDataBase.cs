@@ -72,13 +72,13 @@ public class SaveDataBase : MonoBehaviour
     {
         var task = reference.Child("Android").Child(from).Child("ArenasSettings").GetValueAsync();
 
-        task.ContinueWith((task2) =>
+        task.ContinueWith((readTask) =>
         {
             // Writing the source JSON inside the clear's continuation makes it the last value the
             // target node receives.
-            reference.Child("Android").Child(to).Child("ArenasSettings").SetRawJsonValueAsync(string.Empty).ContinueWithOnMainThread(task1 =>
+            reference.Child("Android").Child(to).Child("ArenasSettings").SetRawJsonValueAsync(string.Empty).ContinueWithOnMainThread(clearTask =>
            {
-               reference.Child("Android").Child(to).Child("ArenasSettings").SetRawJsonValueAsync(task2.Result.GetRawJsonValue());
+               reference.Child("Android").Child(to).Child("ArenasSettings").SetRawJsonValueAsync(readTask.Result.GetRawJsonValue());
                Camera.main.backgroundColor = Color.green;
            });
         });
@@ -92,11 +92,11 @@ public class SaveDataBase : MonoBehaviour
     {
         var task = reference.Child("Android").Child(version).Child("ArenasSettings").Child(from).GetValueAsync();
 
-        task.ContinueWith((task2) =>
+        task.ContinueWith((readTask) =>
         {
-            reference.Child("Android").Child(version).Child("ArenasSettings").Child(to).SetRawJsonValueAsync(string.Empty).ContinueWithOnMainThread(task1 =>
+            reference.Child("Android").Child(version).Child("ArenasSettings").Child(to).SetRawJsonValueAsync(string.Empty).ContinueWithOnMainThread(clearTask =>
            {
-               reference.Child("Android").Child(version).Child("ArenasSettings").Child(to).SetRawJsonValueAsync(task2.Result.GetRawJsonValue());
+               reference.Child("Android").Child(version).Child("ArenasSettings").Child(to).SetRawJsonValueAsync(readTask.Result.GetRawJsonValue());
                Camera.main.backgroundColor = Color.green;
            });
         });
@@ -104,15 +104,15 @@ public class SaveDataBase : MonoBehaviour
 
     private static void SaveCharacterPrices()
     {
-        var game = new CharacterDatabase.Costs();
+        var costs = new CharacterDatabase.Costs();
         var data = CharacterDatabase.Database;
         // One Cost per character, in the same order, pairing each character's internalId with its
         // cost.
-        game.cost = new CharacterDatabase.Costs.Cost[data.characters.Length];
+        costs.cost = new CharacterDatabase.Costs.Cost[data.characters.Length];
 
-        for (int i = 0; i < game.cost.Length; i++)
+        for (int i = 0; i < costs.cost.Length; i++)
         {
-            game.cost[i] = new CharacterDatabase.Costs.Cost
+            costs.cost[i] = new CharacterDatabase.Costs.Cost
             {
                 id = data.characters[i].internalId,
                 cost = data.characters[i].cost,
@@ -120,7 +120,7 @@ public class SaveDataBase : MonoBehaviour
         }
 
         reference.Child("Android").Child(version).Child("CharacterPrices").SetRawJsonValueAsync(string.Empty);
-        reference.Child("Android").Child(version).Child("CharacterPrices").SetRawJsonValueAsync(JsonUtility.ToJson(game));
+        reference.Child("Android").Child(version).Child("CharacterPrices").SetRawJsonValueAsync(JsonUtility.ToJson(costs));
     }
 
 
@@ -149,9 +149,9 @@ public class SaveDataBase : MonoBehaviour
 
     private static void SaveInApPrices()
     {
-        var game = InAppPurchasingManager.Costs;
+        var prices = InAppPurchasingManager.Costs;
         reference.Child("Android").Child(version).Child("InAppPrices").SetRawJsonValueAsync(string.Empty);
-        reference.Child("Android").Child(version).Child("InAppPrices").SetRawJsonValueAsync(JsonUtility.ToJson(game));
+        reference.Child("Android").Child(version).Child("InAppPrices").SetRawJsonValueAsync(JsonUtility.ToJson(prices));
     }
 
     private static void SaveRes()
