@@ -154,10 +154,10 @@ namespace Io.Assets.Scripts.Location.Arenas
                 Ads.AnaliticsManager.LogFaceBookEvent("CloseTutorialFirst");
                 Ads.AnaliticsManager.LogAnaliticsEvent(Ads.GoogleAnaliticEvent.Arena, "CloseTutorialFirst");
             }
-            var temp = GameManager.Instance.Find(GameManager.LevelArguments.ArenaName);
-            if (temp != null)
+            var arenaScene = GameManager.Instance.Find(GameManager.LevelArguments.ArenaName);
+            if (arenaScene != null)
             {
-                SceneManager.LoadSceneAsync(temp.Value.Value.ToString());
+                SceneManager.LoadSceneAsync(arenaScene.Value.Value.ToString());
                 LoadingPanel.Instance.Show(true);
             }
             else
@@ -265,21 +265,21 @@ namespace Io.Assets.Scripts.Location.Arenas
             Debug.DrawLine(playerPos, playerPos - new Vector3(0, 7), Color.red, 10f);
             Debug.DrawLine(playerPos, playerPos + new Vector3(7, 0), Color.red, 10f);
             Debug.DrawLine(playerPos, playerPos - new Vector3(7, 0), Color.red, 10f);
-            GameObject gP1 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy1"),
+            GameObject enemy1 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy1"),
                 playerPos + new Vector3(0, 7), Quaternion.Euler(0, 0, Random.Range(0, 360)));
-            StartCoroutine(PlayAnim(gP1.GetComponent<Animation>(), 0f));
+            StartCoroutine(PlayAnim(enemy1.GetComponent<Animation>(), 0f));
 
-            GameObject gP2 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy2"),
+            GameObject enemy2 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy2"),
                 playerPos - new Vector3(0, 7), Quaternion.Euler(0, 0, Random.Range(0, 360)));
-            StartCoroutine(PlayAnim(gP2.GetComponent<Animation>(), 2f));
+            StartCoroutine(PlayAnim(enemy2.GetComponent<Animation>(), 2f));
 
-            GameObject gP3 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy3"),
+            GameObject enemy3 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy3"),
                 playerPos + new Vector3(7, 0), Quaternion.Euler(0, 0, Random.Range(0, 360)));
-            StartCoroutine(PlayAnim(gP3.GetComponent<Animation>(), 4f));
+            StartCoroutine(PlayAnim(enemy3.GetComponent<Animation>(), 4f));
 
-            GameObject gP4 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy4"),
+            GameObject enemy4 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy4"),
                 playerPos - new Vector3(7, 0), Quaternion.Euler(0, 0, Random.Range(0, 360)));
-            StartCoroutine(PlayAnim(gP4.GetComponent<Animation>(), 6f));
+            StartCoroutine(PlayAnim(enemy4.GetComponent<Animation>(), 6f));
         }
 
         private void EnemyTutorialOnOnKillInstant()
@@ -309,10 +309,10 @@ namespace Io.Assets.Scripts.Location.Arenas
                 AnimationUI.Kill("TryAgain");
                 // The scene changes only after the ReadyToGo animation completes.
                 AnimationUI.Play("ReadyToGo", () => { 
-                    var temp = GameManager.Instance.Find(GameManager.LevelArguments.ArenaName);
-                    if (temp != null)
+                    var arenaScene = GameManager.Instance.Find(GameManager.LevelArguments.ArenaName);
+                    if (arenaScene != null)
                     {
-                        SceneManager.LoadSceneAsync(temp.Value.Value.ToString());
+                        SceneManager.LoadSceneAsync(arenaScene.Value.Value.ToString());
                         LoadingPanel.Instance.Show(true);
                     }
                     else
