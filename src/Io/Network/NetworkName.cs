@@ -101,8 +101,7 @@ namespace Io.Network
             result = Encriptor.Decrypt(result, Encoding.UTF8.GetBytes("NAMES_KEY_PLACEHOLDER"));
             // Splits on both Windows and Unix line endings. Empty entries are kept, so a trailing
             // newline can yield an empty name.
-            string[] arrayResult = Encoding.UTF8.GetString(result).Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
-            return arrayResult;
+            return Encoding.UTF8.GetString(result).Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
         }
     }
 }
