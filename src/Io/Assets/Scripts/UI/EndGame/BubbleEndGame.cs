@@ -82,11 +82,11 @@ namespace Io.Assets.Scripts.UI.EndGame
             if (!starsAnimEnd)
             {
                 // Fraction of the count-up done, e.g. 0.5 s into a 2 s animation gives 0.5.
-                float prsnt = (Time.realtimeSinceStartup - startStarsTime) / addStarsAnimationTime;
+                float progress = (Time.realtimeSinceStartup - startStarsTime) / addStarsAnimationTime;
                 // Once the fraction reaches 1 the exact total is written.
-                if (prsnt < 1f)
+                if (progress < 1f)
                 {
-                    starsCount.text = Mathf.FloorToInt(initialStars + additionalStars * prsnt).ToString();
+                    starsCount.text = Mathf.FloorToInt(initialStars + additionalStars * progress).ToString();
                 }
                 else
                 {
