@@ -109,10 +109,9 @@ namespace Io.Assets.Scripts.Location.Arenas
         public override PlayerController CreatePlayer(BasePlayerInfo playerInfo)
         {
             PlayerController player = base.CreatePlayer(playerInfo);
-            BasePlayerInfo playerInfo1 = player.PlayerInfo;
             // The tutorial player gets the empty Guid string as its character id instead of a
             // pooled character.
-            playerInfo1.characterId = System.Guid.Empty.ToString();
+            player.PlayerInfo.characterId = System.Guid.Empty.ToString();
             return player;
         }
 
@@ -155,10 +154,10 @@ namespace Io.Assets.Scripts.Location.Arenas
                 Ads.AnaliticsManager.LogFaceBookEvent("CloseTutorialFirst");
                 Ads.AnaliticsManager.LogAnaliticsEvent(Ads.GoogleAnaliticEvent.Arena, "CloseTutorialFirst");
             }
-            var temp = GameManager.Instance.Find(GameManager.LevelArguments.ArenaName);
-            if (temp != null)
+            var arenaScene = GameManager.Instance.Find(GameManager.LevelArguments.ArenaName);
+            if (arenaScene != null)
             {
-                SceneManager.LoadSceneAsync(temp.Value.Value.ToString());
+                SceneManager.LoadSceneAsync(arenaScene.Value.Value.ToString());
                 LoadingPanel.Instance.Show(true);
             }
             else
@@ -167,7 +166,7 @@ namespace Io.Assets.Scripts.Location.Arenas
                 {
                     Io.Location.Arenas.ArenaHelper.currentArena.EndGame();
                 }
-                SceneManager.LoadSceneAsync(1);
+                SceneManager.LoadSceneAsync((int)SceneData.SceneList.RestartMenu);
                 LoadingPanel.Instance.Show(true);
             }
         }
@@ -249,7 +248,7 @@ namespace Io.Assets.Scripts.Location.Arenas
         private System.Collections.IEnumerator SpawnEnemies()
         {
             yield return new WaitForSecondsRealtime(1f);
-            Vector3 playerPos = (Vector3) BasePlayer.localPlayer.Position;
+            Vector3 playerPos = BasePlayer.localPlayer.Position;
             // If the player is within 15 units of the arena edge, the centre is moved 15 units
             // inward so no spawn lands outside. For a 100-wide back object, x = 40 moves to 25.
             if (Mathf.Abs(playerPos.x) + 15f > backObject.localScale.x/2)
@@ -266,21 +265,21 @@ namespace Io.Assets.Scripts.Location.Arenas
             Debug.DrawLine(playerPos, playerPos - new Vector3(0, 7), Color.red, 10f);
             Debug.DrawLine(playerPos, playerPos + new Vector3(7, 0), Color.red, 10f);
             Debug.DrawLine(playerPos, playerPos - new Vector3(7, 0), Color.red, 10f);
-            GameObject gP1 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy1"),
+            GameObject enemy1 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy1"),
                 playerPos + new Vector3(0, 7), Quaternion.Euler(0, 0, Random.Range(0, 360)));
-            StartCoroutine(PlayAnim(gP1.GetComponent<Animation>(), 0f));
+            StartCoroutine(PlayAnim(enemy1.GetComponent<Animation>(), 0f));
 
-            GameObject gP2 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy2"),
+            GameObject enemy2 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy2"),
                 playerPos - new Vector3(0, 7), Quaternion.Euler(0, 0, Random.Range(0, 360)));
-            StartCoroutine(PlayAnim(gP2.GetComponent<Animation>(), 2f));
+            StartCoroutine(PlayAnim(enemy2.GetComponent<Animation>(), 2f));
 
-            GameObject gP3 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy3"),
+            GameObject enemy3 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy3"),
                 playerPos + new Vector3(7, 0), Quaternion.Euler(0, 0, Random.Range(0, 360)));
-            StartCoroutine(PlayAnim(gP3.GetComponent<Animation>(), 4f));
+            StartCoroutine(PlayAnim(enemy3.GetComponent<Animation>(), 4f));
 
-            GameObject gP4 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy4"),
+            GameObject enemy4 = Instantiate(Resources.Load<GameObject>("Prefabs/Bots/EnemiesPref/Enemy4"),
                 playerPos - new Vector3(7, 0), Quaternion.Euler(0, 0, Random.Range(0, 360)));
-            StartCoroutine(PlayAnim(gP4.GetComponent<Animation>(), 6f));
+            StartCoroutine(PlayAnim(enemy4.GetComponent<Animation>(), 6f));
         }
 
         private void EnemyTutorialOnOnKillInstant()
@@ -310,10 +309,10 @@ namespace Io.Assets.Scripts.Location.Arenas
                 AnimationUI.Kill("TryAgain");
                 // The scene changes only after the ReadyToGo animation completes.
                 AnimationUI.Play("ReadyToGo", () => { 
-                    var temp = GameManager.Instance.Find(GameManager.LevelArguments.ArenaName);
-                    if (temp != null)
+                    var arenaScene = GameManager.Instance.Find(GameManager.LevelArguments.ArenaName);
+                    if (arenaScene != null)
                     {
-                        SceneManager.LoadSceneAsync(temp.Value.Value.ToString());
+                        SceneManager.LoadSceneAsync(arenaScene.Value.Value.ToString());
                         LoadingPanel.Instance.Show(true);
                     }
                     else
@@ -322,7 +321,7 @@ namespace Io.Assets.Scripts.Location.Arenas
                         {
                             Io.Location.Arenas.ArenaHelper.currentArena.EndGame();
                         }
-                        SceneManager.LoadSceneAsync(1);
+                        SceneManager.LoadSceneAsync((int)SceneData.SceneList.RestartMenu);
                         LoadingPanel.Instance.Show(true);
                     }
                 });
