@@ -98,19 +98,19 @@ namespace Io.UI
 			// renderers beyond the count are destroyed.
 			if (this.character.tailsLengt > 0)
 			{
-				SpriteRenderer[] array = new SpriteRenderer[this.character.tailsLengt];
+				SpriteRenderer[] keptTails = new SpriteRenderer[this.character.tailsLengt];
 				for (int j = 0; j < this.tails.Length; j++)
 				{
 					if (j < this.character.tailsLengt)
 					{
-						array[j] = this.tails[j];
+						keptTails[j] = this.tails[j];
 					}
 					else
 					{
 						UnityEngine.Object.Destroy(this.tails[j].gameObject);
 					}
 				}
-				this.tails = array;
+				this.tails = keptTails;
 			}
 			// Every tail except the last gets the tail sprite, and the last gets lastTail, so at
 			// least one tail must remain.
@@ -125,58 +125,58 @@ namespace Io.UI
 			for (int l = 0; l < this.character.weapons.Length; l++)
 			{
 				CharacterDatabase.Weapon weapon = this.character.weapons[l];
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("WeaponNew"));
-				gameObject.name += l;
-				this.weaponTransforms[l] = gameObject.transform;
+				GameObject weaponObject = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("WeaponNew"));
+				weaponObject.name += l;
+				this.weaponTransforms[l] = weaponObject.transform;
 				// Weapons attach either to the head or to the last tail.
-				gameObject.transform.SetParent((weapon.connectTo == CharacterDatabase.Weapon.ConnectTo.Head) ? this.headRenderer.transform : this.tails[this.tails.Length - 1].transform);
-				gameObject.transform.localEulerAngles = new Vector3(0f, 0f, weapon.rotation);
+				weaponObject.transform.SetParent((weapon.connectTo == CharacterDatabase.Weapon.ConnectTo.Head) ? this.headRenderer.transform : this.tails[this.tails.Length - 1].transform);
+				weaponObject.transform.localEulerAngles = new Vector3(0f, 0f, weapon.rotation);
 				int initialCount = weapon.initialCount;
-				MeshRenderer componentInChildren = gameObject.GetComponentInChildren<MeshRenderer>();
-				componentInChildren.sharedMaterial = this.defaultWeaponMaterialCopy;
+				MeshRenderer meshRenderer = weaponObject.GetComponentInChildren<MeshRenderer>();
+				meshRenderer.sharedMaterial = this.defaultWeaponMaterialCopy;
 				// Head weapons draw on the Weapon layer at order 0, and tail weapons on the Tail
 				// layer at -100.
 				if (weapon.connectTo == CharacterDatabase.Weapon.ConnectTo.Head)
 				{
-					componentInChildren.sortingLayerName = "Weapon";
-					componentInChildren.sortingOrder = 0;
+					meshRenderer.sortingLayerName = "Weapon";
+					meshRenderer.sortingOrder = 0;
 				}
 				else
 				{
-					componentInChildren.sortingLayerName = "Tail";
-					componentInChildren.sortingOrder = -100;
+					meshRenderer.sortingLayerName = "Tail";
+					meshRenderer.sortingOrder = -100;
 				}
-				// num is the sprite's height in world units, capped at 1. Example: a 64 px high
+				// spriteHeight is the sprite's height in world units, capped at 1. Example: a 64 px high
 				// sprite at 100 ppu gives 0.64, and a 200 px one gives 1.
-				float num = Mathf.Min(1f, weapon.sprite.rect.height / weapon.sprite.pixelsPerUnit);
-				// Shifts the weapon back along its rotated up axis by half of num, so its base
-				// sits at weapon.position, then scales by 100/head ppu. Example: rotation 0, num
+				float spriteHeight = Mathf.Min(1f, weapon.sprite.rect.height / weapon.sprite.pixelsPerUnit);
+				// Shifts the weapon back along its rotated up axis by half of spriteHeight, so its base
+				// sits at weapon.position, then scales by 100/head ppu. Example: rotation 0, spriteHeight
 				// 0.64, position (0,1) and head ppu 100 give (0,0.68).
-				gameObject.transform.localPosition = (weapon.position - (Vector2)(Quaternion.Euler(0f, 0f, weapon.rotation) * Vector3.up * num / 2f)) * (100f / this.character.head.pixelsPerUnit);
-				// The width follows the sprite's aspect ratio times size.y times num, capped at
-				// 0.7. Example: a 32x64 sprite with size.y 1 and num 0.64 gives 0.32.
-				float x = Mathf.Min(0.7f, weapon.sprite.rect.width * weapon.size.y * num / weapon.sprite.rect.height);
+				weaponObject.transform.localPosition = (weapon.position - (Vector2)(Quaternion.Euler(0f, 0f, weapon.rotation) * Vector3.up * spriteHeight / 2f)) * (100f / this.character.head.pixelsPerUnit);
+				// The width follows the sprite's aspect ratio times size.y times spriteHeight, capped at
+				// 0.7. Example: a 32x64 sprite with size.y 1 and spriteHeight 0.64 gives 0.32.
+				float x = Mathf.Min(0.7f, weapon.sprite.rect.width * weapon.size.y * spriteHeight / weapon.sprite.rect.height);
 				// The Y scale is multiplied by initialCount, so repeated copies stretch along the
 				// weapon's length; Z is taken from this cell's own scale.
-				gameObject.transform.localScale = new Vector3(x, weapon.size.y * num * (float)initialCount, base.transform.localScale.z);
+				weaponObject.transform.localScale = new Vector3(x, weapon.size.y * spriteHeight * (float)initialCount, base.transform.localScale.z);
 				MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
 				this.weaponProperties[l] = materialPropertyBlock;
 				Sprite sprite = weapon.sprite;
 				materialPropertyBlock.SetTexture("_MainTex", sprite.texture);
 				materialPropertyBlock.SetFloat("_Count", (float)weapon.initialCount);
-				materialPropertyBlock.SetFloat("_On", weapon.distance / num);
+				materialPropertyBlock.SetFloat("_On", weapon.distance / spriteHeight);
 				materialPropertyBlock.SetFloat("_FlipX", weapon.flipX ? 1f : 0f);
 				// _Offset holds the sprite's rectangle within its texture in 0 to 1 UV terms.
 				materialPropertyBlock.SetVector("_Offset", new Vector4(sprite.textureRect.xMin / (float)sprite.texture.width, sprite.textureRect.yMin / (float)sprite.texture.height, sprite.textureRect.xMax / (float)sprite.texture.width, sprite.textureRect.yMax / (float)sprite.texture.height));
-				componentInChildren.SetPropertyBlock(materialPropertyBlock);
-				CircleCollider2D circleCollider2D = gameObject.gameObject.GetComponent<CircleCollider2D>();
+				meshRenderer.SetPropertyBlock(materialPropertyBlock);
+				CircleCollider2D circleCollider2D = weaponObject.GetComponent<CircleCollider2D>();
 				this.weaponColliders[l] = circleCollider2D;
-				// initialCount cancels out, leaving num/distance/2.6. Example: num 0.64 and
+				// initialCount cancels out, leaving spriteHeight/distance/2.6. Example: spriteHeight 0.64 and
 				// distance 0.5 give about 0.49.
-				circleCollider2D.offset = new Vector2(0f, (float)initialCount / ((float)initialCount * weapon.distance / num)) / 2.6f;
+				circleCollider2D.offset = new Vector2(0f, (float)initialCount / ((float)initialCount * weapon.distance / spriteHeight)) / 2.6f;
 				// Dividing by the Y scale keeps the radius times the Y scale at 0.225.
-				circleCollider2D.radius = 0.1f / gameObject.transform.localScale.y * 2.25f;
-				gameObject.gameObject.layer = LayerMask.NameToLayer("Weapon");
+				circleCollider2D.radius = 0.1f / weaponObject.transform.localScale.y * 2.25f;
+				weaponObject.layer = LayerMask.NameToLayer("Weapon");
 			}
 			this.tailChainDistanceMin = this.playerProperties.tailChainDistanceMin * 100f / this.character.head.pixelsPerUnit;
 			this.tailChainDistanceMax = this.playerProperties.tailChainDistanceMax * 100f / this.character.head.pixelsPerUnit;
@@ -194,35 +194,35 @@ namespace Io.UI
 				for (int m = 0; m < this.character.characterParticles.Length; m++)
 				{
 					CharacterDatabase.CharacterParticle characterParticle = this.character.characterParticles[m];
-					GameObject gameObject2;
+					GameObject particleObject;
 					switch (characterParticle.connectTo)
 					{
 					case CharacterDatabase.CharacterParticle.ConnectTo.Head:
-						gameObject2 = UnityEngine.Object.Instantiate<GameObject>(characterParticle.particles, this.headRenderer.transform);
+						particleObject = UnityEngine.Object.Instantiate<GameObject>(characterParticle.particles, this.headRenderer.transform);
 						break;
 					case CharacterDatabase.CharacterParticle.ConnectTo.Weapon:
 						// weponIndex reads weaponTransforms, so the weapon loop above must run
 						// first.
-						gameObject2 = UnityEngine.Object.Instantiate<GameObject>(characterParticle.particles, this.weaponTransforms[characterParticle.weponIndex]);
+						particleObject = UnityEngine.Object.Instantiate<GameObject>(characterParticle.particles, this.weaponTransforms[characterParticle.weponIndex]);
 						break;
 					case CharacterDatabase.CharacterParticle.ConnectTo.Tail:
-						gameObject2 = UnityEngine.Object.Instantiate<GameObject>(characterParticle.particles, this.tails[this.tails.Length - 1].transform);
+						particleObject = UnityEngine.Object.Instantiate<GameObject>(characterParticle.particles, this.tails[this.tails.Length - 1].transform);
 						break;
 					default:
 						throw new ArgumentOutOfRangeException();
 					}
-					this.particleTransfroms[m] = gameObject2.transform;
-					gameObject2.name += m;
-					gameObject2.transform.localPosition = characterParticle.particlesPosition;
-					gameObject2.transform.localRotation = Quaternion.Euler(characterParticle.particlesRotation);
-					ParticleSystem[] componentsInChildren = gameObject2.GetComponentsInChildren<ParticleSystem>();
-					for (int i = 0; i < componentsInChildren.Length; i++)
+					this.particleTransfroms[m] = particleObject.transform;
+					particleObject.name += m;
+					particleObject.transform.localPosition = characterParticle.particlesPosition;
+					particleObject.transform.localRotation = Quaternion.Euler(characterParticle.particlesRotation);
+					ParticleSystem[] particleSystems = particleObject.GetComponentsInChildren<ParticleSystem>();
+					for (int i = 0; i < particleSystems.Length; i++)
 					{
 						// All child systems are collected and played individually, so each Play
 						// skips its children.
-						componentsInChildren[i].Play(false);
+						particleSystems[i].Play(false);
 					}
-					this.particles.AddRange(componentsInChildren);
+					this.particles.AddRange(particleSystems);
 				}
 				return;
 			}
