@@ -87,10 +87,10 @@ namespace Io.UI
 			}
 			// A separate PlayerPrefs counter of shows; the logged value is the count before this
 			// show.
-			int @int = PlayerPrefs.GetInt("RateUs", 0);
-			AnaliticsManager.LogAnaliticsEvent(GoogleAnaliticEvent.RateUs, "ShowCount", "ShowCount", @int);
-			@int++;
-			PlayerPrefs.SetInt("RateUs", @int);
+			int showCount = PlayerPrefs.GetInt("RateUs", 0);
+			AnaliticsManager.LogAnaliticsEvent(GoogleAnaliticEvent.RateUs, "ShowCount", "ShowCount", showCount);
+			showCount++;
+			PlayerPrefs.SetInt("RateUs", showCount);
 			RatePanel panel = Instance;
 			panel.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 			panel.targetGameObject.SetActive(value: true);
@@ -137,11 +137,11 @@ namespace Io.UI
 				result(true);
 				return;
 			}
-			RatePanel instance = Io.UI.RatePanel.Instance;
-			instance.rateResult = result;
-			instance.targetGameObject.SetActive(value: false);
-			instance.isRate = true;
-			instance.rateTime = Time.realtimeSinceStartup;
+			RatePanel panel = Instance;
+			panel.rateResult = result;
+			panel.targetGameObject.SetActive(value: false);
+			panel.isRate = true;
+			panel.rateTime = Time.realtimeSinceStartup;
 			GameManager.BackgroundMode = GameManager.BackgroundWorkMode.Long;
 			Application.OpenURL(GameSettings.Loaded.rateSettings.url);
 		}

@@ -71,10 +71,10 @@ namespace Io.UI
 			}
 			// When the key is unregistered, this falls back to a scene search by component type
 			// and returns null if nothing is found.
-			UnityEngine.Object @object = UnityEngine.Object.FindObjectOfType(component);
-			if (@object != null)
+			UnityEngine.Object found = UnityEngine.Object.FindObjectOfType(component);
+			if (found != null)
 			{
-				return (@object as MonoBehaviour).GetComponent<UILayout>();
+				return (found as MonoBehaviour).GetComponent<UILayout>();
 			}
 			return null;
 		}

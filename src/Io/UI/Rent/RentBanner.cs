@@ -37,19 +37,19 @@ namespace Io.UI.Rent
 			{
 				return Io.UI.Rent.RentBanner.existingRentBanner;
 			}
-			RectTransform component = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("UIPrefabs/Rent/RentBanner")).GetComponent<RectTransform>();
-			component.SetParent(parent);
+			RectTransform bannerRect = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("UIPrefabs/Rent/RentBanner")).GetComponent<RectTransform>();
+			bannerRect.SetParent(parent);
 			// Team modes place the banner lower, at y 135 instead of 204.
 			if (ArenaHelper.currentMode == Mode.Team2 || ArenaHelper.currentMode == Mode.Team3 || ArenaHelper.currentMode == Mode.Team4)
 			{
-				component.anchoredPosition = new Vector2(-73f, 135f);
+				bannerRect.anchoredPosition = new Vector2(-73f, 135f);
 			}
 			else
 			{
-				component.anchoredPosition = new Vector2(-73f, 204f);
+				bannerRect.anchoredPosition = new Vector2(-73f, 204f);
 			}
-			component.localScale = new Vector3(1f, 1f, 1f);
-			Io.UI.Rent.RentBanner.existingRentBanner = component.GetComponent<RentBanner>();
+			bannerRect.localScale = new Vector3(1f, 1f, 1f);
+			Io.UI.Rent.RentBanner.existingRentBanner = bannerRect.GetComponent<RentBanner>();
 			return Io.UI.Rent.RentBanner.existingRentBanner;
 		}
 
@@ -92,8 +92,8 @@ namespace Io.UI.Rent
 		{
 			// Update reads rentChar, which Show assigns. The difference is in ticks of 100 ns, and
 			// a negative value means the rent has expired.
-			long num = this.rentChar.endRentTime - DateTime.UtcNow.Ticks;
-			if (num < 0L)
+			long ticksLeft = this.rentChar.endRentTime - DateTime.UtcNow.Ticks;
+			if (ticksLeft < 0L)
 			{
 				this.characterCell = this.characterCell.Drop();
 				base.gameObject.SetActive(false);
@@ -106,10 +106,10 @@ namespace Io.UI.Rent
 				this.isCharacterInitialized = false;
 				return;
 			}
-			if (num > 0L)
+			if (ticksLeft > 0L)
 			{
 				// Example: 90 seconds left is 900,000,000 ticks, which formats as "01:30".
-				this.timer.text = new DateTime(num).ToString("mm:ss");
+				this.timer.text = new DateTime(ticksLeft).ToString("mm:ss");
 				return;
 			}
 			this.timer.text = "00:00";
