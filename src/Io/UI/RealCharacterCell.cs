@@ -158,22 +158,22 @@ namespace Io.UI
 				float x = Mathf.Min(0.7f, weapon.sprite.rect.width * weapon.size.y * spriteHeight / weapon.sprite.rect.height);
 				// The Y scale is multiplied by initialCount, so repeated copies stretch along the
 				// weapon's length; Z is taken from this cell's own scale.
-				weaponObject.transform.localScale = new Vector3(x, weapon.size.y * spriteHeight * (float)initialCount, base.transform.localScale.z);
+				weaponObject.transform.localScale = new Vector3(x, weapon.size.y * spriteHeight * initialCount, base.transform.localScale.z);
 				MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
 				this.weaponProperties[l] = materialPropertyBlock;
 				Sprite sprite = weapon.sprite;
 				materialPropertyBlock.SetTexture("_MainTex", sprite.texture);
-				materialPropertyBlock.SetFloat("_Count", (float)weapon.initialCount);
+				materialPropertyBlock.SetFloat("_Count", weapon.initialCount);
 				materialPropertyBlock.SetFloat("_On", weapon.distance / spriteHeight);
 				materialPropertyBlock.SetFloat("_FlipX", weapon.flipX ? 1f : 0f);
 				// _Offset holds the sprite's rectangle within its texture in 0 to 1 UV terms.
-				materialPropertyBlock.SetVector("_Offset", new Vector4(sprite.textureRect.xMin / (float)sprite.texture.width, sprite.textureRect.yMin / (float)sprite.texture.height, sprite.textureRect.xMax / (float)sprite.texture.width, sprite.textureRect.yMax / (float)sprite.texture.height));
+				materialPropertyBlock.SetVector("_Offset", new Vector4(sprite.textureRect.xMin / sprite.texture.width, sprite.textureRect.yMin / sprite.texture.height, sprite.textureRect.xMax / sprite.texture.width, sprite.textureRect.yMax / sprite.texture.height));
 				meshRenderer.SetPropertyBlock(materialPropertyBlock);
 				CircleCollider2D circleCollider2D = weaponObject.GetComponent<CircleCollider2D>();
 				this.weaponColliders[l] = circleCollider2D;
 				// initialCount cancels out, leaving spriteHeight/distance/2.6. Example: spriteHeight 0.64 and
 				// distance 0.5 give about 0.49.
-				circleCollider2D.offset = new Vector2(0f, (float)initialCount / ((float)initialCount * weapon.distance / spriteHeight)) / 2.6f;
+				circleCollider2D.offset = new Vector2(0f, initialCount / (initialCount * weapon.distance / spriteHeight)) / 2.6f;
 				// Dividing by the Y scale keeps the radius times the Y scale at 0.225.
 				circleCollider2D.radius = 0.1f / weaponObject.transform.localScale.y * 2.25f;
 				weaponObject.layer = LayerMask.NameToLayer("Weapon");
@@ -183,7 +183,7 @@ namespace Io.UI
 			if (this.character.tailsLengt > 0)
 			{
 				// Example: 5 tails divide the maximum by 1, and 10 tails halve it.
-				this.tailChainDistanceMax /= 0.2f * (float)this.character.tailsLengt;
+				this.tailChainDistanceMax /= 0.2f * this.character.tailsLengt;
 			}
 			this.particles = new List<ParticleSystem>();
 			// Particles are built in edit mode whenever drawParticles is set; in play mode they
