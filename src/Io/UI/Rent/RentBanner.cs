@@ -37,7 +37,7 @@ namespace Io.UI.Rent
 			{
 				return Io.UI.Rent.RentBanner.existingRentBanner;
 			}
-			RectTransform bannerRect = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("UIPrefabs/Rent/RentBanner")).GetComponent<RectTransform>();
+			RectTransform bannerRect = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>(rentBannerPath)).GetComponent<RectTransform>();
 			bannerRect.SetParent(parent);
 			// Team modes place the banner lower, at y 135 instead of 204.
 			if (ArenaHelper.currentMode == Mode.Team2 || ArenaHelper.currentMode == Mode.Team3 || ArenaHelper.currentMode == Mode.Team4)
