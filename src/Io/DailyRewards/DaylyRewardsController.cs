@@ -46,7 +46,7 @@ namespace Io.DailyRewards
 			}
 			// The panel opens automatically only in the "Main" scene and only while this save
 			// delay is negative.
-			if (Io.Helpers.SaveSystem.Saver.GetCurrenetSave().delayInGameOverToShowDailyInMenu < 0)
+			if (Saver.GetCurrenetSave().delayInGameOverToShowDailyInMenu < 0)
 			{
 				if (SceneManager.GetActiveScene().name == "Main")
 				{

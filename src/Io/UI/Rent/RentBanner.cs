@@ -33,9 +33,9 @@ namespace Io.UI.Rent
 
 		public static RentBanner CreateBanner(RectTransform parent)
 		{
-			if (Io.UI.Rent.RentBanner.existingRentBanner != null)
+			if (existingRentBanner != null)
 			{
-				return Io.UI.Rent.RentBanner.existingRentBanner;
+				return existingRentBanner;
 			}
 			RectTransform bannerRect = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>(rentBannerPath)).GetComponent<RectTransform>();
 			bannerRect.SetParent(parent);
@@ -49,8 +49,8 @@ namespace Io.UI.Rent
 				bannerRect.anchoredPosition = new Vector2(-73f, 204f);
 			}
 			bannerRect.localScale = new Vector3(1f, 1f, 1f);
-			Io.UI.Rent.RentBanner.existingRentBanner = bannerRect.GetComponent<RentBanner>();
-			return Io.UI.Rent.RentBanner.existingRentBanner;
+			existingRentBanner = bannerRect.GetComponent<RentBanner>();
+			return existingRentBanner;
 		}
 
 		public void Show()
