@@ -87,8 +87,7 @@ public class NewCharacterCell : MonoBehaviour
 
 		var wanted = 70 * hhead.canvas.scaleFactor / 1.7f;
 
-		var actual = wanted;
-		tailCore.transform.position = head.transform.position - head.transform.up * actual * (transform.localScale.x / 28.5f) * 0;
+		tailCore.transform.position = head.transform.position - head.transform.up * wanted * (transform.localScale.x / 28.5f) * 0;
 
 		// Removes the first 9 - tailsLengt children, e.g. tailsLengt 5 removes four.
 		// DestroyImmediate is used so GetChild and childCount see the change at once in the lines

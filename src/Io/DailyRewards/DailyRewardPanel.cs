@@ -268,8 +268,7 @@ namespace Io.DailyRewards
 
 				var instCell = Instantiate(cell, contentPanel).GetComponent<DailyRewardCell>();
 				instCell.transform.localScale = scale;
-				var count = i;
-				instCell.Init(time, save.rewards[count], count, this);
+				instCell.Init(time, save.rewards[i], i, this);
 				if (i >= 2)
 					yield return null;
 			}

@@ -51,8 +51,7 @@ namespace Io.UI
 					}
 					GameObject panelObject = Instantiate(Resources.Load<GameObject>("UIPrefabs/RatePanel"), Vector3.zero, Quaternion.identity, canvas.transform);
 					panelObject.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-					RatePanel component = panelObject.GetComponent<RatePanel>();
-					instance = component;
+					instance = panelObject.GetComponent<RatePanel>();
 				}
 				return instance;
 			}
