@@ -17,7 +17,7 @@ namespace Io.UI.Rent
     /// </summary>
     public class MiniGameBanner : MonoBehaviour
     {
-        private const string rentBannerPath = "UIPrefabs/MiniGame/MiniGameBanner";
+        private const string bannerPath = "UIPrefabs/MiniGame/MiniGameBanner";
         [SerializeField]
         private Text timer;
         [SerializeField]
@@ -31,7 +31,7 @@ namespace Io.UI.Rent
         [NonSerialized]
         Save save;
         bool isReadyToShow;
-        static MiniGameBanner existingRentBanner;
+        static MiniGameBanner existingBanner;
         bool isStarting;
         /// <summary>
         /// Only one banner ever exists. Later calls show the cached one, and non-end-game or Duel
@@ -44,12 +44,12 @@ namespace Io.UI.Rent
                 Hide();
                 return;
             }
-            if (existingRentBanner != null)
+            if (existingBanner != null)
             {
-                existingRentBanner.Show();
+                existingBanner.Show();
                 return;
             }
-            var obj = Instantiate(Resources.Load<GameObject>(rentBannerPath));
+            var obj = Instantiate(Resources.Load<GameObject>(bannerPath));
             var rectTransform = obj.GetComponent<RectTransform>();
             rectTransform.SetParent(parent);
             rectTransform.localScale = new Vector3(.85f, .85f, .85f);
@@ -67,17 +67,17 @@ namespace Io.UI.Rent
             }
             rectTransform.anchoredPosition = new Vector2(-116, y);
           
-            existingRentBanner = obj.GetComponent<MiniGameBanner>();
-            existingRentBanner.isReadyToShow = isReadyToShow;
-            existingRentBanner.Show();
+            existingBanner = obj.GetComponent<MiniGameBanner>();
+            existingBanner.isReadyToShow = isReadyToShow;
+            existingBanner.Show();
            
         }
 
         public static void Hide()
         {
-            if (existingRentBanner!=null)
+            if (existingBanner!=null)
             {
-                existingRentBanner.gameObject.SetActive(false);
+                existingBanner.gameObject.SetActive(false);
             }
         }
 

@@ -15,8 +15,8 @@ namespace Io.UI.Rent
     /// </summary>
     public class MiniGamePopUp : MonoBehaviour
     {
-        private const string rentPopUpPath = "UIPrefabs/MiniGame/MiniGamePopUp";
-        private static MiniGamePopUp rentPopUp;
+        private const string popUpPath = "UIPrefabs/MiniGame/MiniGamePopUp";
+        private static MiniGamePopUp popUp;
         
         [SerializeField]
         Animation animation;
@@ -24,9 +24,9 @@ namespace Io.UI.Rent
 
         public static void CreatePanel(Transform parent)
         {
-            if (rentPopUp == null)
+            if (popUp == null)
             {
-                var obj = Instantiate(Resources.Load<GameObject>(rentPopUpPath));
+                var obj = Instantiate(Resources.Load<GameObject>(popUpPath));
                 var rectTransform = obj.GetComponent<RectTransform>();
                 if (rectTransform == null)
                 {
@@ -39,14 +39,14 @@ namespace Io.UI.Rent
                 rectTransform.offsetMin = new Vector2(0, 0);
                 rectTransform.offsetMax = new Vector2(0, 0);
                 rectTransform.localScale = new Vector3(1, 1, 1);
-                rentPopUp = obj.GetComponent<MiniGamePopUp>();
-                if (rentPopUp == null)
+                popUp = obj.GetComponent<MiniGamePopUp>();
+                if (popUp == null)
                 {
-                    rentPopUp = obj.AddComponent<MiniGamePopUp>();
+                    popUp = obj.AddComponent<MiniGamePopUp>();
                 }
             }
             AdsManager.Instance.HideBanner();
-            rentPopUp.gameObject.SetActive(true);
+            popUp.gameObject.SetActive(true);
             SoundManager.Play(SoundType.OnOpenDayly);
             Saver.SaveSave(false);
         }
@@ -86,7 +86,7 @@ namespace Io.UI.Rent
         /// <summary>
         /// Same bookkeeping as MiniGameBanner.StartGame: it records the current arena, loads
         /// "Bubbles", schedules the next bonus from the play count, then increases the count and
-        /// saves. The popup destroys itself, so rentPopUp becomes null and the next CreatePanel
+        /// saves. The popup destroys itself, so popUp becomes null and the next CreatePanel
         /// builds a new one.
         /// </summary>
         public void Ok()
