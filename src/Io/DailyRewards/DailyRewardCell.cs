@@ -285,9 +285,9 @@ namespace Io.DailyRewards
                     ShowAnim(moveToCell);
                     // The claim time and the flag are saved before the reward is granted. That
                     // claim time drives the next cell's countdown.
-                    Save temp = Saver.GetCurrenetSave();
-                    temp.delayInGameOverToShowDailyInMenu = -100;
-                    temp.lastInGameTimeDaily = RealDateTime.Now.Ticks;
+                    Save save = Saver.GetCurrenetSave();
+                    save.delayInGameOverToShowDailyInMenu = -100;
+                    save.lastInGameTimeDaily = RealDateTime.Now.Ticks;
                     Saver.SaveSave();
                     GetRevard(reward, currentDay);
                     break;

@@ -56,26 +56,26 @@ namespace Io.DailyRewards
         {
             // Must run before GetCharForDay, which reads internalIdToChar.
             CharacterDatabase.CreateLevelToChar();
-            var foo = new DailyReward[30];
+            var rewards = new DailyReward[30];
             for (int i = 1; i <= 30; i++)
             {
                 // A character day whose character is already owned falls back to that day's coin
                 // amount, so no slot is left null.
                 if (i % 3 == 0)
                 {
-                    var cahr = GetCharForDay(i, save);
-                    if (cahr != null)
+                    var characterId = GetCharForDay(i, save);
+                    if (characterId != null)
                     {
-                        foo[i - 1] = new DailyReward()
+                        rewards[i - 1] = new DailyReward()
                         {
                             type = DailyRewardType.Character,
-                            revard = cahr
+                            revard = characterId
                         };
                        
                     }
                     else
                     {
-                        foo[i - 1] = new DailyReward()
+                        rewards[i - 1] = new DailyReward()
                         {
                             type = DailyRewardType.Coins,
                             revard = GetCoinsForDay(i)
@@ -84,7 +84,7 @@ namespace Io.DailyRewards
                 }
                 else
                 {
-                    foo[i - 1] = new DailyReward()
+                    rewards[i - 1] = new DailyReward()
                     {
                         type = DailyRewardType.Coins,
                         revard = GetCoinsForDay(i)
@@ -93,7 +93,7 @@ namespace Io.DailyRewards
                 }
             }
 
-            save.rewards = foo;
+            save.rewards = rewards;
         }
 
         /// <summary>
@@ -105,12 +105,12 @@ namespace Io.DailyRewards
             if (chars.ContainsKey(day))
             {
                 var id = chars[day];
-                var cahr = CharacterDatabase.Database.internalIdToChar[id];
-                if ( save.openedCharacters.Contains(cahr.id))
+                var character = CharacterDatabase.Database.internalIdToChar[id];
+                if ( save.openedCharacters.Contains(character.id))
                 {
                     return null;
                 }
-                return cahr.id;
+                return character.id;
             }
 
             return null;
