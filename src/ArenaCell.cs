@@ -60,7 +60,7 @@ public class ArenaCell : MonoBehaviour
         nameText2.text = (Io.Localization.LocalizationManager.loadedLang == SystemLanguage.Russian ? "Арена " : "Arena ") + (selfSettings.ArenaLevel + 1);
         // Unlock progress is stored per mode, so the saved arena index is read from the slot that
         // matches the current mode.
-        int currentsa = 0;
+        int savedArena = 0;
         switch (Io.Location.Arenas.ArenaHelper.currentMode)
         {
             case Io.Location.Arenas.Mode.Classic:
@@ -70,13 +70,13 @@ public class ArenaCell : MonoBehaviour
             case Io.Location.Arenas.Mode.Team4:
             case Io.Location.Arenas.Mode.DeathMatch:
             case Io.Location.Arenas.Mode.Offline:
-                currentsa = Io.Helpers.SaveSystem.Saver.GetCurrenetSave().currentArena;
+                savedArena = Io.Helpers.SaveSystem.Saver.GetCurrenetSave().currentArena;
                 break;
             case Io.Location.Arenas.Mode.Smash:
-                currentsa = Io.Helpers.SaveSystem.Saver.GetCurrenetSave().smashTrophy.currentArena;
+                savedArena = Io.Helpers.SaveSystem.Saver.GetCurrenetSave().smashTrophy.currentArena;
                 break;
             case Io.Location.Arenas.Mode.KillTheKing:
-                currentsa = Io.Helpers.SaveSystem.Saver.GetCurrenetSave().kingTrophy.currentArena;
+                savedArena = Io.Helpers.SaveSystem.Saver.GetCurrenetSave().kingTrophy.currentArena;
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
@@ -84,7 +84,7 @@ public class ArenaCell : MonoBehaviour
             
         // Every arena up to and including the saved one counts as open. For example, with saved
         // arena 2, cells 0, 1 and 2 drop their lock.
-        if (transform.GetSiblingIndex() <= currentsa)
+        if (transform.GetSiblingIndex() <= savedArena)
         {
             isOpen = true;
             lockImage.gameObject.SetActive(false);

@@ -71,21 +71,21 @@ public class NewCharacterCell : MonoBehaviour
 				return;
 			}
 		}
-		var hhead = head.GetComponent<Image>();
+		var headImage = head.GetComponent<Image>();
 		// Sprite pivot is in pixels, so dividing by the texture rect gives the normalized pivot a
 		// RectTransform needs, e.g. pivot (64, 32) in a 128×128 rect gives (0.5, 0.25).
-		hhead.rectTransform.pivot = new Vector2(character.head.pivot.x / character.head.textureRect.width, character.head.pivot.y / character.head.textureRect.height);
-		hhead.sprite = character.head;
+		headImage.rectTransform.pivot = new Vector2(character.head.pivot.x / character.head.textureRect.width, character.head.pivot.y / character.head.textureRect.height);
+		headImage.sprite = character.head;
 		if (doAnim)
 		{
-			hhead.material = animMaterial;
+			headImage.material = animMaterial;
 		}
 		// Scale 0.01 combined with SetNativeSize shows the sprite at its pixel size shrunk a
 		// hundredfold; the same pair is used for every tail piece.
 		head.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
-		hhead.SetNativeSize();
+		headImage.SetNativeSize();
 
-		var wanted = 70 * hhead.canvas.scaleFactor / 1.7f;
+		var wanted = 70 * headImage.canvas.scaleFactor / 1.7f;
 
 		tailCore.transform.position = head.transform.position - head.transform.up * wanted * (transform.localScale.x / 28.5f) * 0;
 

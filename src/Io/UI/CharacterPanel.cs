@@ -238,8 +238,8 @@ namespace Io.UI
                 if (character.buyMode == BuyMode.Install 
                     && !Saver.GetCurrenetSave().openedCharacters.Contains(character.id))
                 {
-                    GameSettings.InstallCharSettings _ = GameSettings.Loaded.GetFor(character);
-                    if (InstalledApplication.IsAppInstalled(_.gameId))
+                    GameSettings.InstallCharSettings installSettings = GameSettings.Loaded.GetFor(character);
+                    if (InstalledApplication.IsAppInstalled(installSettings.gameId))
                     {
                         AnaliticsManager.LogAnaliticsEvent(GoogleAnaliticEvent.CharacterShop, "ButtonPressed", "Button", $"Character{character.internalId} {(character.buyMode == BuyMode.Default ? string.Empty : character.buyMode.ToString())} unlocked");
                         Saver.GetCurrenetSave().openedCharacters.Add(character.id);

@@ -189,8 +189,8 @@ namespace Io.UI
         {
             if (InternetStatusManager.CurrentStatus == InternetStatusManager.InternetStatus.Disconected || InternetStatusManager.IsAnyConnectionWay == false)
             {
-                int o;
-                MessagePanel.Show(string.Empty, LocalizationManager.GetString("ConnectionWarning", out o), o, false);
+                int fontSize;
+                MessagePanel.Show(string.Empty, LocalizationManager.GetString("ConnectionWarning", out fontSize), fontSize, false);
                 return;
             }
 
