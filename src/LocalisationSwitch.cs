@@ -37,10 +37,10 @@ public class LocalisationSwitch : MonoBehaviour
         dropdown.onValueChanged.AddListener(Call);
     }
 
-    private void Call(int arg0)
+    private void Call(int index)
     {
-        Debug.Log(options[arg0].text);
-        LocalizationManager.ChangeLang(options[arg0].text);
+        Debug.Log(options[index].text);
+        LocalizationManager.ChangeLang(options[index].text);
         // Reloads scene 1 so every LocalizationComponent runs Awake again with the new strings and
         // font.
         SceneManager.LoadScene(1);

@@ -70,7 +70,7 @@ namespace Io.UI.DebugPanel
             OnEnable();
         }
         
-        private void Call(string arg0)
+        private void Call(string text)
         {
             if (byButton)
             {
@@ -78,11 +78,11 @@ namespace Io.UI.DebugPanel
                 return;
             }
             
-            int mValue;
+            int typedValue;
             // Text that isn't a whole number, such as "" or "-", leaves Value unchanged.
-            if (int.TryParse(arg0, out mValue))
+            if (int.TryParse(text, out typedValue))
             {
-                Value = mValue;
+                Value = typedValue;
             }
         }
     }
