@@ -177,10 +177,10 @@ namespace Io.UI.EndGame {
 
             Save save = Saver.GetCurrenetSave();
 
-            float temp;
+            float timeToInvoke;
             // The score is 0 and the flags differ from the in-round call, so the reward choice
             // here ignores round performance.
-            AdsManager.RewardType rewardType = AdsManager.Instance.DecideWhatShow(save, 0, false, out temp, true, false);
+            AdsManager.RewardType rewardType = AdsManager.Instance.DecideWhatShow(save, 0, false, out timeToInvoke, true, false);
 
             panel.LoadNoTimerPrice();
             panel.ButtonInitialization(rewardType, earnedStars);

@@ -72,7 +72,7 @@ namespace Io.UI.EndGame
 
             noTicketText.SetActive(false);
 
-            Location.EndGameInfo.TeamEndGameStatistic m = (Location.EndGameInfo.TeamEndGameStatistic)statistic;
+            Location.EndGameInfo.TeamEndGameStatistic teamStatistic = (Location.EndGameInfo.TeamEndGameStatistic)statistic;
             
             // Entries are written by team key, so each key must be a valid index into
             // teamsTickets. The counter only limits how many entries are written, not which slots
@@ -103,7 +103,7 @@ namespace Io.UI.EndGame
 
                 partImage.enabled = false;
 
-                if(m.isWin)
+                if(teamStatistic.isWin)
                 {
                     winObj.SetActive(true);
                     loseObj.SetActive(false);
@@ -126,8 +126,8 @@ namespace Io.UI.EndGame
                 }
             }
 
-            killsCount.text = m.killedCount.ToString();
-            deathCount.text = m.deahCount.ToString();
+            killsCount.text = teamStatistic.killedCount.ToString();
+            deathCount.text = teamStatistic.deahCount.ToString();
            
             // Rewards are only shown once the match is over; mid-match results leave these fields
             // blank.
@@ -153,13 +153,13 @@ namespace Io.UI.EndGame
             {
                 base.CalculateRevardForBattle(statistic, isEndGame);
 
-                Location.EndGameInfo.TeamEndGameStatistic m = (Location.EndGameInfo.TeamEndGameStatistic)statistic;
+                Location.EndGameInfo.TeamEndGameStatistic teamStatistic = (Location.EndGameInfo.TeamEndGameStatistic)statistic;
 
                 var killed = statistic.kills.Sum(p => p.Value);
 
                 // A reward needs both a win and enough total kills across all entries in the kills
                 // statistic.
-                if (m.isWin && killed >= ArenaHelper.Settings.minKillsToRevard)
+                if (teamStatistic.isWin && killed >= ArenaHelper.Settings.minKillsToRevard)
                 {
                     additionalStars = ArenaHelper.Settings.revardStars;
 
@@ -201,8 +201,8 @@ namespace Io.UI.EndGame
                 AnaliticsManager.LogAnaliticsEvent(ge,
                     eventS,
                     new System.Collections.Generic.KeyValuePair<string, object>("Kills", killed),
-                    new System.Collections.Generic.KeyValuePair<string, object>("IsWin", m.isWin),
-                    new System.Collections.Generic.KeyValuePair<string, object>("Deaths", m.deahCount),
+                    new System.Collections.Generic.KeyValuePair<string, object>("IsWin", teamStatistic.isWin),
+                    new System.Collections.Generic.KeyValuePair<string, object>("Deaths", teamStatistic.deahCount),
                     new System.Collections.Generic.KeyValuePair<string, object>("PlayerTeamPoints", teamPoints[BasePlayer.localPlayer.PlayerInfo.team]),
                     new System.Collections.Generic.KeyValuePair<string, object>("EnemyTeamPoints", teamPoints[BasePlayer.localPlayer.PlayerInfo.team == 0 ? 1 : 0])
                     );
@@ -324,12 +324,12 @@ namespace Io.UI.EndGame
 
         protected override void SaveLastState(BaseEndGameStatistic statistic, bool isEndGame)
         {
-            Location.EndGameInfo.TeamEndGameStatistic m = (Location.EndGameInfo.TeamEndGameStatistic)statistic;
+            Location.EndGameInfo.TeamEndGameStatistic teamStatistic = (Location.EndGameInfo.TeamEndGameStatistic)statistic;
 
             save.endGameSave.isEndGame = isEndGame;
-            save.endGameSave.win = m.isWin;
-            save.endGameSave.kills = m.killedCount;
-            save.endGameSave.deaths = m.deahCount;
+            save.endGameSave.win = teamStatistic.isWin;
+            save.endGameSave.kills = teamStatistic.killedCount;
+            save.endGameSave.deaths = teamStatistic.deahCount;
 
             save.endGameSave.earnedStarsTeam = additionalStars;
             save.endGameSave.earnedTrophyTeam = additionalTrophy;
