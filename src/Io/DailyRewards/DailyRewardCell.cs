@@ -64,7 +64,7 @@ namespace Io.DailyRewards
             }
         }
 
-        public void Init(DailyTimeType timeType, DailyReward rewardType, int day, DailyRewardPanel panel)
+        public void Init(DailyTimeType timeType, DailyReward dailyReward, int day, DailyRewardPanel panel)
         {
             currentDay = day;
             mainPanel = panel;
@@ -74,8 +74,8 @@ namespace Io.DailyRewards
             // 35".
             dayText.text = LocalizationManager.GetString("Day", out fontSize) + " " + (Saver.GetCurrenetSave().daylyCicle * 30 + day + 1);
             dayText.fontSize = fontSize;
-            reward = rewardType;
-            InitializeRevard(rewardType);
+            reward = dailyReward;
+            InitializeRevard(dailyReward);
             ChangeState(timeType);
             isInitialized = true;
         }
@@ -84,17 +84,17 @@ namespace Io.DailyRewards
         /// Grants the reward, marks it received and saves. It runs for every ChangeState to
         /// Current, so a repeated transition grants the coins again.
         /// </summary>
-        private void GetRevard(DailyReward revardType, int day)
+        private void GetRevard(DailyReward dailyReward, int day)
         {
             #region analytics
             AnaliticsManager.LogFaceBookEvent("Daily reward recive");
             #endregion
-            switch (revardType.type)
+            switch (dailyReward.type)
             {
                 case DailyRewardType.Coins:
                     // Coin rewards store their amount as text. Text that does not parse throws a
                     // FormatException before anything is saved.
-                    int count = Int32.Parse(revardType.revard);
+                    int count = Int32.Parse(dailyReward.revard);
                     Saver.GetCurrenetSave().Stars += count;
                     MainMenu menu = FindObjectOfType<MainMenu>();
                     if (menu != null)
@@ -110,9 +110,9 @@ namespace Io.DailyRewards
                     break;
                 case DailyRewardType.Character:
                     // The check prevents duplicate entries in openedCharacters.
-                    if (!Saver.GetCurrenetSave().openedCharacters.Contains(revardType.revard))
+                    if (!Saver.GetCurrenetSave().openedCharacters.Contains(dailyReward.revard))
                     {
-                        Saver.GetCurrenetSave().openedCharacters.Add(revardType.revard);
+                        Saver.GetCurrenetSave().openedCharacters.Add(dailyReward.revard);
                     }
 
                     break;
@@ -120,22 +120,22 @@ namespace Io.DailyRewards
                     throw new ArgumentOutOfRangeException();
             }
             
-            revardType.recived = true;
+            dailyReward.recived = true;
 
             Saver.SaveSave();
         }
 
-        private void InitializeRevard(DailyReward revardType)
+        private void InitializeRevard(DailyReward dailyReward)
         {
-            switch (revardType.type)
+            switch (dailyReward.type)
             {
                 case DailyRewardType.Coins:
                     coinsRevard.SetActive(true);
-                    coinsCount.Text = revardType.revard;
+                    coinsCount.Text = dailyReward.revard;
                     break;
                 case DailyRewardType.Character:
                     charRevard.SetActive(true);
-                    charCell.id = revardType.revard;
+                    charCell.id = dailyReward.revard;
                     charCell.SetChar();
                     break;
                 default:
