@@ -56,10 +56,10 @@ namespace Io.UI.Rent
             // The banner lines up vertically with a sibling named "RestartTime" when there is one,
             // and otherwise uses -106.
             var y = -106f;
-            var obj1 = parent.Find("RestartTime");
-            if (obj1 != null)
+            var restartTimeChild = parent.Find("RestartTime");
+            if (restartTimeChild != null)
             {
-                var restartTime=obj1.gameObject.GetComponent<RectTransform>();
+                var restartTime=restartTimeChild.gameObject.GetComponent<RectTransform>();
                 if (restartTime != null)
                 {
                     y= restartTime.anchoredPosition.y;
