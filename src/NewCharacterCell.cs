@@ -384,10 +384,10 @@ public class NewCharacterCell : MonoBehaviour
 		{
 			DestroyImmediate(gameObject);
 		}
-		var selector = go.GetComponent<NewCharacterCell>();
+		var newCell = go.GetComponent<NewCharacterCell>();
 		// Hands over the same material reference, including a per-cell copy made by SetChar(true).
-		selector.animMaterial = animMaterial;
-		return selector;
+		newCell.animMaterial = animMaterial;
+		return newCell;
 	}
 
 	public void StartAnim()

@@ -59,7 +59,7 @@ namespace Io.UI
 			}
 		}
 
-		public static UILayout GetLayout(Layout layout, Type component)
+		public static UILayout GetLayout(Layout layout, Type componentType)
 		{
 			if (layouts == null)
 			{
@@ -71,7 +71,7 @@ namespace Io.UI
 			}
 			// When the key is unregistered, this falls back to a scene search by component type
 			// and returns null if nothing is found.
-			UnityEngine.Object found = UnityEngine.Object.FindObjectOfType(component);
+			UnityEngine.Object found = UnityEngine.Object.FindObjectOfType(componentType);
 			if (found != null)
 			{
 				return (found as MonoBehaviour).GetComponent<UILayout>();
