@@ -64,7 +64,7 @@ namespace Io.UI
 			if (instance == null)
 			{
 				instance = this;
-				targetGameObject.SetActive(value: false);
+				targetGameObject.SetActive(false);
 			}
 			else if (instance != this)
 			{
@@ -92,7 +92,7 @@ namespace Io.UI
 			PlayerPrefs.SetInt("RateUs", showCount);
 			RatePanel panel = Instance;
 			panel.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-			panel.targetGameObject.SetActive(value: true);
+			panel.targetGameObject.SetActive(true);
 			return true;
 		}
 
@@ -108,7 +108,7 @@ namespace Io.UI
 			Save save = Saver.GetCurrenetSave();
 			save.rateTimeOut = -GameSettings.Loaded.rateSettings.laterCount;
 			Saver.SaveSave();
-			targetGameObject.SetActive(value: false);
+			targetGameObject.SetActive(false);
 		}
 
 		public void OnRateClick()
@@ -138,7 +138,7 @@ namespace Io.UI
 			}
 			RatePanel panel = Instance;
 			panel.rateResult = result;
-			panel.targetGameObject.SetActive(value: false);
+			panel.targetGameObject.SetActive(false);
 			panel.isRate = true;
 			panel.rateTime = Time.realtimeSinceStartup;
 			GameManager.BackgroundMode = GameManager.BackgroundWorkMode.Long;
