@@ -51,8 +51,7 @@ namespace Io.UI
 					}
 					GameObject panelObject = Instantiate(Resources.Load<GameObject>("UIPrefabs/RatePanel"), Vector3.zero, Quaternion.identity, canvas.transform);
 					panelObject.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-					RatePanel component = panelObject.GetComponent<RatePanel>();
-					instance = component;
+					instance = panelObject.GetComponent<RatePanel>();
 				}
 				return instance;
 			}
@@ -65,7 +64,7 @@ namespace Io.UI
 			if (instance == null)
 			{
 				instance = this;
-				targetGameObject.SetActive(value: false);
+				targetGameObject.SetActive(false);
 			}
 			else if (instance != this)
 			{
@@ -87,13 +86,13 @@ namespace Io.UI
 			}
 			// A separate PlayerPrefs counter of shows; the logged value is the count before this
 			// show.
-			int @int = PlayerPrefs.GetInt("RateUs", 0);
-			AnaliticsManager.LogAnaliticsEvent(GoogleAnaliticEvent.RateUs, "ShowCount", "ShowCount", @int);
-			@int++;
-			PlayerPrefs.SetInt("RateUs", @int);
+			int showCount = PlayerPrefs.GetInt("RateUs", 0);
+			AnaliticsManager.LogAnaliticsEvent(GoogleAnaliticEvent.RateUs, "ShowCount", "ShowCount", showCount);
+			showCount++;
+			PlayerPrefs.SetInt("RateUs", showCount);
 			RatePanel panel = Instance;
 			panel.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-			panel.targetGameObject.SetActive(value: true);
+			panel.targetGameObject.SetActive(true);
 			return true;
 		}
 
@@ -109,7 +108,7 @@ namespace Io.UI
 			Save save = Saver.GetCurrenetSave();
 			save.rateTimeOut = -GameSettings.Loaded.rateSettings.laterCount;
 			Saver.SaveSave();
-			targetGameObject.SetActive(value: false);
+			targetGameObject.SetActive(false);
 		}
 
 		public void OnRateClick()
@@ -137,11 +136,11 @@ namespace Io.UI
 				result(true);
 				return;
 			}
-			RatePanel instance = Io.UI.RatePanel.Instance;
-			instance.rateResult = result;
-			instance.targetGameObject.SetActive(value: false);
-			instance.isRate = true;
-			instance.rateTime = Time.realtimeSinceStartup;
+			RatePanel panel = Instance;
+			panel.rateResult = result;
+			panel.targetGameObject.SetActive(false);
+			panel.isRate = true;
+			panel.rateTime = Time.realtimeSinceStartup;
 			GameManager.BackgroundMode = GameManager.BackgroundWorkMode.Long;
 			Application.OpenURL(GameSettings.Loaded.rateSettings.url);
 		}
