@@ -435,8 +435,7 @@ namespace Io.UI.EndGame {
         /// </summary>
         protected virtual void Update() {
             if (!this.starsAnimEnd) {
-                // A normalised 0..1 progress. The 1.01 limit lets the last frames reach the full
-                // value before the exact totals are written.
+                // A normalised 0..1 progress; once it reaches 1 the exact totals are written.
                 var time = (Time.realtimeSinceStartup - this.startStarsTime) / this.addStarsAnimationTime;
                 if (time < 1) {
                     this.starsCount.text = Mathf.FloorToInt(initialStars + additionalStars * time).ToString();
